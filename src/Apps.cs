@@ -7,5 +7,6 @@ namespace PimsReporting
     {
         PIMS,
         Athena,
+        Command,
     }
 }

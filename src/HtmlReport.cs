@@ -5,8 +5,6 @@ using System.Collections;
 using System.Globalization;
 using System.Threading;
 using System.Collections.Generic;
-using PimsConstants;
-using Aspen.Reporting;
 
 namespace PimsReporting
 {

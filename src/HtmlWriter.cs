@@ -2,7 +2,7 @@ using System.IO;
 
 namespace PimsReporting
 {
-    public sealed class HtmlWriter : IHtmlWriter
+    public sealed class HtmlWriter : IHtmlWriter, System.IDisposable
     {
         private StreamWriter streamWriter;
         private bool disposed;

@@ -4,9 +4,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.Globalization;
 using System.Text;
-using PimsMath;
-using FlexCel.Core;
-using FlexCel.Report;
 
 namespace PimsReporting
 {

@@ -4,8 +4,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.Globalization;
 using System.Text;
-using PimsData;
-using PimsCommon;
 namespace PimsReporting
 {
     /// <summary>
@@ -345,8 +343,8 @@ namespace PimsReporting
                         return false;
                     }
                 }
+                return success;
             }
-            return success;
         }
 
 

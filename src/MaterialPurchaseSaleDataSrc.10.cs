@@ -3,21 +3,16 @@ using System;
 using System.Collections;
 using System.Data;
 
-using FlexCel.Core;
-using FlexCel.XlsAdapter;
 #endregion
 
 namespace PimsReporting
 {
     #region SeldeBex.PIMS.Reporting.MaterialPurchaseSaleDataSrc
-    public class MaterialPurchaseSaleDataSrc : PimsTableReportDataSrc
+    public partial class MaterialPurchaseSaleDataSrc : PimsTableReportDataSrc
     {
         #region Class properties
 
-        protected int[] periodIDs = null;
-        protected IPimsDataSource[] dataSrcRefList = null;
 
-        protected ArrayList marketIDList = null;
         #endregion
 
         #region Class methods

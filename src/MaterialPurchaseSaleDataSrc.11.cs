@@ -6,14 +6,7 @@ using System.Resources;
 using System.Text;
 using System.Xml.XPath;
 using System.Xml.Xsl;
-using FlexCel.Core;
-using FlexCel.Pdf;
-using FlexCel.Report;
-using FlexCel.Render;
-using FlexCel.XlsAdapter;
-using FlexCel.LossLess;
 using System.Linq;
-using Cel = FlexCel.Pdf;
 namespace PimsReporting
 {
     public partial class MaterialPurchaseSaleDataSrc : PimsTableReportDataSrc
@@ -31,9 +24,9 @@ namespace PimsReporting
                     solutionInfo.GetIntegerSetting(solutionID, caseID, modelID, "ZeroPSSectionOn");
                 // The formats are cloned so that changing the decimal digits does not change the
                 // report's shared NumberFormat.
-                NumberFormatInfo numInfo = (NumberFormatInfo) pimsReport.NumberFormat.Clone();
+                NumberFormatInfo numInfo = (NumberFormatInfo) ((IHasNumberFormat)pimsReport).NumberFormat.Clone();
                 numInfo.NumberDecimalDigits = 0;
-                NumberFormatInfo numInfo3 = (NumberFormatInfo) pimsReport.NumberFormat.Clone();
+                NumberFormatInfo numInfo3 = (NumberFormatInfo) ((IHasNumberFormat)pimsReport).NumberFormat.Clone();
                 numInfo3.NumberDecimalDigits = 3;
                 string moneySymbol = solutionInfo.GetTextSetting(solutionID, caseID, modelID, "MONEY");
                 string timeSymbol = solutionInfo.GetTextSetting(solutionID, caseID, modelID, "TIME");
@@ -108,7 +101,7 @@ namespace PimsReporting
 
                 tocItem.TextName = title;
                 tocItem.AnchorName = "Product_Sales";
-                tocItem.PageNumber = pimsReport.GetCurrentPage();
+                tocItem.PageNumber = ((IPagingReport)pimsReport).GetCurrentPage();
                 salesTable.Anchor = tocItem;
 
                 //Create table header row (use as helping function)

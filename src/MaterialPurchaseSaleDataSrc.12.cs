@@ -1,15 +1,11 @@
 using System;
 using System.Collections;
 using System.Data;
-using Pims.Dms;
 
 namespace PimsReporting
 {
-	public class MaterialPurchaseSaleDataSrc : PimsTableReportDataSrc
+	public partial class MaterialPurchaseSaleDataSrc : PimsTableReportDataSrc
 	{	
-		protected int[] periodIDs;
-		protected IPimsDataSource[] dataSrcRefList;
-		protected ArrayList marketIDList;
 						
 		protected TableDataList GetDownMarketSaleSheets(IPimsTableReport pimsReport)
 		{

@@ -267,7 +267,7 @@ namespace PimsReporting
                 {
                     //Add underline row
                     tableRow = tableData.AddRow();
-                    tableCell = Util.StdUnderlineCell(tableRow);
+                    tableCell = PimsReporting.CaseComparison.Util.StdUnderlineCell(tableRow);
                 }
 
                 //Get corresponding period volume by accessing each petroleum stream in productList
@@ -650,7 +650,7 @@ namespace PimsReporting
                 {
                     //Add underline row
                     tableRow = tableData.AddRow();
-                    tableCell = Util.StdUnderlineCell(tableRow);
+                    tableCell = PimsReporting.CaseComparison.Util.StdUnderlineCell(tableRow);
                 }
 
                 //Get column Product, Description, Activity, Cost, Min, Max, DJ

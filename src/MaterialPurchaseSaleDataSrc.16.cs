@@ -4,10 +4,7 @@ using System.Data;
 using System.Drawing.Printing;
 using System.Globalization;
 using System.Resources;
-using FlexCel.Core;
-using FlexCel.Report;
 using PimsReporting;
-using PIMSPD;
 
 namespace PimsReporting
 {
@@ -16,26 +13,10 @@ namespace PimsReporting
 	/// then the shared data set, always in that order, so concurrent report builds read consistent
 	/// rows.
 	/// </summary>
-	public class MaterialPurchaseSaleDataSrc : PimsTableReportDataSrc
+	public partial class MaterialPurchaseSaleDataSrc : PimsTableReportDataSrc
 	{
 		#region Member Variables
 
-		/// <summary>
-		/// Holds the period IDs in report column order. The plant-group table reads only the first
-		/// entry, and the market-group table makes one column per entry.
-		/// </summary>
-		protected int[] periodIDs;
-		/// <summary>
-		/// Entry 0 must be a GroupDataSrc and entry 1 a UnitOfMeasureInfo. Both builders cast by
-		/// position, so another order throws InvalidCastException.
-		/// </summary>
-		protected IPimsDataSource[] dataSrcRefList;
-		/// <summary>
-		/// Nested lookup keyed by global model ID, then group ID, then period ID. It yields the
-		/// group's limit row (minimum, maximum, marginal value).
-		/// </summary>
-		protected Hashtable nodeGroupSales;
-		protected string columnWidthPct;
 		
 		#endregion
 
@@ -132,7 +113,7 @@ namespace PimsReporting
 								toc = new TocItem();
 								toc.AnchorName = "Plant_Groups";
 								toc.TextName = GetResourceString("Plant Groups");
-								toc.PageNumber = pimsReport.GetCurrentPage();
+								toc.PageNumber = ((IPagingReport)pimsReport).GetCurrentPage();
 								tableData.Anchor = toc;
 							}
 
@@ -424,7 +405,7 @@ namespace PimsReporting
 									toc.AnchorName = "Market_Groups_Rate";
 								else if (acrossReportType == AcrossReportType.PeriodTotal)
 									toc.AnchorName = "Market_Groups_PeriodTotal";
-								toc.PageNumber = pimsReport.GetCurrentPage();
+								toc.PageNumber = ((IPagingReport)pimsReport).GetCurrentPage();
 								tableData.Anchor = toc;
 							}
 

@@ -1,5 +1,3 @@
-using Aspen.Captive.Collections;
-using PimsReporting.Dtos;
 using System;
 using System.Data;
 
@@ -191,27 +189,27 @@ namespace PimsReporting
 					}
 					if (sectionName == "MaterialPurchases-Expanded")
 					{
-						return GetAcrossMatExpandedTables(pimsReport, pimsReport.ModelID, isMatSale: false);
+						return GetAcrossMatExpandedTables(pimsReport, pimsReport.ModelID, forSale: false);
 					}
 					if (sectionName == "GroupPurchases-Expanded")
 					{
-						return GetAcrossGrpExpandedTables(pimsReport, pimsReport.ModelID, isGrpSale: false);
+						return GetAcrossGrpExpandedTables(pimsReport, pimsReport.ModelID, forSale: false);
 					}
 					if (sectionName == "MaterialSales-Expanded")
 					{
-						return GetAcrossMatExpandedTables(pimsReport, pimsReport.ModelID, isMatSale: true);
+						return GetAcrossMatExpandedTables(pimsReport, pimsReport.ModelID, forSale: true);
 					}
 					if (sectionName == "GroupSales-Expanded")
 					{
-						return GetAcrossGrpExpandedTables(pimsReport, pimsReport.ModelID, isGrpSale: true);
+						return GetAcrossGrpExpandedTables(pimsReport, pimsReport.ModelID, forSale: true);
 					}
 					if (sectionName == "Feedstock-Cost")
 					{
-						return GetAcrossMatCostPriceTables(pimsReport, pimsReport.ModelID, isProduct: false);
+						return GetAcrossMatCostPriceTables(pimsReport, pimsReport.ModelID, forPrice: false);
 					}
 					if (sectionName == "Product-Price")
 					{
-						return GetAcrossMatCostPriceTables(pimsReport, pimsReport.ModelID, isProduct: true);
+						return GetAcrossMatCostPriceTables(pimsReport, pimsReport.ModelID, forPrice: true);
 					}
 				}
 				else if (typeof(GlobalPeriodicFullSolutionReport).IsInstanceOfType(pimsReport)
@@ -257,19 +255,19 @@ namespace PimsReporting
 					}
 					if (sectionName == "LocalPurchases-Rate")
 					{
-						return GetAcrossLocalPurchaseTables(pimsReport, AcrossReportType.Rate, isGrouped: false);
+						return GetAcrossLocalPurchaseTables(pimsReport, AcrossReportType.Rate, forGroup: false);
 					}
 					if (sectionName == "LocalPurchases-PeriodTotal")
 					{
-						return GetAcrossLocalPurchaseTables(pimsReport, AcrossReportType.PeriodTotal, isGrouped: false);
+						return GetAcrossLocalPurchaseTables(pimsReport, AcrossReportType.PeriodTotal, forGroup: false);
 					}
 					if (sectionName == "LocalGroupPurchases-Rate")
 					{
-						return GetAcrossLocalPurchaseTables(pimsReport, AcrossReportType.Rate, isGrouped: true);
+						return GetAcrossLocalPurchaseTables(pimsReport, AcrossReportType.Rate, forGroup: true);
 					}
 					if (sectionName == "LocalGroupPurchases-PeriodTotal")
 					{
-						return GetAcrossLocalPurchaseTables(pimsReport, AcrossReportType.PeriodTotal, isGrouped: true);
+						return GetAcrossLocalPurchaseTables(pimsReport, AcrossReportType.PeriodTotal, forGroup: true);
 					}
 					if (sectionName == "ProductSales-Rate")
 					{

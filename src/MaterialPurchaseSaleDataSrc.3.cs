@@ -1,6 +1,4 @@
-using PimsReport;
 using System;
-using PimsFlexCel;
 using System.Data;
 
 namespace PimsReporting
@@ -62,10 +60,10 @@ namespace PimsReporting
 
 				// Separate clones keep the report's shared number format unchanged: whole numbers
 				// for scaled values and three decimals for prices and marginal values.
-				System.Globalization.NumberFormatInfo nfi = (System.Globalization.NumberFormatInfo) pimsReport.NumberFormat.Clone();
+				System.Globalization.NumberFormatInfo nfi = (System.Globalization.NumberFormatInfo) ((IHasNumberFormat)pimsReport).NumberFormat.Clone();
 				nfi.NumberDecimalDigits = 0;
 				
-				System.Globalization.NumberFormatInfo nfi_flow = (System.Globalization.NumberFormatInfo) pimsReport.NumberFormat.Clone();
+				System.Globalization.NumberFormatInfo nfi_flow = (System.Globalization.NumberFormatInfo) ((IHasNumberFormat)pimsReport).NumberFormat.Clone();
 				nfi_flow.NumberDecimalDigits = 3;
 
 				bool isPeriodic = solutionInfo.IsPeriodic(solutionID);
@@ -140,7 +138,7 @@ namespace PimsReporting
 							anchor.AnchorName = "Global_Purchases";
 							anchor.TextName = GetResourceString("Global Purchases");
 						}
-						anchor.PageNumber = pimsReport.GetCurrentPage();
+						anchor.PageNumber = ((IPagingReport)pimsReport).GetCurrentPage();
 						tableData.Anchor = anchor;
 					}
 

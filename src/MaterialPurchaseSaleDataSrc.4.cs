@@ -3,9 +3,6 @@ using System.Globalization;
 using System.Data;
 using System.Text;
 using System.Windows.Forms;
-using FlexCel.Core;
-using FlexCel.Pdf;
-using FlexCel.XlsAdapter;
 
 namespace PimsReporting
 {
@@ -137,7 +134,7 @@ namespace PimsReporting
                         TocItem tocItem = new TocItem();
                         tocItem.AnchorName = "Group_Sales";
                         tocItem.TextName = GetResourceString("Group Sales");
-						tocItem.PageNumber = pimsReport.GetCurrentPage();
+						tocItem.PageNumber = ((IPagingReport)pimsReport).GetCurrentPage();
 						memberTableData.Anchor = tocItem;
                     }
 

@@ -4,9 +4,7 @@ using System.Collections;
 using System.Text;
 using System.Globalization;
 using System.Windows.Forms;
-using PimsReporting.Properties;
 
-using Mapack;
 
 namespace PimsReporting
 {

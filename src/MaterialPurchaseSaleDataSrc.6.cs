@@ -1,6 +1,4 @@
 using PimsReporting; 
-using Pims.Reporting;
-using PimsFlexCel;
 using System;
 using System.Data;
 using System.Collections;
@@ -15,11 +13,8 @@ namespace PimsReporting
 	/// transfer table with combined totals for multi-plant models. The subclass fills periodIDs,
 	/// dataSrcRefList and columnWidthPct before use.
 	/// </summary>
-	public class MaterialPurchaseSaleDataSrc: PimsTableReportDataSrc
+	public partial class MaterialPurchaseSaleDataSrc: PimsTableReportDataSrc
 	{
-		protected int[] periodIDs;
-		protected IPimsDataSource[] dataSrcRefList;
-		protected string columnWidthPct;
 
 		// forSale = true; sale
 		//         = false; purchase

@@ -8,12 +8,8 @@ namespace PimsReporting
 	/// Builds report tables and export sheets of local purchases per node and product sales per
 	/// market, with one column per period.
 	/// </summary>
-	public class MaterialPurchaseSaleDataSrc : PimsTableReportDataSrc
+	public partial class MaterialPurchaseSaleDataSrc : PimsTableReportDataSrc
 	{
-		protected  int[]				   periodIDs;
-		protected  IPimsDataSource[]		   dataSrcRefList;
-		protected  ArrayList            marketIDList;
-		protected  string					    columnWidthPct;
 
 		#region General
 

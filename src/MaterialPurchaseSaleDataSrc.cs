@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Data;
 using System.Text;
-using PimsFlexCel.Report;
 
 namespace PimsReporting
 {
@@ -10,7 +9,7 @@ namespace PimsReporting
 	/// Loads purchases, sales, group limits, group members, markets and demand groups for one
 	/// solution and case, and depends on six other data sources bound through SetDataSourceRef.
 	/// </summary>
-	public class MaterialPurchaseSaleDataSrc : PimsTableReportDataSrc
+	public partial class MaterialPurchaseSaleDataSrc : PimsTableReportDataSrc
 	{
 		protected int[] periodIDs;
 

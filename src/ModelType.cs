@@ -11,6 +11,8 @@ namespace PimsReporting
         
         MultiPlant,//PIMS multi-plant
         
-        MultiPeriodPlant //PIMS MultiPeriod-plant
+        MultiPeriodPlant, //PIMS MultiPeriod-plant
+
+        OnlineRig
     }
 }

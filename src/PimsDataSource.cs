@@ -504,7 +504,7 @@ namespace PimsReporting
             result = Util.Wrap(OPEN, CLOSE, result) + " ";
             return result;
         }
-        public string SolnCaseClause(string solnTable, string caseTable)
+        public string SolnCaseClause(string solnTable = null, string caseTable = null)
         {
             string result = GetWhereClause(GetSolutionCaseDictionary(), solnTable, caseTable, true);
             result = Util.Wrap(OPEN, CLOSE, result) + " ";

@@ -2122,7 +2122,7 @@ namespace PimsReporting
 		{
 			lock (this)
 			{
-				string path;
+				string path, rName;
 				try
 				{
                     if (!relativePath)
@@ -2152,7 +2152,7 @@ namespace PimsReporting
 					// The report name may be overridden by a text setting of the same keyword on
 					// the global model; an empty or missing setting falls back to the keyword
 					// itself.
-					string rName = GetTextSetting(solutionID, caseID, gm, reportName);
+					rName = GetTextSetting(solutionID, caseID, gm, reportName);
 					if (rName == "")
 					{
 						rName = reportName;

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Data;
 using System.Text;
 using System.Collections.Generic;
-using PimsFlexCel;
 /**
 	<summary>ProcessSubmodelDataSrc defines the data sources and relational linkage of the tables. This class is required by
 	the Pims reporting engine.

@@ -357,7 +357,7 @@ namespace PimsReporting
 
             #region OtherReports
 
-            XElement xEleInput = GetXElementByName(xTextReports, typeof(PrimalTextReport).FullName);
+            xEleInput = GetXElementByName(xTextReports, typeof(PrimalTextReport).FullName);
             writer.WriteStartElement(typeof(PrimalTextReport).FullName);
             WriteReportOff(writer, xEleInput, "ReportOn");
             for (int i = 0; i < PrimalTextReport.SectionCount; i++)
@@ -369,7 +369,7 @@ namespace PimsReporting
             }
             writer.WriteEndElement();
 
-            XElement xEleRange = GetXElementByName(xTextReports, typeof(RangeTextReport).FullName);
+            xEleRange = GetXElementByName(xTextReports, typeof(RangeTextReport).FullName);
             writer.WriteStartElement(typeof(RangeTextReport).FullName);
             WriteReportOff(writer, xEleRange, "ReportOn");
             for (int i = 0; i < RangeTextReport.SectionCount; i++)
@@ -381,7 +381,7 @@ namespace PimsReporting
             }
             writer.WriteEndElement();
 
-            XElement xEleTrancol = GetXElementByName(xTextReports, typeof(TrancolTextReport).FullName);
+            xEleTrancol = GetXElementByName(xTextReports, typeof(TrancolTextReport).FullName);
             writer.WriteStartElement(typeof(TrancolTextReport).FullName);
             WriteReportOff(writer, xEleTrancol, "ReportOn");
             for (int i = 0; i < TrancolTextReport.SectionCount; i++)

@@ -41,7 +41,8 @@ namespace PimsReporting
     {
         PeriodTotals,
         Rates,
-        NONE
+        NONE,
+        NAME_MODEL_COMP
     }
 
     public enum BasisType
@@ -57,7 +58,9 @@ namespace PimsReporting
         PeriodTotal,
         DollarRate,
         DollarTotal,
-        Expanded
+        Expanded,
+        PerUomRate,
+        RShowBlendSpecRateReport
     }
 
     public enum FormatLayout

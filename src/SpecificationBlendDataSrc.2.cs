@@ -3,10 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Data;
-using FlexCel.Core;
-using FlexCel.Report;
-using FlexCel.XlsAdapter;
-using FlexCel.Pdf;
 
 namespace PimsReporting
 {
@@ -37,13 +33,13 @@ namespace PimsReporting
 				string vol = solutionInfo.GetTextSetting(solutionID, caseID, modelID, "VOL");
 				string wt = solutionInfo.GetTextSetting(solutionID, caseID, modelID, "WGT");
 				double valueFilter = solutionInfo.GetDoubleSetting(solutionID, caseID, modelID, "BlendSpecReportValueFilter");
-				NumberFormatInfo nf0 = (NumberFormatInfo) pimsReport.NumberFormat.Clone();
+				NumberFormatInfo nf0 = (NumberFormatInfo) ((IHasNumberFormat)pimsReport).NumberFormat.Clone();
 				nf0.NumberDecimalDigits = 0;
-				NumberFormatInfo nf2 = (NumberFormatInfo) pimsReport.NumberFormat.Clone();
+				NumberFormatInfo nf2 = (NumberFormatInfo) ((IHasNumberFormat)pimsReport).NumberFormat.Clone();
 				nf2.NumberDecimalDigits = 2;
-				NumberFormatInfo nf4 = (NumberFormatInfo) pimsReport.NumberFormat.Clone();
+				NumberFormatInfo nf4 = (NumberFormatInfo) ((IHasNumberFormat)pimsReport).NumberFormat.Clone();
 				nf4.NumberDecimalDigits = 4;
-				NumberFormatInfo nf3 = (NumberFormatInfo) pimsReport.NumberFormat.Clone();
+				NumberFormatInfo nf3 = (NumberFormatInfo) ((IHasNumberFormat)pimsReport).NumberFormat.Clone();
 				nf3.NumberDecimalDigits = 3;
 
 				ReportBaseType reportType = (ReportBaseType) solutionInfo.GetIntegerSetting(solutionID, caseID, modelID, "BLNREP");

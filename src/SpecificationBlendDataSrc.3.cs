@@ -36,7 +36,7 @@ namespace PimsReporting
                 ReportBaseType blnRep = (ReportBaseType)solutionInfo.GetIntegerSetting(solutionID, caseID, modelID, "BLNREP");
                 // BLNREP chooses which quantity columns appear. Volume or Weight alone gives one
                 // pair of columns, and Both gives two pairs.
-                bool showVol = (blnRep == ReportBaseType.Volume) || (blnRep == ReportBaseType.Both);
+                bool showVol = (blnRep == ReportBaseType.Volumn) || (blnRep == ReportBaseType.Both);
                 bool showWgt = (blnRep == ReportBaseType.Weight) || (blnRep == ReportBaseType.Both);            // Check if any blending report requested
                 // When neither volume nor weight is selected the caller gets null, not an empty
                 // list, so callers must check for null.
@@ -272,7 +272,7 @@ namespace PimsReporting
                                     toc = new TocItem();
                                     toc.TextName = specGroupHeadText;
                                     toc.AnchorName = specGroupAnchorName;
-                                    nextPageNumber = pimsReport.GetCurrentPage();
+                                    nextPageNumber = ((IPagingReport)pimsReport).GetCurrentPage();
                                     toc.PageNumber = nextPageNumber;
                                     td.Anchor = toc;
                                     isFirstDisplay = false;
@@ -582,7 +582,7 @@ namespace PimsReporting
                 nfQuality.NumberDecimalDigits = 4;
                 // Blending report type
                 ReportBaseType blnRep = (ReportBaseType)solutionInfo.GetIntegerSetting(solutionID, caseID, modelID, "BLNREP");
-                bool showVol = (blnRep == ReportBaseType.Volume) || (blnRep == ReportBaseType.Both);
+                bool showVol = (blnRep == ReportBaseType.Volumn) || (blnRep == ReportBaseType.Both);
                 bool showWgt = (blnRep == ReportBaseType.Weight) || (blnRep == ReportBaseType.Both);
 
                 // Check if any blending report requested
@@ -778,7 +778,7 @@ namespace PimsReporting
                                             toc = new TocItem();
                                             toc.TextName = specFormBlendHeadText;
                                             toc.AnchorName = formBlendAnchorName;
-                                            nextPageNumber = pimsReport.GetCurrentPage();
+                                            nextPageNumber = ((IPagingReport)pimsReport).GetCurrentPage();
                                             toc.PageNumber = nextPageNumber;
                                             td.Anchor = toc;
                                             isFirstDisplay = false;

@@ -3,8 +3,6 @@ using System.Globalization;
 using System.Collections;
 using System.Data;
 
-using PimsReporting.Base;
-using PimsReporting.Interface;
 
 namespace PimsReporting
 {

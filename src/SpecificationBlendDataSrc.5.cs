@@ -12,7 +12,6 @@ using System.Collections;
 using System.Data;
 using System.Globalization;
 
-using PimsFlexCel;
 using PimsReporting;
 
 

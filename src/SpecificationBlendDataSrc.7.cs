@@ -309,7 +309,7 @@ namespace PimsReporting
                         tocItem = new TocItem();
                         tocItem.TextName = tableData.Title;
                         tocItem.AnchorName = anchorName;
-                        pageNo = pimsReport.GetCurrentPage();
+                        pageNo = ((IPagingReport)pimsReport).GetCurrentPage();
                         tocItem.PageNumber = pageNo;
                         tableData.Anchor = tocItem;
                         first = false;

@@ -4,7 +4,6 @@ using System.Data;
 using System.Data.SqlClient;
 using System.Resources;
 using System.Text;
-using FlexCel.Report;
 
 namespace PimsReporting
 {

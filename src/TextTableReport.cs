@@ -1,4 +1,3 @@
-using PimsSolution620;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -1128,7 +1128,7 @@ namespace PimsReporting {
 					// Spreadsheets get an underline row below the heading.
 					if (!forHtml) {
 						r=table.AddRow();
-						TableCell tmpCell=Util.StdUnderlineCell(r);
+						TableCell tmpCell=PimsReporting.CaseComparison.Util.StdUnderlineCell(r);
 					}
 					for (int j=0; j<streamIdentityList.Count; j++) {
 						streamID_node_MarketID=(StreamIdentity)streamIdentityList[j];
@@ -1407,7 +1407,7 @@ namespace PimsReporting {
 					TableCell transferOutCell;
 					if (!forHtml) {
 						r=table.AddRow();
-						TableCell tmpCell=Util.StdUnderlineCell(r);
+						TableCell tmpCell=PimsReporting.CaseComparison.Util.StdUnderlineCell(r);
 					}
 					for (int j=0; j<streamIdentityList.Count; j++) {
 						streamID_node_MarketID=(StreamIdentity)streamIdentityList[j];
@@ -2065,7 +2065,7 @@ namespace PimsReporting {
 				r.AddHeads(heads, aligns, true);
 
 				r=table.AddRow();
-				TableCell tmpCell=Util.StdUnderlineCell(r);
+				TableCell tmpCell=PimsReporting.CaseComparison.Util.StdUnderlineCell(r);
 
 				StreamDataSrc streamDS;
 				streamDS=(StreamDataSrc)dataSrcRefList[0];
@@ -2884,7 +2884,7 @@ namespace PimsReporting {
 				r.AddHeads(heads, aligns, true);
 
 				r=table.AddRow();
-				TableCell tmpCell=Util.StdUnderlineCell(r);
+				TableCell tmpCell=PimsReporting.CaseComparison.Util.StdUnderlineCell(r);
 
 				StreamDataSrc streamDS;
 				streamDS=(StreamDataSrc)dataSrcRefList[0];

@@ -196,9 +196,9 @@ namespace PimsReporting
 
                 ProcessSubmodelDataSrc dataSrc = (ProcessSubmodelDataSrc)dataSrcRefList[0];
                 UtilityPurchaseSaleDataSrc submodelSalesDataSrc = (UtilityPurchaseSaleDataSrc)dataSrcRefList[1];
-                bool isNotEmpty = dataSrc.GetUtilityDispositionInfo(modelID, out combinedPurchaseHT, out sortedSubmodelIDList, out submodelIDToNameHT, out utilityInfoList, out combinedSalesLossHT);
+                bool isNotEmpty = dataSrc.GetUtilityDispositionInfo(modelID, ref combinedPurchaseHT, ref sortedSubmodelIDList, ref submodelIDToNameHT, ref utilityInfoList, ref combinedSalesLossHT);
 
-                submodelSalesDataSrc.GetNetSaleDispositionValues(modelID, out netSalesHT);
+                submodelSalesDataSrc.GetNetSaleDispositionValues(modelID, ref netSalesHT);
 
                 int periodID;
                 int submodelIndex, submodelID;
@@ -515,9 +515,9 @@ namespace PimsReporting
 
                 ProcessSubmodelDataSrc dataSrc = (ProcessSubmodelDataSrc)dataSrcRefList[0];
                 UtilityPurchaseSaleDataSrc submodelSalesDataSrc = (UtilityPurchaseSaleDataSrc)dataSrcRefList[1];
-                bool isNotEmpty = dataSrc.GetUtilityDispositionInfo(modelID, out combinedPurchaseHT, out sortedSubmodelIDList, out submodelIDToNameHT, out utilityInfoList, out combinedSalesLossHT);
+                bool isNotEmpty = dataSrc.GetUtilityDispositionInfo(modelID, ref combinedPurchaseHT, ref sortedSubmodelIDList, ref submodelIDToNameHT, ref utilityInfoList, ref combinedSalesLossHT);
 
-                submodelSalesDataSrc.GetNetSaleDispositionValues(modelID, out netSalesHT);
+                submodelSalesDataSrc.GetNetSaleDispositionValues(modelID, ref netSalesHT);
 
                 int periodID;
                 int submodelIndex, submodelID;
@@ -788,19 +788,19 @@ namespace PimsReporting
                 ArrayList bracketSubmodelList = null;
                 Hashtable bracketSubmodelNameHT = null;
 
-                bool isNotEmpty = prSubmodelDataSrc.GetStreamDispositionInfo(modelID, out bracketPurchaseHT, out sortedSubmodelList, out bracketSubmodelList, out bracketSubmodelNameHT, out bracketSalesHT);
-                mtlPurchaseSaleDataSrc.GetPurchaseDispositionValues(modelID, out purchaseHT);
-                mtlPurchaseSaleDataSrc.GetSaleDispositionValues(modelID, out salesHT);
-                blendDataSrc.GetBlendingDispositionInfo(modelID, out blendHT);
+                bool isNotEmpty = prSubmodelDataSrc.GetStreamDispositionInfo(modelID, ref bracketPurchaseHT, ref sortedSubmodelList, ref bracketSubmodelList, ref bracketSubmodelNameHT, ref bracketSalesHT);
+                mtlPurchaseSaleDataSrc.GetPurchaseDispositionValues(modelID, ref purchaseHT);
+                mtlPurchaseSaleDataSrc.GetSaleDispositionValues(modelID, ref salesHT);
+                blendDataSrc.GetBlendingDispositionInfo(modelID, ref blendHT);
                 // transferHT and inventoryHT are loaded only under these conditions. The row code
                 // reads them only under the same tests.
                 if (isAlloyApproach)
                 {
-                    transferDataSrc.GetTransferDispositionValues(modelID, out transferHT);
+                    transferDataSrc.GetTransferDispositionValues(modelID, ref transferHT);
                 }
                 if (isPeriodic)
                 {
-                    inventoryDataSrc.GetInventoryDispositionInfo(modelID, out inventoryHT);
+                    inventoryDataSrc.GetInventoryDispositionInfo(modelID, ref inventoryHT);
                 }
 
                 String sectionName;
@@ -825,7 +825,7 @@ namespace PimsReporting
 
                     // The stream list is fetched for each period, so the rows can differ from one
                     // period table to the next.
-                    mtlBalanceDataSrc.GetMaterialBalanceStreamList(modelID, periodID, out sortedStreamList);
+                    mtlBalanceDataSrc.GetMaterialBalanceStreamList(modelID, periodID, ref sortedStreamList);
 
                     TableData t = retTable.AddTable();
                     if (!isExcel)
@@ -1133,8 +1133,8 @@ namespace PimsReporting
                         }
 
                         isNotEmpty = mtlBalanceDataSrc.GetMaterialBalanceData(periodID, modelID, streami.ID,
-                            out imbalanceVal, out isIMBALNA, out lossIncurVal, out isLOSSINCURHighlight,
-                            out streamTypeID, out incrValueVal, out isINCRVALUENA, out disTypeID, out isVOLUME);
+                            ref imbalanceVal, ref isIMBALNA, ref lossIncurVal, ref isLOSSINCURHighlight,
+                            ref streamTypeID, ref incrValueVal, ref isINCRVALUENA, ref disTypeID, ref isVOLUME);
 
                         // Only streams whose disposition type is 1 add to the total imbalance, and
                         // they are subtracted after scaling by 1000. A missing imbalance on any

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.Globalization;
 using System.Text;
-using simulation.Extras;
 
 namespace PimsReporting.CaseComparison
 {

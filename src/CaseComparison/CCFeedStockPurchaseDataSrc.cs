@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using System.Reflection;
-using Pims.Utility;
 
 namespace PimsReporting.CaseComparison
 {

@@ -6,7 +6,6 @@ namespace PimsReporting.CaseComparison
     using System.Text;
     using System.Reflection;
 
-    using Pims.Utility;
 
     /// <summary>
     /// Group purchases section for the global model: each stream row is listed under its group tag,

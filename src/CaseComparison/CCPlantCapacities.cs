@@ -4,7 +4,6 @@ using System.Globalization;
 using System.Text;
 using System.Data;
 
-using PCCommon;
 
 namespace PimsReporting.CaseComparison
 {

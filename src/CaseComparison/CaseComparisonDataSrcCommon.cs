@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.Data.OleDb;
 using System.Globalization;
-using PimsReporting.Strings;
 using System.Text;
 
 namespace PimsReporting.CaseComparison
@@ -493,7 +492,7 @@ namespace PimsReporting.CaseComparison
             // values otherwise.
             if (sectionName.Equals("ECONOMIC_SUMMARY_ANALYSIS", StringComparison.CurrentCultureIgnoreCase))
             {
-                if (solutionInfo.CaseComparisonType == PimsSolutionInfo.ComparisonType.Costs)
+                if (solutionInfo.CaseComparisonType == CaseComparisonType.PeriodTotals)
                     headerText = GetSectionHeader(sectionName) + " - " + GetResourceString("TotalDollars");
                 else
                     headerText = GetSectionHeader(sectionName) + " - " + GetResourceString("Dollar Per Day");
@@ -723,7 +722,7 @@ namespace PimsReporting.CaseComparison
                                     if (Double.TryParse(text, out val))
                                     {
                                         // if periodic, check report getting the correct unit
-                                        if (isPeriodic && solutionInfo.CaseComparisonType == PimsSolutionInfo.ComparisonType.Costs
+                                        if (isPeriodic && solutionInfo.CaseComparisonType == CaseComparisonType.PeriodTotals
                                             && !IsCostPriceSectionName && !sectionName.EndsWith("INVENTORY", StringComparison.CurrentCultureIgnoreCase))
                                         {
                                             double dayNum = solutionInfo.PeriodDays(SolutionCaseIds[c1][1], SolutionCaseIds[c1][0], period);
@@ -1016,7 +1015,7 @@ namespace PimsReporting.CaseComparison
                                     if (Double.TryParse(text, out val))
                                     {
                                         // if periodic, check report getting the correct unit
-                                        if (isPeriodic && solutionInfo.CaseComparisonType == PimsSolutionInfo.ComparisonType.Costs)
+                                        if (isPeriodic && solutionInfo.CaseComparisonType == CaseComparisonType.PeriodTotals)
                                         {
                                             double dayNum =
                                                 solutionInfo.PeriodDays(SolutionCaseIds[c1][1],
