@@ -11,6 +11,10 @@ namespace PimsReporting
 	/// </summary>
 	public partial class MaterialPurchaseSaleDataSrc : PimsTableReportDataSrc
 	{
+		/// <summary>
+		/// Holds the period IDs in report column order. The plant-group table reads only the first
+		/// entry, and the market-group table makes one column per entry.
+		/// </summary>
 		protected int[] periodIDs;
 
 		/// <summary>
@@ -28,6 +32,10 @@ namespace PimsReporting
 		};
 
 		protected Hashtable nodeGroupPurchases = new Hashtable(50);
+		/// <summary>
+		/// Nested lookup keyed by global model ID, then group ID, then period ID. It yields the
+		/// group's limit row (minimum, maximum, marginal value).
+		/// </summary>
 		protected Hashtable nodeGroupSales = new Hashtable(50);
 		protected Hashtable periodLiqInpTot = new Hashtable(50);
 		protected Hashtable marketNames = new Hashtable(30);
