@@ -47,9 +47,9 @@ namespace PimsReporting
                 // The formats are cloned so that changing the decimal digits does not alter the
                 // report's shared NumberFormat. The integer format is for quantities and the
                 // three-decimal format is for marginal values.
-                NumberFormatInfo numberFormatInfo2 = (NumberFormatInfo)pimsReport.NumberFormat.Clone();
+                NumberFormatInfo numberFormatInfo2 = (NumberFormatInfo)((IHasNumberFormat)pimsReport).NumberFormat.Clone();
                 numberFormatInfo2.NumberDecimalDigits = 0;
-                NumberFormatInfo numberFormatInfo3 = (NumberFormatInfo)pimsReport.NumberFormat.Clone();
+                NumberFormatInfo numberFormatInfo3 = (NumberFormatInfo)((IHasNumberFormat)pimsReport).NumberFormat.Clone();
                 numberFormatInfo3.NumberDecimalDigits = 3;
 				
 				TableDataList tableDataList = new TableDataList();
@@ -281,9 +281,9 @@ namespace PimsReporting
 		{
 			lock (this)
 			{
-                NumberFormatInfo numberFormatInfo2 = (NumberFormatInfo)pimsReport.NumberFormat.Clone();
+                NumberFormatInfo numberFormatInfo2 = (NumberFormatInfo)((IHasNumberFormat)pimsReport).NumberFormat.Clone();
 				numberFormatInfo2.NumberDecimalDigits = 0;
-				NumberFormatInfo numberFormatInfo3 = (NumberFormatInfo)pimsReport.NumberFormat.Clone();
+				NumberFormatInfo numberFormatInfo3 = (NumberFormatInfo)((IHasNumberFormat)pimsReport).NumberFormat.Clone();
 				numberFormatInfo3.NumberDecimalDigits = 3;
 				GroupDataSrc groupDataSrc = (GroupDataSrc)dataSrcRefList[0];
 				UnitOfMeasureInfo unitOfMeasureInfo = (UnitOfMeasureInfo)dataSrcRefList[1];

@@ -73,10 +73,10 @@ namespace PimsReporting
                 NumberFormatInfo numberFormat;
                 // Both formats are clones, so changing the decimal digits here leaves the report's
                 // shared format untouched.
-                numberFormat = (NumberFormatInfo)pimsReport.NumberFormat.Clone();
+                numberFormat = (NumberFormatInfo)((IHasNumberFormat)pimsReport).NumberFormat.Clone();
                 // Scaled quantities and money values are shown as whole numbers.
                 numberFormat.NumberDecimalDigits = 0;
-                NumberFormatInfo quantityNumberFormat = (NumberFormatInfo)pimsReport.NumberFormat.Clone();
+                NumberFormatInfo quantityNumberFormat = (NumberFormatInfo)((IHasNumberFormat)pimsReport).NumberFormat.Clone();
                 // Price, marginal value and weight keep three decimals, for example 12.5 shows as
                 // 12.500.
                 quantityNumberFormat.NumberDecimalDigits = 3;

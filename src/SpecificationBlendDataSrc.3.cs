@@ -24,13 +24,13 @@ namespace PimsReporting
                 string wgtText = solutionInfo.GetTextSetting(solutionID, caseID, modelID, "WGT");
                 // Each NumberFormatInfo is cloned before NumberDecimalDigits is set, so the
                 // report's shared NumberFormat is never changed.
-                System.Globalization.NumberFormatInfo nfInt = (System.Globalization.NumberFormatInfo)pimsReport.NumberFormat.Clone();
+                System.Globalization.NumberFormatInfo nfInt = (System.Globalization.NumberFormatInfo)((IHasNumberFormat)pimsReport).NumberFormat.Clone();
                 nfInt.NumberDecimalDigits = 0;
-                System.Globalization.NumberFormatInfo nfPerc = (System.Globalization.NumberFormatInfo)pimsReport.NumberFormat.Clone();
+                System.Globalization.NumberFormatInfo nfPerc = (System.Globalization.NumberFormatInfo)((IHasNumberFormat)pimsReport).NumberFormat.Clone();
                 nfPerc.NumberDecimalDigits = 2;
-                System.Globalization.NumberFormatInfo nfQuality = (System.Globalization.NumberFormatInfo)pimsReport.NumberFormat.Clone();
+                System.Globalization.NumberFormatInfo nfQuality = (System.Globalization.NumberFormatInfo)((IHasNumberFormat)pimsReport).NumberFormat.Clone();
                 nfQuality.NumberDecimalDigits = 4;
-                System.Globalization.NumberFormatInfo nfVal = (System.Globalization.NumberFormatInfo)pimsReport.NumberFormat.Clone();
+                System.Globalization.NumberFormatInfo nfVal = (System.Globalization.NumberFormatInfo)((IHasNumberFormat)pimsReport).NumberFormat.Clone();
                 nfVal.NumberDecimalDigits = 3;
                 // Blending report type
                 ReportBaseType blnRep = (ReportBaseType)solutionInfo.GetIntegerSetting(solutionID, caseID, modelID, "BLNREP");
@@ -576,9 +576,9 @@ namespace PimsReporting
                 string kwtText = solutionInfo.GetTextSetting(solutionID, caseID, modelID, "TIME");
                 string volText = solutionInfo.GetTextSetting(solutionID, caseID, modelID, "VOL");
                 string wgtText = solutionInfo.GetTextSetting(solutionID, caseID, modelID, "WGT");
-                System.Globalization.NumberFormatInfo nfInt = (System.Globalization.NumberFormatInfo)pimsReport.NumberFormat.Clone();
+                System.Globalization.NumberFormatInfo nfInt = (System.Globalization.NumberFormatInfo)((IHasNumberFormat)pimsReport).NumberFormat.Clone();
                 nfInt.NumberDecimalDigits = 0;
-                System.Globalization.NumberFormatInfo nfQuality = (System.Globalization.NumberFormatInfo)pimsReport.NumberFormat.Clone();
+                System.Globalization.NumberFormatInfo nfQuality = (System.Globalization.NumberFormatInfo)((IHasNumberFormat)pimsReport).NumberFormat.Clone();
                 nfQuality.NumberDecimalDigits = 4;
                 // Blending report type
                 ReportBaseType blnRep = (ReportBaseType)solutionInfo.GetIntegerSetting(solutionID, caseID, modelID, "BLNREP");

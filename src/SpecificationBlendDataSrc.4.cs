@@ -20,11 +20,11 @@ namespace PimsReporting
 
 				// Each format is cloned so that changing the decimal digits never alters the
 				// report's shared NumberFormat.
-				NumberFormatInfo nfi0 = (NumberFormatInfo)pimsReport.NumberFormat.Clone();
+				NumberFormatInfo nfi0 = (NumberFormatInfo)((IHasNumberFormat)pimsReport).NumberFormat.Clone();
 				nfi0.NumberDecimalDigits = 0;
-				NumberFormatInfo nfi2 = (NumberFormatInfo)pimsReport.NumberFormat.Clone();
+				NumberFormatInfo nfi2 = (NumberFormatInfo)((IHasNumberFormat)pimsReport).NumberFormat.Clone();
 				nfi2.NumberDecimalDigits = 2;
-				NumberFormatInfo nfi3 = (NumberFormatInfo)pimsReport.NumberFormat.Clone();
+				NumberFormatInfo nfi3 = (NumberFormatInfo)((IHasNumberFormat)pimsReport).NumberFormat.Clone();
 				nfi3.NumberDecimalDigits = 3;
 
 				bool bPeriodic = solutionInfo.IsPeriodic(solutionID);

@@ -17,9 +17,9 @@ namespace PimsReporting
                 string timeUnitText = this.solutionInfo.GetTextSetting(this.solutionID, this.caseID, modelID, "TIME");
                 string volUnitText = this.solutionInfo.GetTextSetting(this.solutionID, this.caseID, modelID, "VOL");
                 string wgtUnitText = this.solutionInfo.GetTextSetting(this.solutionID, this.caseID, modelID, "WGT");
-                NumberFormatInfo nfi0 = (NumberFormatInfo)pimsReport.NumberFormat.Clone();
+                NumberFormatInfo nfi0 = (NumberFormatInfo)((IHasNumberFormat)pimsReport).NumberFormat.Clone();
                 nfi0.NumberDecimalDigits = 0;
-                NumberFormatInfo nfi4 = (NumberFormatInfo)pimsReport.NumberFormat.Clone();
+                NumberFormatInfo nfi4 = (NumberFormatInfo)((IHasNumberFormat)pimsReport).NumberFormat.Clone();
                 nfi4.NumberDecimalDigits = 4;
 
                 ReportBaseType baseType = (ReportBaseType)this.solutionInfo.GetIntegerSetting(this.solutionID, this.caseID, modelID, "BLNREP");

@@ -88,9 +88,9 @@ namespace PimsReporting.CaseComparison
 
             string aField = ActivityColumnName;
             int[][] scIDs = solutionInfo.GetSolutionCaseIds();
-            NumberFormatInfo numberFormat1 = (NumberFormatInfo)pimsReport.NumberFormat.Clone();
+            NumberFormatInfo numberFormat1 = (NumberFormatInfo)((IHasNumberFormat)pimsReport).NumberFormat.Clone();
             numberFormat1.NumberDecimalDigits = 3;
-            NumberFormatInfo numberFormat2 = (NumberFormatInfo)pimsReport.NumberFormat.Clone();
+            NumberFormatInfo numberFormat2 = (NumberFormatInfo)((IHasNumberFormat)pimsReport).NumberFormat.Clone();
             numberFormat2.NumberDecimalDigits = 3;
             TableRow tblRow;
             TableCell tblCell;
@@ -622,9 +622,9 @@ namespace PimsReporting.CaseComparison
 
             string aField = ActivityColumnName;
             int[][] scIDs = solutionInfo.GetSolutionCaseIds();
-            NumberFormatInfo numberFormat1 = (NumberFormatInfo)pimsReport.NumberFormat.Clone();
+            NumberFormatInfo numberFormat1 = (NumberFormatInfo)((IHasNumberFormat)pimsReport).NumberFormat.Clone();
             numberFormat1.NumberDecimalDigits = 3;
-            NumberFormatInfo numberFormat2 = (NumberFormatInfo)pimsReport.NumberFormat.Clone();
+            NumberFormatInfo numberFormat2 = (NumberFormatInfo)((IHasNumberFormat)pimsReport).NumberFormat.Clone();
             numberFormat2.NumberDecimalDigits = 3;
             TableRow tblRow;
             TableCell tblCell;
