@@ -27,17 +27,7 @@ namespace PimsReporting
 
         public override string GetTitleText()
         {
-            switch (SolutionInfoList[0].GetModelType(solutionID))
-            {
-                case ModelType.MultiPeriod:
-                    return GetResourceString("PPIMS MODEL SOLUTION REPORT");
-                case ModelType.MultiPlant:
-                    return GetResourceString("MPIMS MODEL SOLUTION REPORT");
-                case ModelType.MultiPeriodPlant:
-                    return GetResourceString("XPIMS MODEL SOLUTION REPORT");
-                default:
-                    return GetResourceString("PIMS MODEL SOLUTION REPORT");
-            }
+            return GetResourceString("MODEL SOLUTION REPORT");
         }
 
         public override void WriteBannerPage(ITextWriter textWriter)
@@ -162,32 +152,17 @@ namespace PimsReporting
         public virtual void WritePenaltyAnchor() { }
 
         /// <summary>
-        /// Header layout, as in the HTML twin: date, application and version with the page
-        /// navigator, the company, the model and case, and the host's extra header line.
+        /// Header layout, as in the HTML twin and SummarySolutionTextReport: date, application and
+        /// version with the page navigator, the company, the model and case, and the host's extra header line.
         /// </summary>
         protected override void WritePageStart(ITextWriter textWriter)
         {
             base.WritePageStart(textWriter);
 
             PimsSolutionInfo firstInfo = SolutionInfoList[0];
-            string appName;
-            switch (firstInfo.GetModelType(solutionID))
-            {
-                case ModelType.MultiPeriod:
-                    appName = "PPIMS";
-                    break;
-                case ModelType.MultiPlant:
-                    appName = "MPIMS";
-                    break;
-                case ModelType.MultiPeriodPlant:
-                    appName = "XPIMS";
-                    break;
-                default:
-                    appName = User == Apps.Athena ?
-                        resManager.GetString("IDS_STR_UNIFIEDPIMS") :
-                        resManager.GetString("IDS_STR_PIMS");
-                    break;
-            }
+            string appName = User == Apps.Athena ?
+                resManager.GetString("IDS_STR_UNIFIEDPIMS") :
+                resManager.GetString("IDS_STR_PIMS");
             string dateVersion = firstInfo.GetSolutionDateTime(solutionID) + "     " + appName + " " + firstInfo.GetSystemVersion(solutionID);
             textWriter.WriteString(dateVersion);
             textWriter.WriteString(' ', 75 - dateVersion.Length);
