@@ -51,7 +51,7 @@ namespace PimsReporting
 
         public bool WriteSingleLine(char aCh, int repeatCount)
         {
-            return WriteSingleLine(new string(aCh, Math.Max(repeatCount, 0)));
+            return WriteSingleLine(new string(aCh, repeatCount));
         }
 
         public bool WriteString(string str)
@@ -61,7 +61,7 @@ namespace PimsReporting
 
         public bool WriteString(char aCh, int repeatCount)
         {
-            return Write(new string(aCh, Math.Max(repeatCount, 0)));
+            return Write(new string(aCh, repeatCount));
         }
 
         public bool WriteLineTerminator()
