@@ -59,6 +59,17 @@ namespace PimsReporting
         /// <param name="reportWriter">IReportWriter associated with this output, e.g. FlexCelReportWriter.</param>
         public override void WriteSectionTables(string sectionName, IPimsTableReportDataSrc dataSource, IReportWriter reportWriter)
         {
+            RunSectionQueries(sectionName, dataSource);
+            // The base writer runs for every section name, including unknown ones, after any
+            // queries have filled the data source.
+            base.WriteSectionTables(sectionName, dataSource, reportWriter);
+        }
+
+        /// <summary>
+        /// The queries of a section, shared with AcrossReport.
+        /// </summary>
+        internal static void RunSectionQueries(string sectionName, IPimsTableReportDataSrc dataSource)
+        {
             // Each section first loads the queries its writer reads, and then the base class
             // writes it. The switch only fills the data source. A section name missing here runs
             // no query at this point and goes straight to the base writer with whatever the data
@@ -353,9 +364,6 @@ namespace PimsReporting
                     dataSource.DoQuery("PrGroupInventoryQuantity");
                     break;
             }
-            // The base writer runs for every section name, including unknown ones, after any
-            // queries above have filled the data source.
-            base.WriteSectionTables(sectionName, dataSource, reportWriter);
         }
 
         /// <summary>
@@ -364,6 +372,14 @@ namespace PimsReporting
         /// <param name="reportSection">Name of the report section from sectionList</param>
         /// <returns>PimsDataSource type</returns>
         public override Type GetDataSourceType(string reportSection)
+        {
+            return SectionDataSourceType(reportSection);
+        }
+
+        /// <summary>
+        /// The data source type of a section, shared with AcrossReport.
+        /// </summary>
+        internal static Type SectionDataSourceType(string reportSection)
         {
             // The type returned here must be able to answer every query name that
             // WriteSectionTables issues for the same section. For example,

@@ -270,7 +270,7 @@ namespace PimsReporting
 
 		#endregion
 
-		#region Across Market Groups Table Methods
+		#region Across Market and Plant Groups Table Methods
 
 		/// <summary>
 		/// Emits one market-group table per non-null group ID in PrGroupDemandMarket. Each has a
@@ -279,8 +279,31 @@ namespace PimsReporting
 		protected TableDataList GetAcrossMarketGroupsTable(IPimsTableReport pimsReport,
 			AcrossReportType acrossReportType)
 		{
+			return GetAcrossDemandGroupsTable(pimsReport, acrossReportType, false);
+		}
+
+		/// <summary>
+		/// The plant-group form of GetAcrossMarketGroupsTable: one table per non-null group ID in
+		/// PrGroupDemandPlant, members from PlantGroupMemberDemand, Plant column before Market.
+		/// </summary>
+		protected TableDataList GetAcrossPlantGroupsTable(IPimsTableReport pimsReport,
+			AcrossReportType acrossReportType)
+		{
+			return GetAcrossDemandGroupsTable(pimsReport, acrossReportType, true);
+		}
+
+		/// <summary>
+		/// Shared body of the two across demand-group builders. forPlant picks the plant-group
+		/// tables, title and anchors and puts the Plant column before the Market column, as the
+		/// down plant-group table does.
+		/// </summary>
+		private TableDataList GetAcrossDemandGroupsTable(IPimsTableReport pimsReport,
+			AcrossReportType acrossReportType, bool forPlant)
+		{
 			lock (this)
 			{
+				string groupsText = GetResourceString(forPlant ? "Plant Groups" : "Market Groups");
+				string anchorPrefix = forPlant ? "Plant_Groups" : "Market_Groups";
                 NumberFormatInfo numberFormatInfo2 = (NumberFormatInfo)((IHasNumberFormat)pimsReport).NumberFormat.Clone();
 				numberFormatInfo2.NumberDecimalDigits = 0;
 				NumberFormatInfo numberFormatInfo3 = (NumberFormatInfo)((IHasNumberFormat)pimsReport).NumberFormat.Clone();
@@ -296,7 +319,7 @@ namespace PimsReporting
 				TableDataList tableDataList = new TableDataList();
 				lock (dataSet)
 				{
-					DataTable		table = dataSet.Tables["PrGroupDemandMarket"];
+					DataTable		table = dataSet.Tables[forPlant ? "PrGroupDemandPlant" : "PrGroupDemandMarket"];
 					DataRow			dr, dr2;
 					DataRow[]		rows;
 					StreamIdentity	item;
@@ -311,7 +334,7 @@ namespace PimsReporting
 					// The first pass indexes all member rows. It builds the ordered member list
 					// per group and a lookup from (group, node, market, product, period) to its
 					// row.
-					rows = DoNodeFiltering("MarketGroupMemberDemand", globalModelID, null);
+					rows = DoNodeFiltering(forPlant ? "PlantGroupMemberDemand" : "MarketGroupMemberDemand", globalModelID, null);
 					foreach (DataRow dr3 in rows)
 					{
 						if (!dr3.IsNull(2) && !dr3.IsNull(3) && !dr3.IsNull(4) && !dr3.IsNull(6) && !dr3.IsNull(12) && !dr3.IsNull(14) && !dr3.IsNull(11))
@@ -378,8 +401,8 @@ namespace PimsReporting
 							FixPositionColumnSpec[]	columns = new FixPositionColumnSpec[6 + colCount];
 							columns[0]	= new FixPositionColumnSpec(2, 4);		// ID
 							columns[1]	= new FixPositionColumnSpec(7, 21);		// Description
-							columns[2]	= new FixPositionColumnSpec(29, 21);	// Market
-							columns[3]	= new FixPositionColumnSpec(51, 21);	// Plant
+							columns[2]	= new FixPositionColumnSpec(29, 21);	// Market (Plant for plant groups)
+							columns[3]	= new FixPositionColumnSpec(51, 21);	// Plant (Market for plant groups)
 							columns[4]	= new FixPositionColumnSpec(73, 10);	// UOM
 							int start = 84;
 							for (j = 0; j < colCount; j++)						// Periods
@@ -390,10 +413,10 @@ namespace PimsReporting
 							tableDataList.AddExistedTable(tableData);
 						
 							if (acrossReportType == AcrossReportType.Rate)
-								caption = GetResourceString("Market Groups") + " -- "
+								caption = groupsText + " -- "
 									+ GetResourceString("Units") + "/" + timeDescrription;
 							else if (acrossReportType == AcrossReportType.PeriodTotal)
-								caption = GetResourceString("Market Groups") + " -- "
+								caption = groupsText + " -- "
 									+ GetResourceString("Period Totals");
 
 							tableData.Title = caption;
@@ -402,9 +425,9 @@ namespace PimsReporting
 								TocItem	toc = new TocItem();
 								toc.TextName = caption;
 								if (acrossReportType == AcrossReportType.Rate)
-									toc.AnchorName = "Market_Groups_Rate";
+									toc.AnchorName = anchorPrefix + "_Rate";
 								else if (acrossReportType == AcrossReportType.PeriodTotal)
-									toc.AnchorName = "Market_Groups_PeriodTotal";
+									toc.AnchorName = anchorPrefix + "_PeriodTotal";
 								toc.PageNumber = ((IPagingReport)pimsReport).GetCurrentPage();
 								tableData.Anchor = toc;
 							}
@@ -413,8 +436,8 @@ namespace PimsReporting
 							tableRow.AsHead = true;
 							tableRow.AddCell(GetResourceString("Products in Group"),
 								CellAlignment.AlignLeft, 2, this.columnWidthPct);
-							tableRow.AddCell(GetResourceString("Market"), CellAlignment.AlignLeft);
-							tableRow.AddCell(GetResourceString("Plant"), CellAlignment.AlignLeft);
+							tableRow.AddCell(GetResourceString(forPlant ? "Plant" : "Market"), CellAlignment.AlignLeft);
+							tableRow.AddCell(GetResourceString(forPlant ? "Market" : "Plant"), CellAlignment.AlignLeft);
 							tableRow.AddCell(GetResourceString("Units"), CellAlignment.AlignLeft);
 							double	daysTotal = 0.0;
 							double[] days = new double[colCount];
@@ -471,9 +494,10 @@ namespace PimsReporting
 									tableRow.AddCell(item.Name, CellAlignment.AlignLeft, 1, true);
 									// Description
 									tableRow.AddCell(item.Description, CellAlignment.AlignLeft, 1, true);
-									// Market
-									caption = GetMarketDescription(item.MarketID);
-									tableRow.AddCell(caption, CellAlignment.AlignLeft, 1, true);
+									// Market, written after Plant for plant groups
+									string marketText = GetMarketDescription(item.MarketID);
+									if (!forPlant)
+										tableRow.AddCell(marketText, CellAlignment.AlignLeft, 1, true);
 									// Plant
 									nodeID = item.NodeID;
 									if (solutionInfo.IsModelID(solutionID, nodeID))
@@ -487,6 +511,8 @@ namespace PimsReporting
 										modelID = globalModelID;
 									}
 									tableRow.AddCell(caption, CellAlignment.AlignLeft, 1, true);
+									if (forPlant)
+										tableRow.AddCell(marketText, CellAlignment.AlignLeft, 1, true);
 									// UOM
 									caption = unitOfMeasureInfo.GetUOM(modelID, item.ID, item.VWBasisID);
 									tableRow.AddCell(caption, CellAlignment.AlignLeft, 1, true);

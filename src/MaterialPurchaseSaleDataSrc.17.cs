@@ -442,6 +442,129 @@ namespace PimsReporting
 		}
 
 		/// <summary>
+		/// Down form of GetAcrossGrpPurchaseSheets, for a single-period solution. For the first
+		/// period each group lists its members with activity, cost, limits and marginal value, as
+		/// the down purchase sheet does, then a bold group row with the summed member activity and
+		/// the group's own limits and marginal value.
+		/// </summary>
+		protected TableDataList GetDownGrpPurchaseSheets(IPimsTableReport pimsReport, int nodeID, bool forGlobal)
+		{
+			lock( this )
+			{
+				StringLookupOptionType previousLookupOption = resManager.LookupOption;
+				resManager.LookupOption = StringLookupOptionType.UPPERCASE_CONVERTER;
+				// A node that is not a model reads its settings from the global model.
+				int workingModelID = solutionInfo.IsModelID( solutionID, nodeID ) ? nodeID :
+					solutionInfo.GetGlobalModelID( solutionID );
+				int zeroPSSectionOn = solutionInfo.GetIntegerSetting( solutionID, caseID,
+					workingModelID, "ZeroPSSectionOn" );
+				double uomScaling = solutionInfo.GetDoubleSetting( solutionID, caseID, workingModelID, "MSCALE" );
+
+				// Three leading columns as in the across sheet, then the five value columns of the
+				// down purchase sheet.
+				string[] caption = new string[]{
+					GetResourceString( forGlobal ? "Global Group Purchases" : "Group Purchases" ), "", " ",
+					GetResourceString("Activity"), GetResourceString("Cost"), GetResourceString("Min"),
+					GetResourceString("Max"), GetResourceString("DJ")};
+				CellAlignment[] align = new CellAlignment[]{ CellAlignment.AlignLeft, CellAlignment.AlignLeft,
+					CellAlignment.AlignLeft, CellAlignment.AlignRight, CellAlignment.AlignRight,
+					CellAlignment.AlignRight, CellAlignment.AlignRight, CellAlignment.AlignRight};
+
+				FixPositionColumnSpec[] fixPositions = new FixPositionColumnSpec[caption.Length];
+				fixPositions[0] = new FixPositionColumnSpec( 1, 4 );
+				fixPositions[1] = new FixPositionColumnSpec( 6, 36 );
+				fixPositions[2] = new FixPositionColumnSpec( 43, 10 );
+				for (int i = 3; i < caption.Length; i++)
+					fixPositions[i] = new FixPositionColumnSpec( 54 + (i - 3) * 12, 11 );
+
+				TableDataList tabList = new TableDataList();
+				TableData tableData = pimsReport.CreateTableData( fixPositions );
+				tabList.AddExistedTable( tableData );
+
+				TableRow row = tableData.AddRow();
+				row.AsHead = true;
+				row.AddHeads( caption, align, true );
+				row = tableData.AddRow();
+				CaseComparison.Util.StdUnderlineCell( row );
+
+				int periodID = periodIDs[0];
+				foreach ( DataRow groupRow in DoNodeFiltering("PrGroupPurchase", nodeID, "PeriodID=" + periodID ))
+				{
+					// Rows missing a group or a group name are skipped, as in the across sheet.
+					if ( groupRow.IsNull(4) || groupRow.IsNull(9))
+						continue;
+					int groupID = (int) groupRow[4];
+
+					// A blank full-width row separates each group from the one before it.
+					if ( tableData.Count > 2 )
+						tableData.AddRow().AddCell().Span = caption.Length;
+
+					double groupActivity = 0d;
+					foreach ( DataRow memberRow in DoNodeFiltering("PrGroupMemberPurch", nodeID,
+						"GroupID=" + groupID + " AND GroupPeriodID=" + periodID ))
+					{
+						if ( memberRow.IsNull(4) || memberRow.IsNull(11))
+							continue;
+						row = tableData.AddRow();
+						row.AddCell( (string) memberRow[11], CellAlignment.AlignLeft, 1, true );
+						row.AddCell( memberRow.IsNull(12) ? "" : (string) memberRow[12], CellAlignment.AlignLeft, 1, true );
+						row.AddCell( "", CellAlignment.AlignLeft, 1, true );
+						// The cost is scaled by MSCALE and, as on the down purchase sheet, shown
+						// with the opposite sign to how it is stored.
+						AddSheetValueCells( row, memberRow[5],
+							memberRow.IsNull(7) ? null : (object) (-(double) memberRow[7] * uomScaling),
+							memberRow[8], memberRow[9], memberRow[10] );
+
+						double activity = memberRow.IsNull(5) ? 0d : (double) memberRow[5];
+						groupActivity += activity;
+						if ( zeroPSSectionOn == 1 && activity == 0d )
+							tableData.RemoveRow( tableData.Count - 1 );
+					}
+
+					// In the group row, columns 5, 6 and 7 hold the group's limits and marginal value.
+					row = tableData.AddRow();
+					row.Bold = true;
+					row.AddCell( (string) groupRow[9], CellAlignment.AlignLeft );
+					row.AddCell( groupRow.IsNull(8) ? "" : (string) groupRow[8], CellAlignment.AlignLeft );
+					row.AddCell();
+					AddSheetValueCells( row, groupActivity, null, groupRow[5], groupRow[6], groupRow[7] );
+				}
+
+				if ( tableData.Count > 2 && uomScaling != 1.0 )
+				{
+					tableData.AddNote( "*", GetResourceString("Note:") + " " + resManager.GetString("IDS_MSCALE_FACTOR"));
+					tableData.AddActiveFlag( "*" );
+				}
+
+				resManager.LookupOption = previousLookupOption;
+
+				// Only the heading and underline rows means no group, so an empty list is returned.
+				if ( tableData.Count == 2 )
+					tabList.Clear();
+
+				return tabList;
+			}
+		}
+
+		/// <summary>
+		/// Adds one right-aligned cell per value, with four decimals; a value that is not a double
+		/// (null or DBNull) leaves its cell empty.
+		/// </summary>
+		private static void AddSheetValueCells( TableRow row, params object[] values )
+		{
+			foreach ( object value in values )
+			{
+				TableCell cell = row.AddCell();
+				cell.Align = CellAlignment.AlignRight;
+				if ( value is double )
+				{
+					cell.DecimalPoint = 4;
+					cell.Value = (double) value;
+				}
+			}
+		}
+
+		/// <summary>
 		/// Sums activity per (period, stream) into a new map, replacing the caller's. When a stream
 		/// has a global alternate, the same activity is also added under the alternate's ID. Always
 		/// returns true.

@@ -27,7 +27,15 @@ namespace PimsReporting
 
 		public override string GetTitleText()
 		{
-			return (User==Apps.Athena ? resManager.GetString("IDS_STR_UNIFIEDPIMS") : resManager.GetString("IDS_STR_PIMS")) + " " + GetResourceString("Pims Model Solution Summary Report");
+			return TitleText(resManager, User);
+		}
+
+		/// <summary>
+		/// The title, shared with SummarySolutionReport and the summary sheets.
+		/// </summary>
+		internal static string TitleText(StringLookupManager resManager, Apps user)
+		{
+			return (user==Apps.Athena ? resManager.GetString("IDS_STR_UNIFIEDPIMS") : resManager.GetString("IDS_STR_PIMS")) + " " + resManager.GetString("Pims Model Solution Summary Report");
 		}
 
 		public override string SettingReportName
@@ -44,6 +52,15 @@ namespace PimsReporting
 		/// base.
 		/// </summary>
 		public override void WriteSectionTables( string sectionName, IPimsTableReportDataSrc dataSource, IReportWriter reportWriter )
+		{
+			RunSectionQueries( sectionName, dataSource );
+			base.WriteSectionTables(sectionName, dataSource, reportWriter);
+		}
+
+		/// <summary>
+		/// The queries of a section, shared with SummarySolutionReport.
+		/// </summary>
+		internal static void RunSectionQueries( string sectionName, IPimsTableReportDataSrc dataSource )
 		{
 			switch( sectionName )
 			{
@@ -80,7 +97,6 @@ namespace PimsReporting
 					dataSource.DoQuery( "PrMaterialBalance" );
 					break;
 			}
-			base.WriteSectionTables(sectionName, dataSource, reportWriter);
 		}
 
 		protected override void WritePageStart( ITextWriter textWriter )
@@ -134,6 +150,14 @@ namespace PimsReporting
 		/// source.
 		/// </summary>
 		public override Type GetDataSourceType(string reportSection)
+		{
+			return SectionDataSourceType(reportSection);
+		}
+
+		/// <summary>
+		/// The data source type of a section, shared with SummarySolutionReport.
+		/// </summary>
+		internal static Type SectionDataSourceType(string reportSection)
 		{
 			switch( reportSection )
 			{
