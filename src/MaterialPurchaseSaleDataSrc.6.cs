@@ -83,7 +83,7 @@ namespace PimsReporting
 
 				if(!forSale)
 				{
-					if(acrossReportType == AcrossReportType.Expanded)
+					if(acrossReportType == AcrossReportType.Rate)
 						if(forGlobal)
 							tableTitle = GetResourceString("Global Purchases")+" -- "+GetResourceString("Units")+"/"+timeTag;
 						else
@@ -100,7 +100,7 @@ namespace PimsReporting
 				}
 				else
 				{
-					if(acrossReportType == AcrossReportType.Expanded)
+					if(acrossReportType == AcrossReportType.Rate)
 						tableTitle = GetResourceString("Material Sales")+" -- "+GetResourceString("Units")+"/"+timeTag;
 					else if(acrossReportType == AcrossReportType.PeriodTotal)
 						tableTitle = GetResourceString("Material Sales")+" -- "+GetResourceString("Period Totals");
@@ -116,7 +116,7 @@ namespace PimsReporting
 				aTocItem.TextName = tableTitle; 
 				if(!forSale)
 				{
-					if(acrossReportType == AcrossReportType.Expanded)
+					if(acrossReportType == AcrossReportType.Rate)
 						aTocItem.AnchorName = "Material_Purchases_Rate";
 					else if(acrossReportType == AcrossReportType.PeriodTotal)
 						aTocItem.AnchorName = "Material_Purchases_PeriodTotal";
@@ -127,7 +127,7 @@ namespace PimsReporting
 				}
 				else
 				{
-					if(acrossReportType == AcrossReportType.Expanded)
+					if(acrossReportType == AcrossReportType.Rate)
 						aTocItem.AnchorName = "Material_Sales_Rate";
 					else if(acrossReportType == AcrossReportType.PeriodTotal)
 						aTocItem.AnchorName = "Material_Sales_PeriodTotal";
@@ -161,7 +161,7 @@ namespace PimsReporting
 				// The blank spacer row spans startColumn+1+periodCount cells.
 				int startColumn = 2;
 
-				if(acrossReportType == AcrossReportType.Expanded || acrossReportType == AcrossReportType.PeriodTotal)
+				if(acrossReportType == AcrossReportType.Rate || acrossReportType == AcrossReportType.PeriodTotal)
 				{
 					aRow.AddCell(GetResourceString("Units"), CellAlignment.AlignLeft);
 					startColumn = 3;
@@ -179,7 +179,7 @@ namespace PimsReporting
 					if(acrossReportType == AcrossReportType.PeriodTotal || acrossReportType == AcrossReportType.DollarTotal)
 						aCell.SecondRowText = ((int)periodAvailableHours[j]).ToString()+" "+timeTag;
 				}
-				if(acrossReportType == AcrossReportType.Expanded || acrossReportType == AcrossReportType.DollarRate)
+				if(acrossReportType == AcrossReportType.Rate || acrossReportType == AcrossReportType.DollarRate)
 					aRow.AddCell(GetResourceString("Average"), CellAlignment.AlignRight);
 				else if(acrossReportType == AcrossReportType.PeriodTotal || acrossReportType == AcrossReportType.DollarTotal)
 				{
@@ -314,7 +314,7 @@ namespace PimsReporting
 						
 						// do uom and all checking
 						bool includeFlag = true;
-						if(acrossReportType == AcrossReportType.Expanded || acrossReportType == AcrossReportType.PeriodTotal)
+						if(acrossReportType == AcrossReportType.Rate || acrossReportType == AcrossReportType.PeriodTotal)
 						{
 							aCell = aRow.AddCell();
 							aCell.Align = CellAlignment.AlignLeft;
@@ -364,7 +364,7 @@ namespace PimsReporting
 								if(!dataRow.IsNull(5))
 								{
 									double volume;
-									if(acrossReportType == AcrossReportType.Expanded || acrossReportType == AcrossReportType.PeriodTotal)
+									if(acrossReportType == AcrossReportType.Rate || acrossReportType == AcrossReportType.PeriodTotal)
 										volume = (double)dataRow[5];
 									else
 										volume = (double)dataRow[5]*rateFactor*mScale;
@@ -378,9 +378,9 @@ namespace PimsReporting
 										totalCurrentGroupQtyNotIn[j] += volume;
 									}
 								
-									if(acrossReportType == AcrossReportType.Expanded || acrossReportType == AcrossReportType.DollarRate)
+									if(acrossReportType == AcrossReportType.Rate || acrossReportType == AcrossReportType.DollarRate)
 									{
-										if(acrossReportType == AcrossReportType.Expanded || !dataRow.IsNull(7) && acrossReportType == AcrossReportType.DollarRate)
+										if(acrossReportType == AcrossReportType.Rate || !dataRow.IsNull(7) && acrossReportType == AcrossReportType.DollarRate)
 											aCell.Text = ((volume)*1000).ToString("N", unFormat);
 									}
 									else if(acrossReportType == AcrossReportType.PeriodTotal || acrossReportType == AcrossReportType.DollarTotal)
@@ -389,7 +389,7 @@ namespace PimsReporting
 											aCell.Text = ((volume)*(periodAvailableHours[j])*1000).ToString("N", unFormat);
 									}
 
-									if(acrossReportType == AcrossReportType.Expanded || acrossReportType == AcrossReportType.PeriodTotal)
+									if(acrossReportType == AcrossReportType.Rate || acrossReportType == AcrossReportType.PeriodTotal)
 									{
 										// An activity equal to its minimum with a negative column
 										// 10 value is flagged at the lower limit; one equal to its
@@ -402,7 +402,7 @@ namespace PimsReporting
 										}
 									}
 
-									if(acrossReportType == AcrossReportType.Expanded || acrossReportType == AcrossReportType.PeriodTotal)
+									if(acrossReportType == AcrossReportType.Rate || acrossReportType == AcrossReportType.PeriodTotal)
 									{
 										if(!dataRow.IsNull(9) && volume == (double)dataRow[9] && (double)dataRow[10]>0)
 										{
@@ -431,7 +431,7 @@ namespace PimsReporting
 						aCell.Align = CellAlignment.AlignRight;
 						if(!isHourMissing)
 						{
-							if(acrossReportType == AcrossReportType.Expanded || acrossReportType == AcrossReportType.DollarRate)
+							if(acrossReportType == AcrossReportType.Rate || acrossReportType == AcrossReportType.DollarRate)
 								aCell.Text = ((totalVolume/totalAvailableHours)*1000).ToString("N", unFormat);
 							else if(acrossReportType == AcrossReportType.PeriodTotal || acrossReportType == AcrossReportType.DollarTotal)
 								aCell.Text = ((totalVolume)*1000).ToString("N", unFormat);
@@ -483,14 +483,14 @@ namespace PimsReporting
 							aCell.Align = CellAlignment.AlignLeft;
 							aCell.Text = streamID.Description + " " + GetResourceString("to") + " " + GetResourceString("All Markets");;
 			
-							if(acrossReportType == AcrossReportType.Expanded || acrossReportType == AcrossReportType.PeriodTotal)
+							if(acrossReportType == AcrossReportType.Rate || acrossReportType == AcrossReportType.PeriodTotal)
 								aRow.AddCell();
 							double totalUOMTotal = 0;
 							for(int j = 0; j < periodCount; j++)
 							{
 								aCell = aRow.AddCell();
 								aCell.Align = CellAlignment.AlignRight;
-								if(acrossReportType == AcrossReportType.Expanded || acrossReportType == AcrossReportType.DollarRate)
+								if(acrossReportType == AcrossReportType.Rate || acrossReportType == AcrossReportType.DollarRate)
 									aCell.Text = ((currentGroupQty[j])*1000).ToString("N", unFormat);
 								else if(acrossReportType == AcrossReportType.PeriodTotal || acrossReportType == AcrossReportType.DollarTotal)
 									aCell.Text = ((currentGroupQty[j])*(periodAvailableHours[j])*1000).ToString("N", unFormat);
@@ -500,7 +500,7 @@ namespace PimsReporting
 							}
 							aCell = aRow.AddCell();
 							aCell.Align = CellAlignment.AlignRight;
-							if(acrossReportType == AcrossReportType.Expanded || acrossReportType == AcrossReportType.DollarRate)
+							if(acrossReportType == AcrossReportType.Rate || acrossReportType == AcrossReportType.DollarRate)
 								aCell.Text = ((totalUOMTotal/totalAvailableHours)*1000).ToString("N", unFormat);
 							else if(acrossReportType == AcrossReportType.PeriodTotal || acrossReportType == AcrossReportType.DollarTotal)
 								aCell.Text = ((totalUOMTotal)*1000).ToString("N", unFormat);
@@ -533,7 +533,7 @@ namespace PimsReporting
 								aTableData.AddNote("*", "IDS_NOT_INCLUDED_TOTAL");
 							}
 							
-							if(acrossReportType == AcrossReportType.Expanded || acrossReportType == AcrossReportType.PeriodTotal)
+							if(acrossReportType == AcrossReportType.Rate || acrossReportType == AcrossReportType.PeriodTotal)
 								aCell = aRow.AddCell();
 
 							double totalUOMTotal = 0;
@@ -553,7 +553,7 @@ namespace PimsReporting
 
 								aCell = aRow.AddCell();
 								aCell.Align = CellAlignment.AlignRight;
-								if(acrossReportType == AcrossReportType.Expanded || acrossReportType == AcrossReportType.DollarRate)
+								if(acrossReportType == AcrossReportType.Rate || acrossReportType == AcrossReportType.DollarRate)
 									aCell.Text = ((currentGroupQtyTemp)*1000).ToString("N", unFormat);
 								else if(acrossReportType == AcrossReportType.PeriodTotal || acrossReportType == AcrossReportType.DollarTotal)
 									aCell.Text = ((currentGroupQtyTemp)*(periodAvailableHours[j])*1000).ToString("N", unFormat);
@@ -570,7 +570,7 @@ namespace PimsReporting
 							differentStatusFlag = false;
 							aCell = aRow.AddCell();
 							aCell.Align = CellAlignment.AlignRight;
-							if(acrossReportType == AcrossReportType.Expanded || acrossReportType == AcrossReportType.DollarRate)
+							if(acrossReportType == AcrossReportType.Rate || acrossReportType == AcrossReportType.DollarRate)
 								aCell.Text = ((totalUOMTotal/totalAvailableHours)*1000).ToString("N", unFormat);
 							else if(acrossReportType == AcrossReportType.PeriodTotal || acrossReportType == AcrossReportType.DollarTotal)
 								aCell.Text = ((totalUOMTotal)*1000).ToString("N", unFormat);
@@ -593,7 +593,7 @@ namespace PimsReporting
 								aCell.Text = GetResourceString("Total Feedstocks");
 							aCell.Align = CellAlignment.AlignLeft;
 
-							if(acrossReportType == AcrossReportType.Expanded || acrossReportType == AcrossReportType.PeriodTotal)
+							if(acrossReportType == AcrossReportType.Rate || acrossReportType == AcrossReportType.PeriodTotal)
 								aCell = aRow.AddCell();
 
 							double totalSum = 0;
@@ -601,7 +601,7 @@ namespace PimsReporting
 							{
 								aCell = aRow.AddCell();
 								aCell.Align = CellAlignment.AlignRight;
-								if(acrossReportType == AcrossReportType.Expanded || acrossReportType == AcrossReportType.DollarRate)
+								if(acrossReportType == AcrossReportType.Rate || acrossReportType == AcrossReportType.DollarRate)
 									aCell.Text = ((totalCurrentGroupQty[j])*1000).ToString("N", unFormat);
 								else if(acrossReportType == AcrossReportType.PeriodTotal || acrossReportType == AcrossReportType.DollarTotal)
 									aCell.Text = ((totalCurrentGroupQty[j])*(periodAvailableHours[j])*1000).ToString("N", unFormat);
@@ -612,7 +612,7 @@ namespace PimsReporting
 
 							aCell = aRow.AddCell();
 							aCell.Align = CellAlignment.AlignRight;
-							if(acrossReportType == AcrossReportType.Expanded || acrossReportType == AcrossReportType.DollarRate)
+							if(acrossReportType == AcrossReportType.Rate || acrossReportType == AcrossReportType.DollarRate)
 								aCell.Text = ((totalSum/totalAvailableHours)*1000).ToString("N", unFormat);
 							else if(acrossReportType == AcrossReportType.PeriodTotal || acrossReportType == AcrossReportType.DollarTotal)
                                 aCell.Text = ((totalSum)*1000).ToString("N", unFormat);
@@ -622,7 +622,7 @@ namespace PimsReporting
 				// The scale note is added only when the table has more than its head row.
 				if(aTableData.Count > 1)
 					if(mScale != 1)
-						if(acrossReportType == AcrossReportType.DollarRate || acrossReportType == AcrossReportType.DollarTotal || acrossReportType == AcrossReportType.Expanded)
+						if(acrossReportType == AcrossReportType.DollarRate || acrossReportType == AcrossReportType.DollarTotal || acrossReportType == AcrossReportType.Rate)
 						{
 							string noteString = resManager.GetString("IDS_MSCALE_FACTOR");
 							string noteWithPrefix = GetResourceString("Note:")+" "+ noteString;
@@ -665,7 +665,7 @@ namespace PimsReporting
 							aCell.Text = GetResourceString("Total Feedstocks");
 						aCell.Align = CellAlignment.AlignLeft;
 
-						if(acrossReportType == AcrossReportType.Expanded || acrossReportType == AcrossReportType.PeriodTotal)
+						if(acrossReportType == AcrossReportType.Rate || acrossReportType == AcrossReportType.PeriodTotal)
 							aRow.AddCell();
 
 						double totalSum = 0;
@@ -676,7 +676,7 @@ namespace PimsReporting
 							aCell = aRow.AddCell();
 							aCell.Align = CellAlignment.AlignRight;
 							// add the last transfer qty to total when uoms are the same
-							if((acrossReportType == AcrossReportType.Expanded || acrossReportType == AcrossReportType.PeriodTotal) && materialTransferDataSrc.GetTotalTransferActivityUOM.Equals(currentUOM) || acrossReportType == AcrossReportType.DollarRate || acrossReportType == AcrossReportType.DollarTotal)
+							if((acrossReportType == AcrossReportType.Rate || acrossReportType == AcrossReportType.PeriodTotal) && materialTransferDataSrc.GetTotalTransferActivityUOM.Equals(currentUOM) || acrossReportType == AcrossReportType.DollarRate || acrossReportType == AcrossReportType.DollarTotal)
 								totalUOMTotal = totalCurrentGroupQty[j]+materialTransferDataSrc.GetLastPeriodicTotalTransfer(j);
 							else
 							{
@@ -684,7 +684,7 @@ namespace PimsReporting
 								aTableData.AddNote("+", "IDS_TOTAL_DOESNOT_INCLUDE_TRANSFERS");
 							}
 
-							if(acrossReportType == AcrossReportType.Expanded || acrossReportType == AcrossReportType.DollarRate)
+							if(acrossReportType == AcrossReportType.Rate || acrossReportType == AcrossReportType.DollarRate)
 								aCell.Text = ((totalUOMTotal)*1000).ToString("N", unFormat);
 							else if(acrossReportType == AcrossReportType.PeriodTotal || acrossReportType == AcrossReportType.DollarTotal)
 								aCell.Text = ((totalUOMTotal)*(periodAvailableHours[j])*1000).ToString("N", unFormat);
@@ -696,7 +696,7 @@ namespace PimsReporting
 
 						aCell = aRow.AddCell();
 						aCell.Align = CellAlignment.AlignRight;
-						if(acrossReportType == AcrossReportType.Expanded || acrossReportType == AcrossReportType.DollarRate)
+						if(acrossReportType == AcrossReportType.Rate || acrossReportType == AcrossReportType.DollarRate)
 							aCell.Text = ((totalSum/totalAvailableHours)*1000).ToString("N", unFormat);
 						else if(acrossReportType == AcrossReportType.PeriodTotal || acrossReportType == AcrossReportType.DollarTotal)
 							aCell.Text = ((totalSum)*1000).ToString("N", unFormat);

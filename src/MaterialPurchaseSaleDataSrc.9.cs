@@ -73,24 +73,24 @@ namespace PimsReporting
 
                                 if (!forGroup)
                                 {
-                                    if (acrossReportType == AcrossReportType.PerUomRate)
+                                    if (acrossReportType == AcrossReportType.Rate)
                                         firstTableData.Title = GetResourceString("Local Purchases") + " -- " + GetResourceString("Units") + "/" + uomTimeText;
                                     else if (acrossReportType == AcrossReportType.PeriodTotal)
                                         firstTableData.Title = GetResourceString("Local Purchases") + " -- " + GetResourceString("Period Total");
                                     firstTableData.Anchor.TextName = firstTableData.Title;
-                                    if (acrossReportType == AcrossReportType.PerUomRate)
+                                    if (acrossReportType == AcrossReportType.Rate)
                                         firstTableData.Anchor.AnchorName = "Local_Purchases_Rate";
                                     else if (acrossReportType == AcrossReportType.PeriodTotal)
                                         firstTableData.Anchor.AnchorName = "Local_Purchases_PeriodTotal";
                                 }
                                 else
                                 {
-                                    if (acrossReportType == AcrossReportType.PerUomRate)
+                                    if (acrossReportType == AcrossReportType.Rate)
                                         firstTableData.Title = GetResourceString("Local Group Purchases") + " -- " + GetResourceString("Units") + "/" + uomTimeText;
                                     else if (acrossReportType == AcrossReportType.PeriodTotal)
                                         firstTableData.Title = GetResourceString("Local Group Purchases") + " -- " + GetResourceString("Period Total");
                                     firstTableData.Anchor.TextName = firstTableData.Title;
-                                    if (acrossReportType == AcrossReportType.PerUomRate)
+                                    if (acrossReportType == AcrossReportType.Rate)
                                         firstTableData.Anchor.AnchorName = "Local_Group_Purchases_Rate";
                                     else if (acrossReportType == AcrossReportType.PeriodTotal)
                                         firstTableData.Anchor.AnchorName = "Local_Group_Purchases_PeriodTotal";
@@ -405,14 +405,14 @@ namespace PimsReporting
 				tableData					= pimsReport.CreateTableData(columnSpecs);
 				retTableDataList.AddExistedTable(tableData);
 
-                if (acrossReportType == AcrossReportType.PerUomRate)
+                if (acrossReportType == AcrossReportType.Rate)
                     tableTitle = GetResourceString("Product Sales") + " -- " + GetResourceString("Units") + "/" + uomTimeText;
                 else if (acrossReportType == AcrossReportType.PeriodTotal)
                     tableTitle = GetResourceString("Product Sales") + " -- " + GetResourceString("Period Totals");
 				tableData.Title					= tableTitle;
 				tocItem							= new TocItem();
 				tocItem.TextName				= tableTitle;
-                if (acrossReportType == AcrossReportType.PerUomRate)
+                if (acrossReportType == AcrossReportType.Rate)
 				    tocItem.AnchorName				= "Product_Sales_Rate";
                 else if (acrossReportType == AcrossReportType.PeriodTotal)
                     tocItem.AnchorName = "Product_Sales_PeriodTotal";
@@ -437,7 +437,7 @@ namespace PimsReporting
                     if (acrossReportType==AcrossReportType.PeriodTotal)
                         tableCell.SecondRowText   = ((int)periodDays[periodCounter]).ToString() + " " + uomTimeText;
 				}
-                if (acrossReportType == AcrossReportType.PerUomRate)
+                if (acrossReportType == AcrossReportType.Rate)
 				    tableRow.AddCell(GetResourceString("Average"), CellAlignment.AlignRight);
                 else if (acrossReportType == AcrossReportType.PeriodTotal)
                 {
@@ -722,7 +722,7 @@ namespace PimsReporting
 													{
 														value			= (double)theRow[PrSaleFields.ValuePerPeriod];
                                                         
-                                                        if (acrossReportType == AcrossReportType.PerUomRate)
+                                                        if (acrossReportType == AcrossReportType.Rate)
 														    tableCell.Text = (value*1000f).ToString("N", numberFormat);
                                                         else if (acrossReportType == AcrossReportType.PeriodTotal)
                                                             tableCell.Text = (value * periodDays[periodCounter] * 1000d).ToString("N", numberFormat);
@@ -757,7 +757,7 @@ namespace PimsReporting
 											tableCell				= tableRow.AddCell();
 											tableCell.Align			= CellAlignment.AlignRight;
 											if(!bGotNull)
-                                                if (acrossReportType == AcrossReportType.PerUomRate)
+                                                if (acrossReportType == AcrossReportType.Rate)
 												    tableCell.Text			= ((streamTotal/totalPeriodDays)*1000f).ToString("N", numberFormat);
                                                 else if (acrossReportType == AcrossReportType.PeriodTotal)
                                                     tableCell.Text = ((streamTotal) * 1000f).ToString("N", numberFormat);
@@ -868,7 +868,7 @@ namespace PimsReporting
 														// data for using in market total
 														perMarketTotals[periodCounter]	+= value;
 													}
-                                                    if(acrossReportType == AcrossReportType.PerUomRate)
+                                                    if(acrossReportType == AcrossReportType.Rate)
 														tableCell.Text	= (value*1000f).ToString("N", numberFormat);
                                                     else if (acrossReportType == AcrossReportType.PeriodTotal)
                                                         tableCell.Text = (value * periodDays[periodCounter] * 1000d).ToString("N", numberFormat);
@@ -898,7 +898,7 @@ namespace PimsReporting
 										tableCell.Bold			= true;
 										tableCell.Align			= CellAlignment.AlignRight;
 										if(!bGotNull)
-                                            if (acrossReportType == AcrossReportType.PerUomRate)
+                                            if (acrossReportType == AcrossReportType.Rate)
 										        tableCell.Text	= ((total/totalPeriodDays)*1000f).ToString("N", numberFormat);
                                             else if (acrossReportType == AcrossReportType.PeriodTotal)
                                                 tableCell.Text = ((total) * 1000f).ToString("N", numberFormat);
@@ -933,7 +933,7 @@ namespace PimsReporting
 						{
 							tableCell				= tableRow.AddCell();
 							tableCell.Align			= CellAlignment.AlignRight;
-                            if (acrossReportType == AcrossReportType.PerUomRate)
+                            if (acrossReportType == AcrossReportType.Rate)
 							    tableCell.Text			= (perMarketTotals[periodCounter]*1000f).ToString("N", numberFormat);
                             else if (acrossReportType == AcrossReportType.PeriodTotal)
                                 tableCell.Text = (perMarketTotals[periodCounter] * periodDays[periodCounter] * 1000f).ToString("N", numberFormat);
@@ -947,7 +947,7 @@ namespace PimsReporting
 						}
 						tableCell				= tableRow.AddCell();
 						tableCell.Align			= CellAlignment.AlignRight;
-                        if (acrossReportType == AcrossReportType.PerUomRate)
+                        if (acrossReportType == AcrossReportType.Rate)
 						    tableCell.Text				= ((theMaretTotal/totalPeriodDays)*1000f).ToString("N", numberFormat);
                         else if (acrossReportType == AcrossReportType.PeriodTotal)
                             tableCell.Text = ((theMaretTotal) * 1000f).ToString("N", numberFormat);
@@ -973,7 +973,7 @@ namespace PimsReporting
 							{
 								tableCell				= tableRow.AddCell();
 								tableCell.Align			= CellAlignment.AlignRight;
-                                if (acrossReportType == AcrossReportType.PerUomRate)
+                                if (acrossReportType == AcrossReportType.Rate)
 								    tableCell.Text = (perProductTotals[periodCounter]*1000f).ToString("N", numberFormat);
                                 else if (acrossReportType == AcrossReportType.PeriodTotal)
                                     tableCell.Text = (perProductTotals[periodCounter] * periodDays[periodCounter] * 1000f).ToString("N", numberFormat);
@@ -983,7 +983,7 @@ namespace PimsReporting
 							}
 							tableCell				= tableRow.AddCell();
 							tableCell.Align			= CellAlignment.AlignRight;
-                            if (acrossReportType == AcrossReportType.PerUomRate)
+                            if (acrossReportType == AcrossReportType.Rate)
                                 tableCell.Text = ((theArrowTotal / totalPeriodDays) * 1000f).ToString("N", numberFormat);
                             else if (acrossReportType == AcrossReportType.PeriodTotal)
                                 tableCell.Text = ((theArrowTotal) * 1000f).ToString("N", numberFormat);

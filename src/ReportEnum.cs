@@ -59,7 +59,6 @@ namespace PimsReporting
         DollarRate,
         DollarTotal,
         Expanded,
-        PerUomRate,
         RShowBlendSpecRateReport
     }
 
