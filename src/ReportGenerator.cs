@@ -1310,23 +1310,25 @@ namespace PimsReporting
                 return; // No images to generate, all images exist
             }
 
+            // The images are saved through file streams, so the paths go through the framework's
+            // file API as the report files' do.
             System.Reflection.Assembly dllAssy = Assembly.GetExecutingAssembly();
             ResourceManager myImgList = new ResourceManager("PimsReporting.PimsReportImg", dllAssy);
 
             if (!mGif.Exists)
             {
                 var minusImg = (System.Drawing.Image)myImgList.GetObject("minus.gif");
-                minusImg.Save(mainModelPath + @"\minus.gif");
+                using (Stream file = mGif.Create()) minusImg.Save(file, System.Drawing.Imaging.ImageFormat.Gif);
             }
             if (!pGif.Exists)
             {
                 var minusImg = (System.Drawing.Image)myImgList.GetObject("plus.gif");
-                minusImg.Save(mainModelPath + @"\plus.gif");
+                using (Stream file = pGif.Create()) minusImg.Save(file, System.Drawing.Imaging.ImageFormat.Gif);
             }
             if (!sGif.Exists)
             {
                 var minusImg = (System.Drawing.Image)myImgList.GetObject("solid.gif");
-                minusImg.Save(mainModelPath + @"\solid.gif");
+                using (Stream file = sGif.Create()) minusImg.Save(file, System.Drawing.Imaging.ImageFormat.Gif);
             }
         }
 
