@@ -1,0 +1,227 @@
+-- Sample results, run after schema.sql: what a host writes into the results database when it has
+-- solved two models. Case 1 of each solution is written out; case 2 is case 1 with other
+-- activities (the copies at the end). HomeDirectory is set by the host (examples/ReportHost).
+--
+-- Solution 1: a single-plant multi-period model, GULF (model 1), three periods.
+-- Solution 2: a multi-plant multi-period model: the global model GLOBAL (10), the local models
+--   NORTH (11) and SOUTH (12), the depot DEPOT (20) and the markets EAST (1) and WEST (2); two
+--   periods.
+
+INSERT INTO PrSolutionStatus (StatusID, Description) VALUES (1, 'Optimal'), (2, 'Infeasible');
+
+INSERT INTO PrSolution (SolutionID, SystemVersion, DateTime, Description, ModelID, CompanyName, UserName, MachineName)
+VALUES (1, '14.05', '2026-12-01 08:30:00', 'Gulf refinery, quarter plan', 1, 'Gulf Refining', 'planner', 'PLANHOST'),
+       (2, '14.05', '2026-12-02 09:15:00', 'North and south plants, two months', 10, 'Gulf Refining', 'planner', 'PLANHOST');
+
+INSERT INTO PrModel (SolutionID, ModelID, ModelName, HomeDirectory, ModelTypeID, Tag, Description, ReportFlag)
+VALUES (1, 1, 'GULF', '', 1, 'GULF', 'Gulf refinery', 1),
+       (2, 10, 'GLOBAL', '', 3, 'GLOBAL', 'Two-plant network', 1),
+       (2, 11, 'NORTH', '', 0, 'NORTH', 'North refinery', 1),
+       (2, 12, 'SOUTH', '', 0, 'SOUTH', 'South refinery', 1);
+
+INSERT INTO PrNode (SolutionID, NodeID, VWBasisID, DummyFlag)
+VALUES (1, 1, 1, 0), (2, 10, 1, 0), (2, 11, 1, 0), (2, 12, 1, 0), (2, 20, 1, 1);
+
+INSERT INTO PrDepot (SolutionID, DepotID, Tag, Description) VALUES (2, 20, 'DEPOT', 'Coastal depot');
+
+INSERT INTO PrCase (SolutionID, CaseID, Description, ObjectiveFunction, SolutionStatus, Passes,
+    PropOutofTolerance, DistrOutofTolerance, OptimizerVersion, NOTE01, NOTE02, LimitedByMinMax)
+VALUES (1, 1, 'Base plan', 1523.75, 1, 6, 0, 0, '14.05', 'Crude slate as contracted', NULL, 0),
+       (1, 2, 'High diesel demand', 1688.20, 1, 7, 0, 0, '14.05', 'Diesel demand up ten percent', 'Brent limited', 0),
+       (2, 1, 'Base plan', 2410.50, 1, 8, 0, 0, '14.05', 'Both plants running', NULL, 0),
+       (2, 2, 'North turnaround', 2105.10, 1, 9, 0, 0, '14.05', 'North crude unit at half rate', NULL, 0);
+
+INSERT INTO PrMarket (SolutionID, CaseID, MarketID, Tag, Description, DummyFlag)
+VALUES (2, 1, 1, 'EAST', 'East market', 0), (2, 1, 2, 'WEST', 'West market', 0);
+
+INSERT INTO PrPeriod (SolutionID, CaseID, PeriodID, Tag, Description, Days, ReportFlag)
+VALUES (1, 1, 1, 'JAN', 'January', 31, 1), (1, 1, 2, 'FEB', 'February', 28, 1), (1, 1, 3, 'MAR', 'March', 31, 1),
+       (2, 1, 1, 'JAN', 'January', 31, 1), (2, 1, 2, 'FEB', 'February', 28, 1);
+
+-- Streams: crudes bought, products sold. Each node has its own stream list.
+INSERT INTO PrStream (SolutionID, CaseID, NodeID, StreamID, Tag, ReportTag, Description, DomainTag,
+    DummyFlag, ReportOrder, GlobalReportOrder, UserDefinedReportOrder, LiquidConversion)
+VALUES (1, 1, 1, 1, 'ANS', 'ANS', 'Alaska North Slope crude', 'ANS', 0, 1, 1, 1, 6.29),
+       (1, 1, 1, 2, 'BRT', 'BRT', 'Brent crude', 'BRT', 0, 2, 2, 2, 6.29),
+       (1, 1, 1, 3, 'NAP', 'NAP', 'Naphtha', 'NAP', 0, 3, 3, 3, 6.29),
+       (1, 1, 1, 4, 'DSL', 'DSL', 'Diesel', 'DSL', 0, 4, 4, 4, 6.29),
+       (1, 1, 1, 5, 'FO', 'FO', 'Fuel oil', 'FO', 0, 5, 5, 5, 6.29),
+       (2, 1, 10, 1, 'ANS', 'ANS', 'Alaska North Slope crude', 'ANS', 0, 1, 1, 1, 6.29),
+       (2, 1, 10, 4, 'DSL', 'DSL', 'Diesel', 'DSL', 0, 4, 4, 4, 6.29),
+       (2, 1, 11, 1, 'ANS', 'ANS', 'Alaska North Slope crude', 'ANS', 0, 1, 1, 1, 6.29),
+       (2, 1, 11, 3, 'NAP', 'NAP', 'Naphtha', 'NAP', 0, 3, 3, 3, 6.29),
+       (2, 1, 11, 4, 'DSL', 'DSL', 'Diesel', 'DSL', 0, 4, 4, 4, 6.29),
+       (2, 1, 12, 1, 'ANS', 'ANS', 'Alaska North Slope crude', 'ANS', 0, 1, 1, 1, 6.29),
+       (2, 1, 12, 3, 'NAP', 'NAP', 'Naphtha', 'NAP', 0, 3, 3, 3, 6.29),
+       (2, 1, 12, 4, 'DSL', 'DSL', 'Diesel', 'DSL', 0, 4, 4, 4, 6.29),
+       (2, 1, 20, 4, 'DSL', 'DSL', 'Diesel', 'DSL', 0, 4, 4, 4, 6.29);
+
+INSERT INTO PrPurchase (SolutionID, CaseID, NodeID, PeriodID, StreamID, Activity, Cost, MinValue,
+    MaxValue, MarginalValue, Description, ReportGroup, ReportOrder, VWBasisID)
+VALUES (1, 1, 1, 1, 1, 100.0, 62.50, 0, 150, 0, 'Alaska North Slope crude', 1, 1, 1),
+       (1, 1, 1, 2, 1, 110.0, 63.00, 0, 150, 0, 'Alaska North Slope crude', 1, 1, 1),
+       (1, 1, 1, 3, 1, 95.0, 61.75, 0, 150, 0, 'Alaska North Slope crude', 1, 1, 1),
+       (1, 1, 1, 1, 2, 40.0, 66.10, 0, 40, 1.25, 'Brent crude', 1, 2, 1),
+       (1, 1, 1, 2, 2, 40.0, 66.40, 0, 40, 1.10, 'Brent crude', 1, 2, 1),
+       (1, 1, 1, 3, 2, 35.5, 65.90, 0, 40, 0, 'Brent crude', 1, 2, 1),
+       (2, 1, 11, 1, 1, 80.0, 62.50, 0, 120, 0, 'Alaska North Slope crude', 1, 1, 1),
+       (2, 1, 11, 2, 1, 85.0, 63.00, 0, 120, 0, 'Alaska North Slope crude', 1, 1, 1),
+       (2, 1, 12, 1, 1, 60.0, 62.80, 0, 90, 0, 'Alaska North Slope crude', 1, 1, 1),
+       (2, 1, 12, 2, 1, 65.0, 63.20, 0, 90, 0, 'Alaska North Slope crude', 1, 1, 1);
+
+INSERT INTO PrSale (SolutionID, CaseID, NodeID, PeriodID, StreamID, MarketID, Activity, Price, VPRICE,
+    MinValue, MaxValue, MarginalValue, Description, ReportGroup, ReportOrder, VWBasisID)
+VALUES (1, 1, 1, 1, 3, 0, 30.0, 58.20, 58.20, 0, 60, 0, 'Naphtha', 1, 3, 1),
+       (1, 1, 1, 2, 3, 0, 33.0, 58.60, 58.60, 0, 60, 0, 'Naphtha', 1, 3, 1),
+       (1, 1, 1, 3, 3, 0, 29.5, 57.90, 57.90, 0, 60, 0, 'Naphtha', 1, 3, 1),
+       (1, 1, 1, 1, 4, 0, 70.0, 78.40, 78.40, 0, 80, 0, 'Diesel', 1, 4, 1),
+       (1, 1, 1, 2, 4, 0, 75.0, 79.10, 79.10, 0, 80, 0, 'Diesel', 1, 4, 1),
+       (1, 1, 1, 3, 4, 0, 66.0, 77.80, 77.80, 0, 80, 0, 'Diesel', 1, 4, 1),
+       (1, 1, 1, 1, 5, 0, 40.0, 48.00, 48.00, 0, 50, 0, 'Fuel oil', 1, 5, 1),
+       (1, 1, 1, 2, 5, 0, 42.0, 48.30, 48.30, 0, 50, 0, 'Fuel oil', 1, 5, 1),
+       (1, 1, 1, 3, 5, 0, 35.0, 47.60, 47.60, 0, 50, 0, 'Fuel oil', 1, 5, 1),
+       (2, 1, 11, 1, 4, 1, 50.0, 78.40, 78.40, 0, 70, 0, 'Diesel', 1, 4, 1),
+       (2, 1, 11, 2, 4, 1, 52.0, 79.10, 79.10, 0, 70, 0, 'Diesel', 1, 4, 1),
+       (2, 1, 12, 1, 4, 2, 38.0, 78.90, 78.90, 0, 50, 0, 'Diesel', 1, 4, 1),
+       (2, 1, 12, 2, 4, 2, 41.0, 79.50, 79.50, 0, 50, 0, 'Diesel', 1, 4, 1),
+       (2, 1, 11, 1, 3, 1, 25.0, 58.20, 58.20, 0, 40, 0, 'Naphtha', 1, 3, 1),
+       (2, 1, 12, 1, 3, 2, 18.0, 58.40, 58.40, 0, 40, 0, 'Naphtha', 1, 3, 1);
+
+INSERT INTO PrMaterialBalance (SolutionID, CaseID, ModelID, PeriodID, StreamID, Activity, Slack,
+    MarginalValue, VWBasisID, VWBasisConverted, OutofBalanceFlag)
+VALUES (1, 1, 1, 1, 1, 100.0, 0, 62.50, 1, 0, 0), (1, 1, 1, 1, 3, 30.0, 0, 58.20, 1, 0, 0),
+       (1, 1, 1, 1, 4, 70.0, 0, 78.40, 1, 0, 0), (1, 1, 1, 1, 5, 40.0, 0, 48.00, 1, 0, 0),
+       (2, 1, 11, 1, 1, 80.0, 0, 62.50, 1, 0, 0), (2, 1, 12, 1, 1, 60.0, 0, 62.80, 1, 0, 0);
+
+-- Process units and what they take in (FeedFlag 1) and give out.
+INSERT INTO PrUnit (SolutionID, CaseID, ModelID, UnitID, Tag, Description, ReportFlag, ReportOrder,
+    MarginalFlag, SpecialUnitFlag, CrudeUnitFlag)
+VALUES (1, 1, 1, 1, 'CDU', 'Crude distillation', 1, 1, 0, 0, 1),
+       (1, 1, 1, 2, 'HDS', 'Diesel hydrotreater', 1, 2, 0, 0, 0),
+       (2, 1, 11, 1, 'CDU', 'Crude distillation', 1, 1, 0, 0, 1),
+       (2, 1, 12, 1, 'CDU', 'Crude distillation', 1, 1, 0, 0, 1);
+
+INSERT INTO PrUnitOperationMaterial (SolutionID, CaseID, ModelID, PeriodID, UnitID, StreamID, Activity,
+    FeedFlag, ReportOrder)
+VALUES (1, 1, 1, 1, 1, 1, 100.0, 1, 1), (1, 1, 1, 1, 1, 3, 30.0, 0, 2), (1, 1, 1, 1, 1, 4, 70.0, 0, 3),
+       (1, 1, 1, 2, 1, 1, 110.0, 1, 1), (1, 1, 1, 2, 1, 4, 75.0, 0, 3),
+       (1, 1, 1, 1, 2, 4, 70.0, 1, 1), (1, 1, 1, 2, 2, 4, 75.0, 1, 1),
+       (2, 1, 11, 1, 1, 1, 80.0, 1, 1), (2, 1, 12, 1, 1, 1, 60.0, 1, 1);
+
+INSERT INTO PrUtility (SolutionID, CaseID, ModelID, UtilityID, Tag, Description, ReportOrder)
+VALUES (1, 1, 1, 1, 'KWH', 'Electric power', 1), (1, 1, 1, 2, 'FUL', 'Fuel', 2),
+       (2, 1, 11, 1, 'KWH', 'Electric power', 1), (2, 1, 12, 1, 'KWH', 'Electric power', 1);
+
+INSERT INTO PrUtilityPurchase (SolutionID, CaseID, NodeID, PeriodID, UtilityID, Activity, Cost, MinValue,
+    MaxValue, MarginalValue, ShadowPrice, ReportGroup, ReportOrder)
+VALUES (1, 1, 1, 1, 1, 1200.0, 0.08, 0, 5000, 0, 0.08, 1, 1), (1, 1, 1, 2, 1, 1300.0, 0.08, 0, 5000, 0, 0.08, 1, 1),
+       (1, 1, 1, 3, 1, 1150.0, 0.08, 0, 5000, 0, 0.08, 1, 1),
+       (2, 1, 11, 1, 1, 900.0, 0.07, 0, 4000, 0, 0.07, 1, 1), (2, 1, 12, 1, 1, 700.0, 0.09, 0, 4000, 0, 0.09, 1, 1);
+
+INSERT INTO PrUnitOperationUtility (SolutionID, CaseID, ModelID, PeriodID, UnitID, UtilityID, Activity,
+    FeedFlag, ReportOrder)
+VALUES (1, 1, 1, 1, 1, 1, 800.0, 1, 1), (1, 1, 1, 1, 2, 1, 400.0, 1, 1), (1, 1, 1, 2, 1, 1, 880.0, 1, 1);
+
+INSERT INTO PrCapacity (SolutionID, CaseID, ModelID, CapacityID, Tag, Description, ReportFlag, ReportOrder)
+VALUES (1, 1, 1, 1, 'CCDU', 'Crude unit capacity', 1, 1), (1, 1, 1, 2, 'CHDS', 'Hydrotreater capacity', 1, 2),
+       (2, 1, 11, 1, 'CCDU', 'Crude unit capacity', 1, 1), (2, 1, 12, 1, 'CCDU', 'Crude unit capacity', 1, 1);
+
+INSERT INTO PrCapacityLimit (SolutionID, CaseID, ModelID, PeriodID, CapacityID, Activity, MinValue,
+    MaxValue, MarginalValue)
+VALUES (1, 1, 1, 1, 1, 140.0, 50, 150, 0), (1, 1, 1, 2, 1, 150.0, 50, 150, 2.75), (1, 1, 1, 3, 1, 130.5, 50, 150, 0),
+       (1, 1, 1, 1, 2, 70.0, 0, 90, 0), (1, 1, 1, 2, 2, 75.0, 0, 90, 0), (1, 1, 1, 3, 2, 66.0, 0, 90, 0),
+       (2, 1, 11, 1, 1, 80.0, 40, 120, 0), (2, 1, 12, 1, 1, 60.0, 30, 90, 0);
+
+INSERT INTO PrEconomicSummaryType (EconomicSummaryTypeID, Description)
+VALUES (1, 'Purchases'), (2, 'Sales'), (3, 'Utilities'), (4, 'Objective function');
+
+INSERT INTO PrEconomicSummary (SolutionID, CaseID, ModelID, PeriodID, EconomicSummaryTypeID, Activity)
+VALUES (1, 1, 1, 1, 1, 8894.0), (1, 1, 1, 1, 2, 9154.0), (1, 1, 1, 1, 3, 96.0), (1, 1, 1, 1, 4, 164.0),
+       (1, 1, 1, 2, 1, 9586.0), (1, 1, 1, 2, 2, 9993.0), (1, 1, 1, 2, 3, 104.0), (1, 1, 1, 2, 4, 303.0),
+       (2, 1, 11, 1, 1, 5000.0), (2, 1, 11, 1, 2, 5375.0), (2, 1, 12, 1, 1, 3768.0), (2, 1, 12, 1, 2, 4050.0);
+
+INSERT INTO PrFixedCost (SolutionID, CaseID, ModelID, SequenceID, Description, Value)
+VALUES (1, 1, 1, 1, 'Labour', 120.0), (1, 1, 1, 2, 'Maintenance', 80.0), (2, 1, 11, 1, 'Labour', 90.0);
+
+INSERT INTO PrInventory (SolutionID, CaseID, NodeID, PeriodID, StreamID, Opening, Closing, Target,
+    MinValue, MaxValue, MarginalValue, ReportOrder, VWBasisID)
+VALUES (1, 1, 1, 1, 4, 20.0, 25.0, 22.0, 5, 40, 0, 4, 1), (1, 1, 1, 2, 4, 25.0, 18.0, 22.0, 5, 40, 0, 4, 1),
+       (1, 1, 1, 3, 4, 18.0, 22.0, 22.0, 5, 40, 0, 4, 1),
+       (2, 1, 20, 1, 4, 10.0, 12.0, 10.0, 0, 30, 0, 4, 1), (2, 1, 20, 2, 4, 12.0, 9.0, 10.0, 0, 30, 0, 4, 1);
+
+INSERT INTO PrTransfer (SolutionID, CaseID, ModelID, PeriodID, ModeID, NodeFrom, NodeTo, StreamID,
+    FromStreamID, ToStreamID, Activity, Cost, MinValue, MaxValue, MarginalValue, VWBasisID)
+VALUES (2, 1, 10, 1, 1, 11, 20, 4, 4, 4, 12.0, 1.50, 0, 30, 0, 1), (2, 1, 10, 2, 1, 11, 20, 4, 4, 4, 10.0, 1.50, 0, 30, 0, 1);
+
+INSERT INTO PrMode (SolutionID, CaseID, ModeID, Tag, Description, DummyFlag)
+VALUES (2, 1, 1, 'PIP', 'Pipeline', 0);
+
+-- Settings: one row for each keyword, solution, case and model.
+CREATE TEMP TABLE SampleSetting (SettingTypeID INT, Keyword VARCHAR(255), DataTypeID SMALLINT,
+    TextValue VARCHAR(255), IntegerValue INT, DoubleValue DOUBLE);
+INSERT INTO SampleSetting (SettingTypeID, Keyword, DataTypeID, TextValue, IntegerValue, DoubleValue)
+VALUES (1, 'ZeroPSSectionOn', 2, NULL, 1, NULL), (2, 'BLNREP', 2, NULL, 1, NULL),
+       (3, 'XDR_InventorySpecBlendsInRecursedPools', 2, NULL, 0, NULL), (4, 'UseExtendedTagsOn', 2, NULL, 0, NULL),
+       (5, 'TextLinesPerPage', 2, NULL, 60, NULL), (6, 'SUBREP', 2, NULL, 1, NULL),
+       (7, 'LimitFlagAlignSectionOn', 2, NULL, 0, NULL), (8, 'HtmlLinesPerPage', 2, NULL, 60, NULL),
+       (9, 'XNLP_MS_On', 2, NULL, 0, NULL), (10, 'XNLP_HoldingCostOnClosingInv', 2, NULL, 0, NULL),
+       (11, 'XNLP_GO_ProveGlobalOptimalityOn', 2, NULL, 0, NULL), (12, 'VOLBASIS', 2, NULL, 1, NULL),
+       (13, 'UseXslpOn', 2, NULL, 0, NULL), (14, 'SortSDMapOn', 2, NULL, 0, NULL),
+       (15, 'HtmlFontSize', 2, NULL, 10, NULL), (16, 'ESObjFnSectionOn', 2, NULL, 1, NULL),
+       (20, 'MSCALE', 3, NULL, NULL, 1.0), (21, 'VTW', 3, NULL, NULL, 0.16),
+       (22, 'SubmodelReportValueFilter', 3, NULL, NULL, 0.0001), (23, 'BlendSpecReportValueFilter', 3, NULL, NULL, 0.0001),
+       (24, 'SOURCE', 3, NULL, NULL, 0.0), (25, 'GALS', 3, NULL, NULL, 42.0),
+       (30, 'TIME', 1, 'DAY', NULL, NULL), (31, 'MONEY', 1, '$', NULL, NULL),
+       (32, 'MSCALETEXT', 1, 'K', NULL, NULL), (33, 'VOL', 1, 'BBL', NULL, NULL),
+       (34, 'WGT', 1, 'TON', NULL, NULL), (35, 'GVOL', 1, 'FOEB', NULL, NULL),
+       (36, 'ModelExt', 1, 'xls', NULL, NULL),
+       (40, 'DownReport', 1, 'DownReport######', NULL, NULL), (41, 'AcrossReport', 1, 'AcrossReport######', NULL, NULL),
+       (42, 'SummarySolutionReport', 1, 'SummarySolutionReport######', NULL, NULL),
+       (43, 'SummarySolutionExcelSheet', 1, 'SummarySolution######', NULL, NULL),
+       (44, 'GlobalFullSolutionReport', 1, 'GlobalFullSolutionReport######', NULL, NULL),
+       (45, 'GlobalPeriodicFullSolutionReport', 1, 'GlobalPeriodicFullSolutionReport######', NULL, NULL),
+       (46, 'GlobalSummarySolutionExcelSheet', 1, 'GlobalSummarySolution######', NULL, NULL);
+INSERT INTO PrSettingType (SettingTypeID, Keyword, DataTypeID) SELECT SettingTypeID, Keyword, DataTypeID FROM SampleSetting;
+INSERT INTO PrSetting (SolutionID, CaseID, ModelID, SettingTypeID, TextValue, IntegerValue, DoubleValue)
+SELECT c.SolutionID, c.CaseID, m.ModelID, s.SettingTypeID, s.TextValue, s.IntegerValue, s.DoubleValue
+FROM PrCase c JOIN PrModel m ON m.SolutionID = c.SolutionID, SampleSetting s WHERE c.CaseID = 1;
+
+-- Case 2 of each solution: the rows of case 1, with the activities moved.
+CREATE TEMP TABLE CaseRows AS SELECT * FROM PrStream WHERE CaseID = 1;
+UPDATE CaseRows SET CaseID = 2; INSERT INTO PrStream SELECT * FROM CaseRows; DROP TABLE CaseRows;
+CREATE TEMP TABLE CaseRows AS SELECT * FROM PrPeriod WHERE CaseID = 1;
+UPDATE CaseRows SET CaseID = 2; INSERT INTO PrPeriod SELECT * FROM CaseRows; DROP TABLE CaseRows;
+CREATE TEMP TABLE CaseRows AS SELECT * FROM PrMarket WHERE CaseID = 1;
+UPDATE CaseRows SET CaseID = 2; INSERT INTO PrMarket SELECT * FROM CaseRows; DROP TABLE CaseRows;
+CREATE TEMP TABLE CaseRows AS SELECT * FROM PrMode WHERE CaseID = 1;
+UPDATE CaseRows SET CaseID = 2; INSERT INTO PrMode SELECT * FROM CaseRows; DROP TABLE CaseRows;
+CREATE TEMP TABLE CaseRows AS SELECT * FROM PrUnit WHERE CaseID = 1;
+UPDATE CaseRows SET CaseID = 2; INSERT INTO PrUnit SELECT * FROM CaseRows; DROP TABLE CaseRows;
+CREATE TEMP TABLE CaseRows AS SELECT * FROM PrUtility WHERE CaseID = 1;
+UPDATE CaseRows SET CaseID = 2; INSERT INTO PrUtility SELECT * FROM CaseRows; DROP TABLE CaseRows;
+CREATE TEMP TABLE CaseRows AS SELECT * FROM PrCapacity WHERE CaseID = 1;
+UPDATE CaseRows SET CaseID = 2; INSERT INTO PrCapacity SELECT * FROM CaseRows; DROP TABLE CaseRows;
+CREATE TEMP TABLE CaseRows AS SELECT * FROM PrFixedCost WHERE CaseID = 1;
+UPDATE CaseRows SET CaseID = 2; INSERT INTO PrFixedCost SELECT * FROM CaseRows; DROP TABLE CaseRows;
+CREATE TEMP TABLE CaseRows AS SELECT * FROM PrSetting WHERE CaseID = 1;
+UPDATE CaseRows SET CaseID = 2; INSERT INTO PrSetting SELECT * FROM CaseRows; DROP TABLE CaseRows;
+CREATE TEMP TABLE CaseRows AS SELECT * FROM PrPurchase WHERE CaseID = 1;
+UPDATE CaseRows SET CaseID = 2, Activity = Activity * 1.1; INSERT INTO PrPurchase SELECT * FROM CaseRows; DROP TABLE CaseRows;
+CREATE TEMP TABLE CaseRows AS SELECT * FROM PrSale WHERE CaseID = 1;
+UPDATE CaseRows SET CaseID = 2, Activity = Activity * 1.1; INSERT INTO PrSale SELECT * FROM CaseRows; DROP TABLE CaseRows;
+CREATE TEMP TABLE CaseRows AS SELECT * FROM PrMaterialBalance WHERE CaseID = 1;
+UPDATE CaseRows SET CaseID = 2, Activity = Activity * 1.1; INSERT INTO PrMaterialBalance SELECT * FROM CaseRows; DROP TABLE CaseRows;
+CREATE TEMP TABLE CaseRows AS SELECT * FROM PrUnitOperationMaterial WHERE CaseID = 1;
+UPDATE CaseRows SET CaseID = 2, Activity = Activity * 1.1; INSERT INTO PrUnitOperationMaterial SELECT * FROM CaseRows; DROP TABLE CaseRows;
+CREATE TEMP TABLE CaseRows AS SELECT * FROM PrUtilityPurchase WHERE CaseID = 1;
+UPDATE CaseRows SET CaseID = 2, Activity = Activity * 1.1; INSERT INTO PrUtilityPurchase SELECT * FROM CaseRows; DROP TABLE CaseRows;
+CREATE TEMP TABLE CaseRows AS SELECT * FROM PrUnitOperationUtility WHERE CaseID = 1;
+UPDATE CaseRows SET CaseID = 2, Activity = Activity * 1.1; INSERT INTO PrUnitOperationUtility SELECT * FROM CaseRows; DROP TABLE CaseRows;
+CREATE TEMP TABLE CaseRows AS SELECT * FROM PrCapacityLimit WHERE CaseID = 1;
+UPDATE CaseRows SET CaseID = 2, Activity = Activity * 1.1; INSERT INTO PrCapacityLimit SELECT * FROM CaseRows; DROP TABLE CaseRows;
+CREATE TEMP TABLE CaseRows AS SELECT * FROM PrEconomicSummary WHERE CaseID = 1;
+UPDATE CaseRows SET CaseID = 2, Activity = Activity * 1.1; INSERT INTO PrEconomicSummary SELECT * FROM CaseRows; DROP TABLE CaseRows;
+CREATE TEMP TABLE CaseRows AS SELECT * FROM PrTransfer WHERE CaseID = 1;
+UPDATE CaseRows SET CaseID = 2, Activity = Activity * 1.1; INSERT INTO PrTransfer SELECT * FROM CaseRows; DROP TABLE CaseRows;
+CREATE TEMP TABLE CaseRows AS SELECT * FROM PrInventory WHERE CaseID = 1;
+UPDATE CaseRows SET CaseID = 2, Closing = Closing * 1.1; INSERT INTO PrInventory SELECT * FROM CaseRows; DROP TABLE CaseRows;
