@@ -1,0 +1,183 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Mono.Data.Sqlite;
+using PimsReporting;
+using ReportHost;
+using Xunit;
+
+namespace PimsReporting.Tests
+{
+    /// <summary>
+    /// The Down, Across and Summary reports of the sample's single-plant solution, written through
+    /// ReportGenerator with the example's SolutionReports.xml, and the rules their sections rest on.
+    /// </summary>
+    public class SolutionReportTests : IClassFixture<SolutionReportTests.SampleReports>
+    {
+        /// <summary>The six reports of solution 1, written once for the tests of this class.</summary>
+        public class SampleReports
+        {
+            public readonly List<string> Messages = new List<string>();
+            public readonly string ModelFolder;
+
+            public SampleReports()
+            {
+                ModelFolder = WriteReports(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SolutionReports.xml"), false, Messages);
+            }
+
+            public string Read(string fileName)
+            {
+                return File.ReadAllText(Path.Combine(ModelFolder, fileName));
+            }
+        }
+
+        private readonly SampleReports sample;
+
+        public SolutionReportTests(SampleReports sample)
+        {
+            this.sample = sample;
+        }
+
+        /// <summary>
+        /// Makes a results database from the sample, runs the given SQL on it, and writes the reports
+        /// of solution 1 that the configuration turns on; gives the model's report folder.
+        /// </summary>
+        private static string WriteReports(string config, bool isXmlString, List<string> messages, string sql = null, params object[] values)
+        {
+            string outputFolder = Path.Combine(Path.GetTempPath(), "pims-tests-" + Guid.NewGuid().ToString("N"));
+            string databaseFile = Program.CreateResultsDatabase(outputFolder);
+            if (sql != null)
+            {
+                using (SqliteConnection connection = new SqliteConnection("Data Source=" + databaseFile))
+                using (SqliteCommand command = new SqliteCommand(sql, connection))
+                {
+                    connection.Open();
+                    foreach (object value in values)
+                        command.Parameters.Add(new SqliteParameter { Value = value });
+                    command.ExecuteNonQuery();
+                }
+            }
+            Program.WriteRegistryValues();
+            ReportGenerator generator = new ReportGenerator();
+            generator.NotifyProgressEvent += (status, message) => messages.Add(message);
+            generator.AddCaseNumber = true;
+            generator.ConnectionString = Program.ConnectionString(databaseFile);
+            generator.CreateDatabaseReader();
+            generator.SetReportConfigXml(config, isXmlString);
+            generator.CreateReports(1);
+            return Path.Combine(outputFolder, "GULF");
+        }
+
+        private static string TextReportConfig(string report, params string[] sections)
+        {
+            return "<ReportConfigurations><ReportConfiguration PlantType=\"Local\"><TextReports><PimsReporting." + report + " ReportOn=\"1\">"
+                + string.Concat(sections.Select(section => "<" + section + " ReportSectionOn=\"1\"/>"))
+                + "</PimsReporting." + report + "></TextReports></ReportConfiguration></ReportConfigurations>";
+        }
+
+        /// <summary>The words of the first line of the text that starts with the given row label.</summary>
+        private static string[] TextRow(string text, string label)
+        {
+            string line = text.Split('\n').First(l => l.TrimStart().StartsWith(label + " "));
+            return line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+        }
+
+        /// <summary>The cell texts of the first HTML table row that holds the given cell text.</summary>
+        private static string[] HtmlRow(string html, string cell)
+        {
+            string row = html.Split(new[] { "</tr>" }, StringSplitOptions.None).First(r => r.Contains(">" + cell + "</td>"));
+            return row.Split(new[] { "</td>" }, StringSplitOptions.None).Select(c => c.Substring(c.LastIndexOf('>') + 1)).ToArray();
+        }
+
+        [Fact]
+        public void EverySectionOfTheSixReportsIsWrittenWithoutAnException()
+        {
+            Assert.DoesNotContain(sample.Messages, message => message.Contains("Exception"));
+            foreach (string report in new[] { "DownReport", "AcrossReport", "SummarySolutionReport" })
+                foreach (string file in new[] { report + "000001.htm", report + "000001.txt", report + "000002.htm", report + "000002.txt" })
+                    Assert.True(File.Exists(Path.Combine(sample.ModelFolder, file)), file);
+        }
+
+        [Fact]
+        public void DownReportShowsEachPeriodsPurchaseActivity()
+        {
+            string[] brent = HtmlRow(sample.Read("DownReport000001.htm"), "Brent crude");
+            Assert.Equal("40,000", brent[3]);
+        }
+
+        [Fact]
+        public void DownTextReportShowsEachPeriodsPurchaseActivity()
+        {
+            string[] brent = TextRow(sample.Read("DownReport000001.txt"), "BRT");
+            Assert.Equal("40,000", brent[3]);
+        }
+
+        [Fact]
+        public void AcrossReportShowsThePurchaseActivityOfEachPeriodInARow()
+        {
+            string[] ans = HtmlRow(sample.Read("AcrossReport000001.htm"), "Alaska North Slope crude");
+            Assert.Equal(new[] { "100,000", "110,000", "95,000" }, ans.Skip(3).Take(3));
+        }
+
+        [Fact]
+        public void AcrossTextReportShowsThePurchaseActivityOfEachPeriodInARow()
+        {
+            string[] ans = TextRow(sample.Read("AcrossReport000001.txt"), "ANS");
+            Assert.Equal(new[] { "100,000", "110,000", "95,000" }, ans.Skip(5).Take(3));
+        }
+
+        [Fact]
+        public void SummarySolutionReportShowsThePurchaseActivity()
+        {
+            Assert.Contains("100.000", HtmlRow(sample.Read("SummarySolutionReport000001.htm"), "Alaska North Slope crude"));
+        }
+
+        [Fact]
+        public void SummarySolutionTextReportShowsThePurchaseActivity()
+        {
+            Assert.Contains("100.000", TextRow(sample.Read("SummarySolutionReport000001.txt"), "ANS"));
+        }
+
+        [Fact]
+        public void ZeroPSSectionOnHidesTheStreamsThatAreNotBought()
+        {
+            string config = TextReportConfig("DownTextReport", "MaterialPurchases");
+            string zeroJanuary = "UPDATE PrPurchase SET Activity = 0 WHERE SolutionID = 1 AND PeriodID = 1 AND StreamID = ?";
+            string hidden = File.ReadAllText(Path.Combine(WriteReports(config, true, new List<string>(), zeroJanuary, 1), "DownReport000001.txt"));
+
+            string showZero = "UPDATE PrPurchase SET Activity = 0 WHERE SolutionID = 1 AND PeriodID = 1 AND StreamID = ?;"
+                + " UPDATE PrSetting SET IntegerValue = 0 WHERE SettingTypeID IN (SELECT SettingTypeID FROM PrSettingType WHERE Keyword = ?)";
+            string shown = File.ReadAllText(Path.Combine(WriteReports(config, true, new List<string>(), showZero, 1, "ZeroPSSectionOn"), "DownReport000001.txt"));
+
+            string hiddenJanuary = hidden.Substring(0, hidden.IndexOf("Period: February"));
+            Assert.DoesNotContain("Alaska North Slope", hiddenJanuary.Substring(hiddenJanuary.IndexOf("Period: January")));
+            Assert.Contains("Alaska North Slope", hidden.Substring(hidden.IndexOf("Period: February")));
+            string shownJanuary = shown.Substring(shown.IndexOf("Period: January"));
+            Assert.Equal("0", TextRow(shownJanuary, "ANS")[5]);
+        }
+
+        [Fact]
+        public void AcrossReportHasAColumnForEachReportedPeriod()
+        {
+            string config = TextReportConfig("AcrossTextReport", "MaterialPurchases-PeriodTotal");
+            string noMarch = "UPDATE PrPeriod SET ReportFlag = 0 WHERE SolutionID = 1 AND PeriodID = ?";
+            string report = File.ReadAllText(Path.Combine(WriteReports(config, true, new List<string>(), noMarch, 3), "AcrossReport000001.txt"));
+
+            Assert.Equal(new[] { "Feedstock", "Purchases", "Units", "January", "February", "Total" }, TextRow(report, "Feedstock"));
+            Assert.Equal(new[] { "31", "DAY", "28", "DAY", "59", "DAY" }, TextRow(report, "31"));
+        }
+
+        [Fact]
+        public void AcrossPeriodTotalsAreTheRatesTimesThePeriodsDays()
+        {
+            string report = sample.Read("AcrossReport000001.txt");
+            string rates = report.Substring(report.IndexOf("Material Purchases -- Units/DAY\n"));
+            string totals = report.Substring(report.IndexOf("Material Purchases -- Period Totals\n"));
+
+            // 100, 110 and 95 a day over 31, 28 and 31 days; the average is weighted by the days.
+            Assert.Equal(new[] { "100,000", "110,000", "95,000", "101,389" }, TextRow(rates, "ANS").Skip(5));
+            Assert.Equal(new[] { "3,100,000", "3,080,000", "2,945,000", "9,125,000" }, TextRow(totals, "ANS").Skip(5));
+        }
+    }
+}
