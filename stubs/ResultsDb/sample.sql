@@ -156,6 +156,63 @@ VALUES (2, 1, 10, 1, 1, 11, 20, 4, 4, 4, 12.0, 1.50, 0, 30, 0, 1), (2, 1, 10, 2,
 INSERT INTO PrMode (SolutionID, CaseID, ModeID, Tag, Description, DummyFlag)
 VALUES (2, 1, 1, 'PIP', 'Pipeline', 0);
 
+-- Capacities and recursion
+-- Process limits (no quality: the tag is the label), blender capacities with the blends DSL and FO
+-- they make, pumping limits on two blend components, and the recursion log of the six passes.
+INSERT INTO PrProcessCapacity (SolutionID, CaseID, ModelID, ProcessCapacityID, Tag, Description,
+    ReportFlag, ReportOrder, QualityID)
+VALUES (1, 1, 1, 10, 'FCDU', 'CDU furnace duty', 1, 1, NULL),
+       (1, 1, 1, 11, 'H2HD', 'HDS hydrogen use', 1, 2, NULL);
+
+INSERT INTO PrProcessCapacityLimit (SolutionID, CaseID, ModelID, PeriodID, ProcessCapacityID, Activity,
+    MinValue, MaxValue, MarginalValue)
+VALUES (1, 1, 1, 1, 10, 85.2, 0, 95, 0), (1, 1, 1, 2, 10, 91.3, 0, 95, 0), (1, 1, 1, 3, 10, 79.4, 0, 95, 0),
+       (1, 1, 1, 1, 11, 12.6, 2, 13.5, 0), (1, 1, 1, 2, 11, 13.5, 2, 13.5, 4.2), (1, 1, 1, 3, 11, 11.9, 2, 13.5, 0);
+
+-- Blend components pumped to the blenders.
+INSERT INTO PrStream (SolutionID, CaseID, NodeID, StreamID, Tag, ReportTag, Description, DomainTag,
+    DummyFlag, ReportOrder, GlobalReportOrder, UserDefinedReportOrder, LiquidConversion)
+VALUES (1, 1, 1, 30, 'HDD', 'HDD', 'Hydrotreated diesel', 'HDD', 0, 30, 30, 30, 6.29),
+       (1, 1, 1, 31, 'ATR', 'ATR', 'Atmospheric residue', 'ATR', 0, 31, 31, 31, 6.29);
+
+INSERT INTO PrBlenderCapacity (SolutionID, CaseID, ModelID, BlenderCapacityID, Tag, Description, ReportOrder)
+VALUES (1, 1, 1, 1, 'BLN1', 'Distillate blender', 1), (1, 1, 1, 2, 'BLN2', 'Fuel oil blender', 2);
+
+-- BLN1 makes all the diesel and part of the fuel oil, BLN2 the rest of the fuel oil; each
+-- blender's activity is the sum of its blends.
+INSERT INTO PrBlenderCapacityLimit (SolutionID, CaseID, ModelID, PeriodID, BlenderCapacityID, Activity,
+    MinValue, MaxValue, MarginalValue, UOMTypeID)
+VALUES (1, 1, 1, 1, 1, 80.0, 0, 80, 0.85, 1), (1, 1, 1, 2, 1, 80.0, 0, 80, 1.40, 1), (1, 1, 1, 3, 1, 78.0, 0, 80, 0, 1),
+       (1, 1, 1, 1, 2, 30.0, 10, 45, 0, 1), (1, 1, 1, 2, 2, 37.0, 10, 45, 0, 1), (1, 1, 1, 3, 2, 23.0, 10, 45, 0, 1);
+
+INSERT INTO PrBlenderBlendQuantity (SolutionID, CaseID, ModelID, PeriodID, BlenderCapacityID, BlendID, Activity)
+VALUES (1, 1, 1, 1, 1, 4, 70.0), (1, 1, 1, 2, 1, 4, 75.0), (1, 1, 1, 3, 1, 4, 66.0),
+       (1, 1, 1, 1, 1, 5, 10.0), (1, 1, 1, 2, 1, 5, 5.0), (1, 1, 1, 3, 1, 5, 12.0),
+       (1, 1, 1, 1, 2, 5, 30.0), (1, 1, 1, 2, 2, 5, 37.0), (1, 1, 1, 3, 2, 5, 23.0);
+
+INSERT INTO PrPumpCapacityLimit (SolutionID, CaseID, ModelID, PeriodID, StreamID, Activity, MinValue,
+    MaxValue, MarginalValue)
+VALUES (1, 1, 1, 1, 30, 62.0, 0, 75, 0), (1, 1, 1, 2, 30, 66.5, 0, 75, 0), (1, 1, 1, 3, 30, 58.0, 0, 75, 0),
+       (1, 1, 1, 1, 31, 34.0, 0, 38, 0), (1, 1, 1, 2, 31, 38.0, 0, 38, 0.65), (1, 1, 1, 3, 31, 30.5, 0, 38, 0);
+
+-- Recursion: six passes (PrCase.Passes), converging on the case's objective function.
+INSERT INTO PrRecursionLog (SolutionID, CaseID, SequenceID, ObjectiveFunction, SolutionStatus,
+    RecursionTypeID, LPIterations, PropOutofTolerance, DistrOutofTolerance)
+VALUES (1, 1, 1, 1498.2150, 1, 1, 142, 9, 4), (1, 1, 2, 1517.6040, 1, 1, 37, 5, 2),
+       (1, 1, 3, 1521.9380, 1, 1, 21, 3, 1), (1, 1, 4, 1523.3125, 1, 1, 12, 1, 0),
+       (1, 1, 5, 1523.7310, 1, 1, 6, 0, 0), (1, 1, 6, 1523.7500, 1, 1, 3, 0, 0);
+
+INSERT INTO PrRecursionLogModel (SolutionID, CaseID, ModelID, SequenceID, PropOutofTolerance, DistrOutofTolerance)
+VALUES (1, 1, 1, 1, 9, 4), (1, 1, 1, 2, 5, 2), (1, 1, 1, 3, 3, 1), (1, 1, 1, 4, 1, 0), (1, 1, 1, 5, 0, 0),
+       (1, 1, 1, 6, 0, 0);
+
+-- General recursion: the same two pairs in each period, in SequenceID order.
+INSERT INTO PrGeneralRecursion (SolutionID, CaseID, ModelID, PeriodID, SequenceID, IndependentVar,
+    DependentVar, CoefficientValue, InitialValue)
+VALUES (1, 1, 1, 1, 1, 'HDSFEED', 'HDSH2', 0.0185, 0.0170), (1, 1, 1, 1, 2, 'CDUFEED', 'CDUFUEL', 0.0212, 0.0200),
+       (1, 1, 1, 2, 1, 'HDSFEED', 'HDSH2', 0.0188, 0.0170), (1, 1, 1, 2, 2, 'CDUFEED', 'CDUFUEL', 0.0209, 0.0200),
+       (1, 1, 1, 3, 1, 'HDSFEED', 'HDSH2', 0.0181, 0.0170), (1, 1, 1, 3, 2, 'CDUFEED', 'CDUFUEL', 0.0215, 0.0200);
+
 -- Settings: one row for each keyword, solution, case and model.
 CREATE TEMP TABLE SampleSetting (SettingTypeID INT, Keyword VARCHAR(255), DataTypeID SMALLINT,
     TextValue VARCHAR(255), IntegerValue INT, DoubleValue DOUBLE);
@@ -225,3 +282,21 @@ CREATE TEMP TABLE CaseRows AS SELECT * FROM PrTransfer WHERE CaseID = 1;
 UPDATE CaseRows SET CaseID = 2, Activity = Activity * 1.1; INSERT INTO PrTransfer SELECT * FROM CaseRows; DROP TABLE CaseRows;
 CREATE TEMP TABLE CaseRows AS SELECT * FROM PrInventory WHERE CaseID = 1;
 UPDATE CaseRows SET CaseID = 2, Closing = Closing * 1.1; INSERT INTO PrInventory SELECT * FROM CaseRows; DROP TABLE CaseRows;
+CREATE TEMP TABLE CaseRows AS SELECT * FROM PrProcessCapacity WHERE CaseID = 1;
+UPDATE CaseRows SET CaseID = 2; INSERT INTO PrProcessCapacity SELECT * FROM CaseRows; DROP TABLE CaseRows;
+CREATE TEMP TABLE CaseRows AS SELECT * FROM PrProcessCapacityLimit WHERE CaseID = 1;
+UPDATE CaseRows SET CaseID = 2, Activity = Activity * 1.1; INSERT INTO PrProcessCapacityLimit SELECT * FROM CaseRows; DROP TABLE CaseRows;
+CREATE TEMP TABLE CaseRows AS SELECT * FROM PrBlenderCapacity WHERE CaseID = 1;
+UPDATE CaseRows SET CaseID = 2; INSERT INTO PrBlenderCapacity SELECT * FROM CaseRows; DROP TABLE CaseRows;
+CREATE TEMP TABLE CaseRows AS SELECT * FROM PrBlenderCapacityLimit WHERE CaseID = 1;
+UPDATE CaseRows SET CaseID = 2, Activity = Activity * 1.1; INSERT INTO PrBlenderCapacityLimit SELECT * FROM CaseRows; DROP TABLE CaseRows;
+CREATE TEMP TABLE CaseRows AS SELECT * FROM PrBlenderBlendQuantity WHERE CaseID = 1;
+UPDATE CaseRows SET CaseID = 2, Activity = Activity * 1.1; INSERT INTO PrBlenderBlendQuantity SELECT * FROM CaseRows; DROP TABLE CaseRows;
+CREATE TEMP TABLE CaseRows AS SELECT * FROM PrPumpCapacityLimit WHERE CaseID = 1;
+UPDATE CaseRows SET CaseID = 2, Activity = Activity * 1.1; INSERT INTO PrPumpCapacityLimit SELECT * FROM CaseRows; DROP TABLE CaseRows;
+CREATE TEMP TABLE CaseRows AS SELECT * FROM PrRecursionLog WHERE CaseID = 1;
+UPDATE CaseRows SET CaseID = 2; INSERT INTO PrRecursionLog SELECT * FROM CaseRows; DROP TABLE CaseRows;
+CREATE TEMP TABLE CaseRows AS SELECT * FROM PrRecursionLogModel WHERE CaseID = 1;
+UPDATE CaseRows SET CaseID = 2; INSERT INTO PrRecursionLogModel SELECT * FROM CaseRows; DROP TABLE CaseRows;
+CREATE TEMP TABLE CaseRows AS SELECT * FROM PrGeneralRecursion WHERE CaseID = 1;
+UPDATE CaseRows SET CaseID = 2; INSERT INTO PrGeneralRecursion SELECT * FROM CaseRows; DROP TABLE CaseRows;
