@@ -71,7 +71,7 @@ namespace PimsReporting
     /// <summary>The basis of a specification blend; only exact-amount blends are reported.</summary>
     public enum SpecBlend
     {
-        ExactAmount = 0,
+        ExactAmount = 2,
     }
 
     /// <summary>The slots of SpecificationBlendDataSrc's data source references.</summary>
