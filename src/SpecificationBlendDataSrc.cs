@@ -504,7 +504,7 @@ namespace PimsReporting
                     // Each across section comes in a Rate and a PeriodTotal form that share one
                     // builder and differ only in the AcrossReportType passed.
                     if (sectionName == "SpecificationBlend-Rate")
-                        return GetAcrossSpecificationBlendTables(pimsReport, pimsReport.ModelID, AcrossReportType.Rate);
+                        return GetAcrossSpecificationBlendTables(pimsReport, pimsReport.ModelID, AcrossReportType.RShowBlendSpecRateReport);
                     else if (sectionName == "SpecificationBlend-PeriodTotal")
                         return GetAcrossSpecificationBlendTables(pimsReport, pimsReport.ModelID, AcrossReportType.PeriodTotal);
                     else if (sectionName == "SpecificationGroup-Rate")
