@@ -213,6 +213,155 @@ VALUES (1, 1, 1, 1, 1, 'HDSFEED', 'HDSH2', 0.0185, 0.0170), (1, 1, 1, 1, 2, 'CDU
        (1, 1, 1, 2, 1, 'HDSFEED', 'HDSH2', 0.0188, 0.0170), (1, 1, 1, 2, 2, 'CDUFEED', 'CDUFUEL', 0.0209, 0.0200),
        (1, 1, 1, 3, 1, 'HDSFEED', 'HDSH2', 0.0181, 0.0170), (1, 1, 1, 3, 2, 'CDUFEED', 'CDUFUEL', 0.0215, 0.0200);
 
+-- Blends
+-- Specification blends DSL and FO (BlendTypeID 2), formula blends CUT and FLX (BlendTypeID 1); the
+-- components are new streams 50-61. Quantities are per day, in thousands; FO takes CUT and FLX.
+INSERT INTO PrStream (SolutionID, CaseID, NodeID, StreamID, Tag, ReportTag, Description, DomainTag,
+    DummyFlag, ReportOrder, GlobalReportOrder, UserDefinedReportOrder, LiquidConversion)
+VALUES (1, 1, 1, 50, 'SRD', 'SRD', 'Straight-run diesel', 'SRD', 0, 50, 50, 50, 6.29),
+       (1, 1, 1, 51, 'HDD', 'HDD', 'Hydrotreated diesel', 'HDD', 0, 51, 51, 51, 6.29),
+       (1, 1, 1, 52, 'KER', 'KER', 'Kerosene', 'KER', 0, 52, 52, 52, 6.29),
+       (1, 1, 1, 53, 'LCO', 'LCO', 'Light cycle oil', 'LCO', 0, 53, 53, 53, 6.29),
+       (1, 1, 1, 54, 'RES', 'RES', 'Atmospheric residue', 'RES', 0, 54, 54, 54, 6.29),
+       (1, 1, 1, 60, 'CUT', 'CUT', 'Cutter stock', 'CUT', 0, 60, 60, 60, 6.29),
+       (1, 1, 1, 61, 'FLX', 'FLX', 'Flux oil', 'FLX', 0, 61, 61, 61, 6.29);
+INSERT INTO PrQuality (SolutionID, CaseID, ModelID, QualityID, ReportTag, Description, ReportOrder, VWBasisID)
+VALUES (1, 1, 1, 1, 'SPG', 'Specific gravity', 1, 1),
+       (1, 1, 1, 2, 'SUL', 'Sulfur, wt%', 2, 0),
+       (1, 1, 1, 3, 'CET', 'Cetane index', 3, 1),
+       (1, 1, 1, 4, 'VIS', 'Viscosity at 50 C, cSt', 4, 1),
+       (1, 1, 1, 5, 'PPT', 'Pour point, deg C', 5, 1),
+       (1, 1, 1, 6, 'CTI', 'Cetane improver, vol fraction', 6, 1),
+       (1, 1, 1, 7, 'PPD', 'Pour point depressant, vol fraction', 7, 1);
+INSERT INTO PrBlend (SolutionID, CaseID, NodeID, BlendID, BlendTypeID, ReportOrder)
+VALUES (1, 1, 1, 4, 2, 1), (1, 1, 1, 5, 2, 2), (1, 1, 1, 60, 1, 3), (1, 1, 1, 61, 1, 4);
+INSERT INTO PrBlendQuantity (SolutionID, CaseID, NodeID, PeriodID, BlendID, VolActivity, WgtActivity)
+VALUES (1, 1, 1, 1, 4, 70.0, 9.2991), (1, 1, 1, 2, 4, 75.0, 9.9618), (1, 1, 1, 3, 4, 66.0, 8.7677),
+       (1, 1, 1, 1, 5, 40.0, 6.15), (1, 1, 1, 2, 5, 42.0, 6.4547), (1, 1, 1, 3, 5, 35.0, 5.3813),
+       (1, 1, 1, 1, 60, 4.0, 0.5584), (1, 1, 1, 2, 60, 4.5, 0.6282), (1, 1, 1, 3, 60, 3.5, 0.4886),
+       (1, 1, 1, 1, 61, 3.0, 0.4233), (1, 1, 1, 2, 61, 3.0, 0.4233), (1, 1, 1, 3, 61, 2.625, 0.3704);
+-- LCO (53) is offered to DSL but not used: it is listed under Component Excluded.
+INSERT INTO PrBlendRecipe (SolutionID, CaseID, NodeID, PeriodID, BlendID, StreamID, VolActivity, WgtActivity,
+    VolMarginalValue)
+VALUES (1, 1, 1, 1, 4, 50, 28.0, 3.7619, 0.0), (1, 1, 1, 1, 4, 51, 35.0, 4.6468, 0.0), (1, 1, 1, 1, 4, 52, 7.0, 0.8904, 0.0),
+       (1, 1, 1, 1, 4, 53, 0.0, 0.0, -72.85), (1, 1, 1, 2, 4, 50, 29.0, 3.8963, 0.0), (1, 1, 1, 2, 4, 51, 38.5, 5.1115, 0.0),
+       (1, 1, 1, 2, 4, 52, 7.5, 0.954, 0.0), (1, 1, 1, 2, 4, 53, 0.0, 0.0, -61.32), (1, 1, 1, 3, 4, 50, 26.4, 3.547, 0.0),
+       (1, 1, 1, 3, 4, 51, 33.0, 4.3812, 0.0), (1, 1, 1, 3, 4, 52, 6.6, 0.8395, 0.0), (1, 1, 1, 3, 4, 53, 0.0, 0.0, -70.06),
+       (1, 1, 1, 1, 5, 54, 33.0, 5.1683, 0.0), (1, 1, 1, 1, 5, 60, 4.0, 0.5584, 0.0), (1, 1, 1, 1, 5, 61, 3.0, 0.4233, 0.0),
+       (1, 1, 1, 2, 5, 54, 34.5, 5.4032, 0.0), (1, 1, 1, 2, 5, 60, 4.5, 0.6282, 0.0), (1, 1, 1, 2, 5, 61, 3.0, 0.4233, 0.0),
+       (1, 1, 1, 3, 5, 54, 28.875, 4.5223, 0.0), (1, 1, 1, 3, 5, 60, 3.5, 0.4886, 0.0), (1, 1, 1, 3, 5, 61, 2.625, 0.3704, 0.0),
+       (1, 1, 1, 1, 60, 52, 1.6, 0.2035, 0.0), (1, 1, 1, 1, 60, 53, 2.4, 0.3549, 0.0), (1, 1, 1, 2, 60, 52, 1.8, 0.229, 0.0),
+       (1, 1, 1, 2, 60, 53, 2.7, 0.3992, 0.0), (1, 1, 1, 3, 60, 52, 1.4, 0.1781, 0.0), (1, 1, 1, 3, 60, 53, 2.1, 0.3105, 0.0),
+       (1, 1, 1, 1, 61, 50, 1.5, 0.2015, 0.0), (1, 1, 1, 1, 61, 53, 1.5, 0.2218, 0.0), (1, 1, 1, 2, 61, 50, 1.5, 0.2015, 0.0),
+       (1, 1, 1, 2, 61, 53, 1.5, 0.2218, 0.0), (1, 1, 1, 3, 61, 50, 1.3125, 0.1763, 0.0), (1, 1, 1, 3, 61, 53, 1.3125, 0.1941, 0.0);
+-- Qualities: OriginID 0 is a bounded quality; a binding one has a marginal value (P1 and P3). FO pour
+-- point has OriginID 1 (from a blend index).
+INSERT INTO PrBlendQuality (SolutionID, CaseID, NodeID, PeriodID, BlendID, QualityID, BlendValue, Value,
+    InitialValue, MinValue, MaxValue, MarginalValue, OriginID, ReportOrder)
+VALUES (1, 1, 1, 1, 4, 1, 0.8355, 0.8355, 0.8355, 0.82, 0.86, 0.0, 0, 1),
+       (1, 1, 1, 1, 4, 2, 0.05, 0.05, 0.05, NULL, 0.05, 812.5, 0, 2),
+       (1, 1, 1, 1, 4, 3, 51.0, 51.0, 51.0, 51.0, NULL, -35.2, 0, 3),
+       (1, 1, 1, 1, 4, 4, 2.7436, 2.7436, 2.7436, 2.0, 4.5, 0.0, 0, 4),
+       (1, 1, 1, 1, 4, 5, -11.4, -11.4, -11.4, NULL, -6.0, 0.0, 0, 5),
+       (1, 1, 1, 1, 4, 6, 0.0005, 0.0005, 0.0005, NULL, 0.001, 0.0, 0, 6),
+       (1, 1, 1, 2, 4, 1, 0.8354, 0.8354, 0.8354, 0.82, 0.86, 0.0, 0, 1),
+       (1, 1, 1, 2, 4, 2, 0.0488, 0.0488, 0.0488, NULL, 0.05, 0.0, 0, 2),
+       (1, 1, 1, 2, 4, 3, 51.04, 51.04, 51.04, 51.0, NULL, 0.0, 0, 3),
+       (1, 1, 1, 2, 4, 4, 2.7401, 2.7401, 2.7401, 2.0, 4.5, 0.0, 0, 4),
+       (1, 1, 1, 2, 4, 5, -11.44, -11.44, -11.44, NULL, -6.0, 0.0, 0, 5),
+       (1, 1, 1, 2, 4, 6, 0.0005, 0.0005, 0.0005, NULL, 0.001, 0.0, 0, 6),
+       (1, 1, 1, 3, 4, 1, 0.8355, 0.8355, 0.8355, 0.82, 0.86, 0.0, 0, 1),
+       (1, 1, 1, 3, 4, 2, 0.05, 0.05, 0.05, NULL, 0.05, 812.5, 0, 2),
+       (1, 1, 1, 3, 4, 3, 51.0, 51.0, 51.0, 51.0, NULL, -35.2, 0, 3),
+       (1, 1, 1, 3, 4, 4, 2.7436, 2.7436, 2.7436, 2.0, 4.5, 0.0, 0, 4),
+       (1, 1, 1, 3, 4, 5, -11.4, -11.4, -11.4, NULL, -6.0, 0.0, 0, 5),
+       (1, 1, 1, 3, 4, 6, 0.0005, 0.0005, 0.0005, NULL, 0.001, 0.0, 0, 6),
+       (1, 1, 1, 1, 5, 1, 0.967, 0.967, 0.967, NULL, 0.991, 0.0, 0, 1),
+       (1, 1, 1, 1, 5, 2, 1.2, 1.2, 1.2, NULL, 1.2, 18.4, 0, 2),
+       (1, 1, 1, 1, 5, 4, 180.0, 180.0, 180.0, NULL, 180.0, 0.052, 0, 4),
+       (1, 1, 1, 1, 5, 5, 12.5325, 12.5325, 12.5325, NULL, 24.0, 0.0, 1, 5),
+       (1, 1, 1, 1, 5, 7, 0.0002, 0.0002, 0.0002, NULL, 0.0005, 0.0, 0, 7),
+       (1, 1, 1, 2, 5, 1, 0.9666, 0.9666, 0.9666, NULL, 0.991, 0.0, 0, 1),
+       (1, 1, 1, 2, 5, 2, 1.1967, 1.1967, 1.1967, NULL, 1.2, 0.0, 0, 2),
+       (1, 1, 1, 2, 5, 4, 172.6726, 172.6726, 172.6726, NULL, 180.0, 0.0, 0, 4),
+       (1, 1, 1, 2, 5, 5, 12.3429, 12.3429, 12.3429, NULL, 24.0, 0.0, 1, 5),
+       (1, 1, 1, 2, 5, 7, 0.0002, 0.0002, 0.0002, NULL, 0.0005, 0.0, 0, 7),
+       (1, 1, 1, 3, 5, 1, 0.967, 0.967, 0.967, NULL, 0.991, 0.0, 0, 1),
+       (1, 1, 1, 3, 5, 2, 1.2, 1.2, 1.2, NULL, 1.2, 18.4, 0, 2),
+       (1, 1, 1, 3, 5, 4, 180.0, 180.0, 180.0, NULL, 180.0, 0.052, 0, 4),
+       (1, 1, 1, 3, 5, 5, 12.5325, 12.5325, 12.5325, NULL, 24.0, 0.0, 1, 5),
+       (1, 1, 1, 3, 5, 7, 0.0002, 0.0002, 0.0002, NULL, 0.0005, 0.0, 0, 7);
+-- Component qualities, the same in each period of case 1.
+CREATE TEMP TABLE BlendStreamQuality (StreamID INT, QualityID INT, Value DOUBLE);
+INSERT INTO BlendStreamQuality (StreamID, QualityID, Value)
+VALUES (50, 1, 0.845), (50, 2, 0.0938), (50, 3, 50.0), (50, 4, 3.2), (50, 5, -6.0),
+       (51, 1, 0.835), (51, 2, 0.005), (51, 3, 53.0), (51, 4, 2.9), (51, 5, -9.0),
+       (52, 1, 0.8), (52, 2, 0.1), (52, 3, 45.0), (52, 4, 1.3), (52, 5, -45.0),
+       (53, 1, 0.93), (53, 2, 0.4), (53, 3, 25.0), (53, 4, 2.6), (53, 5, -3.0),
+       (54, 1, 0.985), (54, 2, 1.3759), (54, 4, 1334.3), (54, 5, 18.0), (60, 1, 0.878),
+       (60, 2, 0.2907), (60, 4, 1.92), (60, 5, -19.8), (61, 1, 0.8875), (61, 2, 0.2542),
+       (61, 4, 2.88), (61, 5, -4.5);
+INSERT INTO PrStreamQuality (SolutionID, CaseID, NodeID, PeriodID, StreamID, QualityID, Value, InitialValue, OriginID)
+SELECT p.SolutionID, p.CaseID, 1, p.PeriodID, q.StreamID, q.QualityID, q.Value, NULL, 0
+FROM PrPeriod p, BlendStreamQuality q WHERE p.SolutionID = 1 AND p.CaseID = 1;
+DROP TABLE BlendStreamQuality;
+INSERT INTO PrBlendTarget (SolutionID, CaseID, ModelID, BlendID, StreamID, Value)
+VALUES (1, 1, 1, 4, 50, 0.4), (1, 1, 1, 4, 51, 0.5), (1, 1, 1, 4, 52, 0.1),
+       (1, 1, 1, 5, 54, 0.82), (1, 1, 1, 5, 60, 0.1), (1, 1, 1, 5, 61, 0.08);
+INSERT INTO PrBonusInteraction (SolutionID, CaseID, NodeID, PeriodID, BlendID, QualityID, StreamID, Activity,
+    InteractionTypeID)
+VALUES (1, 1, 1, 1, 4, 3, 51, 0.8, 1), (1, 1, 1, 1, 5, 4, 60, 0.15, 2),
+       (1, 1, 1, 2, 4, 3, 51, 0.8, 1), (1, 1, 1, 2, 5, 4, 60, 0.15, 2),
+       (1, 1, 1, 3, 4, 3, 51, 0.8, 1), (1, 1, 1, 3, 5, 4, 60, 0.15, 2);
+-- Additives: utilities whose tags are the blend qualities CTI and PPD.
+INSERT INTO PrUtility (SolutionID, CaseID, ModelID, UtilityID, Tag, Description, ReportOrder)
+VALUES (1, 1, 1, 50, 'CTI', 'Cetane improver', 50), (1, 1, 1, 51, 'PPD', 'Pour point depressant', 51);
+INSERT INTO PrUtilityPurchase (SolutionID, CaseID, NodeID, PeriodID, UtilityID, Activity, Cost, MinValue,
+    MaxValue, MarginalValue, ShadowPrice, ReportGroup, ReportOrder)
+VALUES (1, 1, 1, 1, 50, 1.47, 11.5, 0, 5, 0, 11.5, 1, 50), (1, 1, 1, 1, 51, 0.336, 9.8, 0, 2, 0, 9.8, 1, 51),
+       (1, 1, 1, 2, 50, 1.575, 11.5, 0, 5, 0, 11.5, 1, 50), (1, 1, 1, 2, 51, 0.3528, 9.8, 0, 2, 0, 9.8, 1, 51),
+       (1, 1, 1, 3, 50, 1.386, 11.5, 0, 5, 0, 11.5, 1, 50), (1, 1, 1, 3, 51, 0.294, 9.8, 0, 2, 0, 9.8, 1, 51);
+INSERT INTO PrSusceptibility (SolutionID, CaseID, NodeID, PeriodID, BlendID, QualityID, UtilityID, Value,
+    InitialValue)
+VALUES (1, 1, 1, 1, 4, 3, 50, 1500.0, 1500.0), (1, 1, 1, 1, 5, 5, 51, -15000.0, -15000.0),
+       (1, 1, 1, 2, 4, 3, 50, 1500.0, 1500.0), (1, 1, 1, 2, 5, 5, 51, -15000.0, -15000.0),
+       (1, 1, 1, 3, 4, 3, 50, 1500.0, 1500.0), (1, 1, 1, 3, 5, 5, 51, -15000.0, -15000.0);
+-- Reformulation options of DSL and FO; DSL changes season in March.
+INSERT INTO PrRFGBlend (SolutionID, CaseID, BlendID, NodeID, PeriodID, RFGAreaID, RFGBlendTypeID, RFGEquationID,
+    RFGPhaseID, RFGSeasonID)
+VALUES (1, 1, 4, 1, 1, 1, 1, 1, 2, 2), (1, 1, 5, 1, 1, 2, 1, 1, 1, 2),
+       (1, 1, 4, 1, 2, 1, 1, 1, 2, 2), (1, 1, 5, 1, 2, 2, 1, 1, 1, 2),
+       (1, 1, 4, 1, 3, 1, 1, 1, 2, 1), (1, 1, 5, 1, 3, 2, 1, 1, 1, 2);
+INSERT INTO PrRFGBlendType (RFGBlendTypeID, Description) VALUES (1, 'Conventional'), (2, 'Reformulated');
+INSERT INTO PrRFGEquation (RFGEquationID, Description) VALUES (1, 'Simple model'), (2, 'Complex model');
+INSERT INTO PrRFGArea (RFGAreaID, Description) VALUES (1, 'Northern area'), (2, 'Southern area');
+INSERT INTO PrRFGPhase (RFGPhaseID, Description) VALUES (1, 'Phase I'), (2, 'Phase II');
+INSERT INTO PrRFGSeason (RFGSeasonID, Description) VALUES (1, 'Summer'), (2, 'Winter');
+-- Specification groups of blends: SULPL (DSL and FO) and CUTPL (CUT and FLX).
+INSERT INTO PrGroup (SolutionID, CaseID, NodeID, GroupID, GroupNumber, ReportTag, Tag, Description)
+VALUES (1, 1, 1, 50, 50, 'SULPL', 'SULPL', 'Sulfur pool'),
+       (1, 1, 1, 51, 51, 'CUTPL', 'CUTPL', 'Cutter pool');
+INSERT INTO PrGroupMember (SolutionID, CaseID, GroupNodeID, GroupID, GroupPeriodID, MemberNodeID, MemberID,
+    MemberPeriodID, MarketID)
+VALUES (1, 1, 1, 50, 1, 1, 4, 1, 0), (1, 1, 1, 50, 1, 1, 5, 1, 0), (1, 1, 1, 50, 2, 1, 4, 2, 0),
+       (1, 1, 1, 50, 2, 1, 5, 2, 0), (1, 1, 1, 50, 3, 1, 4, 3, 0), (1, 1, 1, 50, 3, 1, 5, 3, 0),
+       (1, 1, 1, 51, 1, 1, 60, 1, 0), (1, 1, 1, 51, 1, 1, 61, 1, 0), (1, 1, 1, 51, 2, 1, 60, 2, 0),
+       (1, 1, 1, 51, 2, 1, 61, 2, 0), (1, 1, 1, 51, 3, 1, 60, 3, 0), (1, 1, 1, 51, 3, 1, 61, 3, 0);
+INSERT INTO PrGroupQuality (SolutionID, CaseID, NodeID, PeriodID, GroupID, QualityID, Value, MinValue, MaxValue,
+    MarginalValue)
+VALUES (1, 1, 1, 1, 50, 2, 0.5078, NULL, 0.5078, 6.75),
+       (1, 1, 1, 1, 50, 1, 0.8833, NULL, NULL, 0.0),
+       (1, 1, 1, 1, 51, 4, 2.2681, 2.0, 3.0, 0.0),
+       (1, 1, 1, 1, 51, 1, 0.8821, NULL, 0.9, 0.0),
+       (1, 1, 1, 2, 50, 2, 0.5001, NULL, 0.5078, 0.0),
+       (1, 1, 1, 2, 50, 1, 0.8825, NULL, NULL, 0.0),
+       (1, 1, 1, 2, 51, 4, 2.2425, 2.0, 3.0, 0.0),
+       (1, 1, 1, 2, 51, 1, 0.8818, NULL, 0.9, 0.0),
+       (1, 1, 1, 3, 50, 2, 0.4874, NULL, 0.5078, 0.0),
+       (1, 1, 1, 3, 50, 1, 0.8811, NULL, NULL, 0.0),
+       (1, 1, 1, 3, 51, 4, 2.2681, 2.0, 3.0, 0.0),
+       (1, 1, 1, 3, 51, 1, 0.8821, NULL, 0.9, 0.0);
+
 -- Settings: one row for each keyword, solution, case and model.
 CREATE TEMP TABLE SampleSetting (SettingTypeID INT, Keyword VARCHAR(255), DataTypeID SMALLINT,
     TextValue VARCHAR(255), IntegerValue INT, DoubleValue DOUBLE);
@@ -300,3 +449,30 @@ CREATE TEMP TABLE CaseRows AS SELECT * FROM PrRecursionLogModel WHERE CaseID = 1
 UPDATE CaseRows SET CaseID = 2; INSERT INTO PrRecursionLogModel SELECT * FROM CaseRows; DROP TABLE CaseRows;
 CREATE TEMP TABLE CaseRows AS SELECT * FROM PrGeneralRecursion WHERE CaseID = 1;
 UPDATE CaseRows SET CaseID = 2; INSERT INTO PrGeneralRecursion SELECT * FROM CaseRows; DROP TABLE CaseRows;
+-- Blends: the blend rows of case 1, with the blended amounts up ten percent.
+CREATE TEMP TABLE CaseRows AS SELECT * FROM PrQuality WHERE CaseID = 1;
+UPDATE CaseRows SET CaseID = 2; INSERT INTO PrQuality SELECT * FROM CaseRows; DROP TABLE CaseRows;
+CREATE TEMP TABLE CaseRows AS SELECT * FROM PrBlend WHERE CaseID = 1;
+UPDATE CaseRows SET CaseID = 2; INSERT INTO PrBlend SELECT * FROM CaseRows; DROP TABLE CaseRows;
+CREATE TEMP TABLE CaseRows AS SELECT * FROM PrBlendQuantity WHERE CaseID = 1;
+UPDATE CaseRows SET CaseID = 2, VolActivity = VolActivity * 1.1, WgtActivity = WgtActivity * 1.1; INSERT INTO PrBlendQuantity SELECT * FROM CaseRows; DROP TABLE CaseRows;
+CREATE TEMP TABLE CaseRows AS SELECT * FROM PrBlendRecipe WHERE CaseID = 1;
+UPDATE CaseRows SET CaseID = 2, VolActivity = VolActivity * 1.1, WgtActivity = WgtActivity * 1.1; INSERT INTO PrBlendRecipe SELECT * FROM CaseRows; DROP TABLE CaseRows;
+CREATE TEMP TABLE CaseRows AS SELECT * FROM PrBlendQuality WHERE CaseID = 1;
+UPDATE CaseRows SET CaseID = 2; INSERT INTO PrBlendQuality SELECT * FROM CaseRows; DROP TABLE CaseRows;
+CREATE TEMP TABLE CaseRows AS SELECT * FROM PrBlendTarget WHERE CaseID = 1;
+UPDATE CaseRows SET CaseID = 2; INSERT INTO PrBlendTarget SELECT * FROM CaseRows; DROP TABLE CaseRows;
+CREATE TEMP TABLE CaseRows AS SELECT * FROM PrBonusInteraction WHERE CaseID = 1;
+UPDATE CaseRows SET CaseID = 2; INSERT INTO PrBonusInteraction SELECT * FROM CaseRows; DROP TABLE CaseRows;
+CREATE TEMP TABLE CaseRows AS SELECT * FROM PrSusceptibility WHERE CaseID = 1;
+UPDATE CaseRows SET CaseID = 2; INSERT INTO PrSusceptibility SELECT * FROM CaseRows; DROP TABLE CaseRows;
+CREATE TEMP TABLE CaseRows AS SELECT * FROM PrRFGBlend WHERE CaseID = 1;
+UPDATE CaseRows SET CaseID = 2; INSERT INTO PrRFGBlend SELECT * FROM CaseRows; DROP TABLE CaseRows;
+CREATE TEMP TABLE CaseRows AS SELECT * FROM PrStreamQuality WHERE CaseID = 1 AND SolutionID = 1 AND StreamID BETWEEN 50 AND 69;
+UPDATE CaseRows SET CaseID = 2; INSERT INTO PrStreamQuality SELECT * FROM CaseRows; DROP TABLE CaseRows;
+CREATE TEMP TABLE CaseRows AS SELECT * FROM PrGroup WHERE CaseID = 1 AND SolutionID = 1 AND GroupID IN (50, 51);
+UPDATE CaseRows SET CaseID = 2; INSERT INTO PrGroup SELECT * FROM CaseRows; DROP TABLE CaseRows;
+CREATE TEMP TABLE CaseRows AS SELECT * FROM PrGroupMember WHERE CaseID = 1 AND SolutionID = 1 AND GroupID IN (50, 51);
+UPDATE CaseRows SET CaseID = 2; INSERT INTO PrGroupMember SELECT * FROM CaseRows; DROP TABLE CaseRows;
+CREATE TEMP TABLE CaseRows AS SELECT * FROM PrGroupQuality WHERE CaseID = 1;
+UPDATE CaseRows SET CaseID = 2; INSERT INTO PrGroupQuality SELECT * FROM CaseRows; DROP TABLE CaseRows;
