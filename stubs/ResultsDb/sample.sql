@@ -26,8 +26,8 @@ INSERT INTO PrDepot (SolutionID, DepotID, Tag, Description) VALUES (2, 20, 'DEPO
 
 INSERT INTO PrCase (SolutionID, CaseID, Description, ObjectiveFunction, SolutionStatus, Passes,
     PropOutofTolerance, DistrOutofTolerance, OptimizerVersion, NOTE01, NOTE02, LimitedByMinMax)
-VALUES (1, 1, 'Base plan', 1523.75, 1, 6, 0, 0, '14.05', 'Crude slate as contracted', NULL, 0),
-       (1, 2, 'High diesel demand', 1688.20, 1, 7, 0, 0, '14.05', 'Diesel demand up ten percent', 'Brent limited', 0),
+VALUES (1, 1, 'Base plan', 17123.10, 1, 6, 0, 0, '14.05', 'Crude slate as contracted', 'Fuel oil and naphtha balances relaxed by penalties', 0),
+       (1, 2, 'High diesel demand', 18835.41, 1, 7, 0, 0, '14.05', 'Diesel demand up ten percent', 'Brent limited', 0),
        (2, 1, 'Base plan', 2410.50, 1, 8, 0, 0, '14.05', 'Both plants running', NULL, 0),
        (2, 2, 'North turnaround', 2105.10, 1, 9, 0, 0, '14.05', 'North crude unit at half rate', NULL, 0);
 
@@ -87,10 +87,19 @@ VALUES (1, 1, 1, 1, 3, 0, 30.0, 58.20, 58.20, 0, 60, 0, 'Naphtha', 1, 3, 1),
        (2, 1, 11, 1, 3, 1, 25.0, 58.20, 58.20, 0, 40, 0, 'Naphtha', 1, 3, 1),
        (2, 1, 12, 1, 3, 2, 18.0, 58.40, 58.40, 0, 40, 0, 'Naphtha', 1, 3, 1);
 
+-- Material balance rows: Activity is the row's imbalance (0 when balanced), MarginalValue the
+-- stream's value; OutofBalanceFlag 1 marks a stream left out of balance.
 INSERT INTO PrMaterialBalance (SolutionID, CaseID, ModelID, PeriodID, StreamID, Activity, Slack,
     MarginalValue, VWBasisID, VWBasisConverted, OutofBalanceFlag)
-VALUES (1, 1, 1, 1, 1, 100.0, 0, 62.50, 1, 0, 0), (1, 1, 1, 1, 3, 30.0, 0, 58.20, 1, 0, 0),
-       (1, 1, 1, 1, 4, 70.0, 0, 78.40, 1, 0, 0), (1, 1, 1, 1, 5, 40.0, 0, 48.00, 1, 0, 0),
+VALUES (1, 1, 1, 1, 1, 0, 0, 62.50, 1, 0, 0), (1, 1, 1, 1, 2, 0, 0, 67.35, 1, 0, 0),
+       (1, 1, 1, 1, 3, 0, 0, 58.20, 1, 0, 0), (1, 1, 1, 1, 4, 0, 0, 78.40, 1, 0, 0),
+       (1, 1, 1, 1, 5, 0.35, -0.35, 48.00, 1, 0, 1),
+       (1, 1, 1, 2, 1, 0, 0, 63.00, 1, 0, 0), (1, 1, 1, 2, 2, 0, 0, 67.50, 1, 0, 0),
+       (1, 1, 1, 2, 3, 0, 0, 58.60, 1, 0, 0), (1, 1, 1, 2, 4, 0, 0, 79.10, 1, 0, 0),
+       (1, 1, 1, 2, 5, 0, 0, 48.30, 1, 0, 0),
+       (1, 1, 1, 3, 1, 0, 0, 61.75, 1, 0, 0), (1, 1, 1, 3, 2, 0, 0, 65.90, 1, 0, 0),
+       (1, 1, 1, 3, 3, -0.12, 0.12, 57.90, 1, 0, 1), (1, 1, 1, 3, 4, 0, 0, 77.80, 1, 0, 0),
+       (1, 1, 1, 3, 5, 0, 0, 47.60, 1, 0, 0),
        (2, 1, 11, 1, 1, 80.0, 0, 62.50, 1, 0, 0), (2, 1, 12, 1, 1, 60.0, 0, 62.80, 1, 0, 0);
 
 -- Process units and what they take in (FeedFlag 1) and give out.
@@ -132,16 +141,22 @@ VALUES (1, 1, 1, 1, 1, 140.0, 50, 150, 0), (1, 1, 1, 2, 1, 150.0, 50, 150, 2.75)
        (1, 1, 1, 1, 2, 70.0, 0, 90, 0), (1, 1, 1, 2, 2, 75.0, 0, 90, 0), (1, 1, 1, 3, 2, 66.0, 0, 90, 0),
        (2, 1, 11, 1, 1, 80.0, 40, 120, 0), (2, 1, 12, 1, 1, 60.0, 30, 90, 0);
 
+-- Economic summary lines of a plant (EconomicSummaryDataSrc.CreateEconomicSumList): 8 sales and
+-- 7 purchases make the Gross Margin; 9 utility purchases and the fixed costs make the Net Operating
+-- Margin; 17 penalties joins 9 in the Net Variable Margin, which is the objective. Activity is
+-- signed (costs negative) in thousands of money a day; the Obj Fn sums them times the period days.
 INSERT INTO PrEconomicSummaryType (EconomicSummaryTypeID, Description)
-VALUES (1, 'Purchases'), (2, 'Sales'), (3, 'Utilities'), (4, 'Objective function');
+VALUES (7, 'Raw Material Purchases'), (8, 'Product Sales'), (9, 'Utility Purchases'), (17, 'Penalty Costs');
 
 INSERT INTO PrEconomicSummary (SolutionID, CaseID, ModelID, PeriodID, EconomicSummaryTypeID, Activity)
-VALUES (1, 1, 1, 1, 1, 8894.0), (1, 1, 1, 1, 2, 9154.0), (1, 1, 1, 1, 3, 96.0), (1, 1, 1, 1, 4, 164.0),
-       (1, 1, 1, 2, 1, 9586.0), (1, 1, 1, 2, 2, 9993.0), (1, 1, 1, 2, 3, 104.0), (1, 1, 1, 2, 4, 303.0),
-       (2, 1, 11, 1, 1, 5000.0), (2, 1, 11, 1, 2, 5375.0), (2, 1, 12, 1, 1, 3768.0), (2, 1, 12, 1, 2, 4050.0);
+VALUES (1, 1, 1, 1, 8, 9154.0), (1, 1, 1, 1, 7, -8894.0), (1, 1, 1, 1, 9, -96.0), (1, 1, 1, 1, 17, -3.0),
+       (1, 1, 1, 2, 8, 9894.9), (1, 1, 1, 2, 7, -9586.0), (1, 1, 1, 2, 9, -104.0), (1, 1, 1, 2, 17, -4.0),
+       (1, 1, 1, 3, 8, 8508.85), (1, 1, 1, 3, 7, -8205.7), (1, 1, 1, 3, 9, -92.0), (1, 1, 1, 3, 17, -1.25),
+       (2, 1, 11, 1, 7, -5000.0), (2, 1, 11, 1, 8, 5375.0), (2, 1, 12, 1, 7, -3768.0), (2, 1, 12, 1, 8, 4050.0);
 
+-- Fixed costs are in money a day (not thousands): the reports scale them by MSCALE only.
 INSERT INTO PrFixedCost (SolutionID, CaseID, ModelID, SequenceID, Description, Value)
-VALUES (1, 1, 1, 1, 'Labour', 120.0), (1, 1, 1, 2, 'Maintenance', 80.0), (2, 1, 11, 1, 'Labour', 90.0);
+VALUES (1, 1, 1, 1, 'Labour', 60000.0), (1, 1, 1, 2, 'Maintenance', 40000.0), (2, 1, 11, 1, 'Labour', 90.0);
 
 INSERT INTO PrInventory (SolutionID, CaseID, NodeID, PeriodID, StreamID, Opening, Closing, Target,
     MinValue, MaxValue, MarginalValue, ReportOrder, VWBasisID)
@@ -362,6 +377,30 @@ VALUES (1, 1, 1, 1, 50, 2, 0.5078, NULL, 0.5078, 6.75),
        (1, 1, 1, 3, 51, 4, 2.2681, 2.0, 3.0, 0.0),
        (1, 1, 1, 3, 51, 1, 0.8821, NULL, 0.9, 0.0);
 
+
+-- Economics, penalties, bounds, balance and the banner
+INSERT INTO PrPenaltyType (PenaltyTypeID, Description, Tag1, Tag2)
+VALUES (1, 'Material balance', 'Stream', 'Description'), (2, 'Capacity', 'Capacity', 'Description'),
+       (8, 'Target blending', 'Blend', 'Quality');
+
+INSERT INTO PrPenalty (SolutionID, CaseID, ModelID, PeriodID, PenaltyTypeID, Activity, Tag1, Tag2)
+VALUES (1, 1, 1, 1, 1, 2.40, 'FO', 'Fuel oil'), (1, 1, 1, 1, 1, 0.60, 'NAP', 'Naphtha'),
+       (1, 1, 1, 2, 2, 3.10, 'CCDU', 'Crude unit'), (1, 1, 1, 2, 2, 0.90, 'CHDS', 'HDS unit'),
+       (1, 1, 1, 3, 1, 1.25, 'NAP', 'Naphtha');
+
+INSERT INTO PrBound (SolutionID, CaseID, ModelID, PeriodID, SequenceID, LPColumnName, Description,
+    Activity, MinValue, MaxValue, MarginalValue)
+VALUES (1, 1, 1, 1, 1, 'SCDUANS1', 'CDU on ANS crude', 100.0, 0, 120, 0),
+       (1, 1, 1, 2, 1, 'SCDUANS2', 'CDU on ANS crude', 110.0, 0, 120, 0),
+       (1, 1, 1, 3, 1, 'SCDUANS3', 'CDU on ANS crude', 95.0, 0, 120, 0),
+       (1, 1, 1, 1, 2, 'SHDSDSL1', 'HDS on diesel', 70.0, 60, 75, 0),
+       (1, 1, 1, 2, 2, 'SHDSDSL2', 'HDS on diesel', 75.0, 60, 75, 1.85),
+       (1, 1, 1, 3, 2, 'SHDSDSL3', 'HDS on diesel', 66.0, 60, 75, 0);
+
+INSERT INTO PrUtilityBalance (SolutionID, CaseID, ModelID, PeriodID, UtilityID, Activity, Slack,
+    MarginalValue, VWBasisID, OutofBalanceFlag)
+VALUES (1, 1, 1, 1, 1, 0, 0, 0.08, 1, 0), (1, 1, 1, 2, 1, 0, 0, 0.08, 1, 0), (1, 1, 1, 3, 1, 0.4, -0.4, 0.08, 1, 1),
+       (1, 1, 1, 1, 2, 0, 0, 45.0, 1, 0), (1, 1, 1, 2, 2, 1.25, -1.25, 45.0, 1, 1), (1, 1, 1, 3, 2, 0, 0, 45.0, 1, 0);
 -- Settings: one row for each keyword, solution, case and model.
 CREATE TEMP TABLE SampleSetting (SettingTypeID INT, Keyword VARCHAR(255), DataTypeID SMALLINT,
     TextValue VARCHAR(255), IntegerValue INT, DoubleValue DOUBLE);
@@ -476,3 +515,9 @@ CREATE TEMP TABLE CaseRows AS SELECT * FROM PrGroupMember WHERE CaseID = 1 AND S
 UPDATE CaseRows SET CaseID = 2; INSERT INTO PrGroupMember SELECT * FROM CaseRows; DROP TABLE CaseRows;
 CREATE TEMP TABLE CaseRows AS SELECT * FROM PrGroupQuality WHERE CaseID = 1;
 UPDATE CaseRows SET CaseID = 2; INSERT INTO PrGroupQuality SELECT * FROM CaseRows; DROP TABLE CaseRows;
+CREATE TEMP TABLE CaseRows AS SELECT * FROM PrPenalty WHERE CaseID = 1;
+UPDATE CaseRows SET CaseID = 2, Activity = Activity * 1.1; INSERT INTO PrPenalty SELECT * FROM CaseRows; DROP TABLE CaseRows;
+CREATE TEMP TABLE CaseRows AS SELECT * FROM PrBound WHERE CaseID = 1;
+UPDATE CaseRows SET CaseID = 2, Activity = Activity * 1.1; INSERT INTO PrBound SELECT * FROM CaseRows; DROP TABLE CaseRows;
+CREATE TEMP TABLE CaseRows AS SELECT * FROM PrUtilityBalance WHERE CaseID = 1;
+UPDATE CaseRows SET CaseID = 2, Activity = Activity * 1.1; INSERT INTO PrUtilityBalance SELECT * FROM CaseRows; DROP TABLE CaseRows;
