@@ -401,6 +401,57 @@ INSERT INTO PrUtilityBalance (SolutionID, CaseID, ModelID, PeriodID, UtilityID, 
     MarginalValue, VWBasisID, OutofBalanceFlag)
 VALUES (1, 1, 1, 1, 1, 0, 0, 0.08, 1, 0), (1, 1, 1, 2, 1, 0, 0, 0.08, 1, 0), (1, 1, 1, 3, 1, 0.4, -0.4, 0.08, 1, 1),
        (1, 1, 1, 1, 2, 0, 0, 45.0, 1, 0), (1, 1, 1, 2, 2, 1.25, -1.25, 45.0, 1, 1), (1, 1, 1, 3, 2, 0, 0, 45.0, 1, 0);
+
+-- Inventory and period spanning
+-- Two more tanks on GULF: kerosene (52, volume, barrels) and sulfur (weight, tons). DSL and KER form
+-- the inventory group DTK; the DSL blends of the three periods form the period-spanning group
+-- DSLQ, whose opening stock is DSL's January opening inventory (20 kbbl, 2.656 kt at 0.1328 t/bbl).
+INSERT INTO PrStream (SolutionID, CaseID, NodeID, StreamID, Tag, ReportTag, Description, DomainTag,
+    DummyFlag, ReportOrder, GlobalReportOrder, UserDefinedReportOrder, LiquidConversion)
+VALUES (1, 1, 1, 71, 'SUL', 'SUL', 'Sulfur', 'SUL', 0, 71, 71, 71, 1.0);
+
+INSERT INTO PrInventory (SolutionID, CaseID, NodeID, PeriodID, StreamID, Opening, Closing, Target,
+    MinValue, MaxValue, MarginalValue, ReportOrder, VWBasisID)
+VALUES (1, 1, 1, 1, 52, 15.0, 9.0, 12.0, 4, 25, 0, 52, 1), (1, 1, 1, 2, 52, 9.0, 12.0, 12.0, 4, 25, 0, 52, 1),
+       (1, 1, 1, 3, 52, 12.0, 10.0, 12.0, 4, 25, 0, 52, 1),
+       (1, 1, 1, 1, 71, 2.0, 2.6, 2.0, 0.5, 4, 0, 71, 0), (1, 1, 1, 2, 71, 2.6, 1.8, 2.0, 0.5, 4, 0, 71, 0),
+       (1, 1, 1, 3, 71, 1.8, 2.1, 2.0, 0.5, 4, 0, 71, 0);
+
+-- Weight per barrel of the volume streams with inventory, for each period.
+INSERT INTO PrVTW (SolutionID, CaseID, NodeID, PeriodID, StreamID, Value)
+VALUES (1, 1, 1, 1, 4, 0.1328), (1, 1, 1, 2, 4, 0.1328), (1, 1, 1, 3, 4, 0.1328),
+       (1, 1, 1, 1, 52, 0.1272), (1, 1, 1, 2, 52, 0.1272), (1, 1, 1, 3, 52, 0.1272);
+
+INSERT INTO PrGroup (SolutionID, CaseID, NodeID, GroupID, GroupNumber, Tag, ReportTag, Description)
+VALUES (1, 1, 1, 70, 70, 'DTK', 'DTK', 'Distillate tankage'),
+       (1, 1, 1, 71, 71, 'DSLQ', 'DSLQ', 'Diesel quarter pool');
+
+-- DTK holds DSL and KER in every period; DSLQ (GroupPeriodID -999, spanning) holds the DSL blend of
+-- each period.
+INSERT INTO PrGroupMember (SolutionID, CaseID, GroupNodeID, GroupID, GroupPeriodID, MemberNodeID,
+    MemberID, MemberPeriodID, MarketID)
+VALUES (1, 1, 1, 70, NULL, 1, 4, NULL, NULL), (1, 1, 1, 70, NULL, 1, 52, NULL, NULL),
+       (1, 1, 1, 71, -999, 1, 4, 1, NULL), (1, 1, 1, 71, -999, 1, 4, 2, NULL),
+       (1, 1, 1, 71, -999, 1, 4, 3, NULL);
+
+INSERT INTO PrGroupInventory (SolutionID, CaseID, NodeID, PeriodID, GroupID, Target, MinValue,
+    MaxValue, MarginalValue)
+VALUES (1, 1, 1, 1, 70, 35.0, 20, 60, 0), (1, 1, 1, 2, 70, 35.0, 20, 60, 0), (1, 1, 1, 3, 70, 35.0, 20, 60, 0);
+
+INSERT INTO PrOpenInventoryQuality (SolutionID, CaseID, NodeID, StreamID, QualityID, Value)
+VALUES (1, 1, 1, 4, 2, 0.045), (1, 1, 1, 4, 3, 51.5), (1, 1, 1, 52, 2, 0.1);
+
+INSERT INTO PrGroupPeriodSpanning (SolutionID, CaseID, NodeID, GroupID) VALUES (1, 1, 1, 71);
+
+-- PeriodID -999: the stock that enters the spanning pool (DSL opening inventory).
+INSERT INTO PrGroupInventoryQuantity (SolutionID, CaseID, NodeID, PeriodID, GroupID, VolActivity, WgtActivity)
+VALUES (1, 1, 1, -999, 71, 20.0, 2.656);
+
+-- The quarter specifications of the spanning pool (PeriodID -999).
+INSERT INTO PrGroupQuality (SolutionID, CaseID, NodeID, PeriodID, GroupID, QualityID, Value, MinValue,
+    MaxValue, MarginalValue)
+VALUES (1, 1, 1, -999, 71, 2, 0.048, NULL, 0.05, -12.0), (1, 1, 1, -999, 71, 3, 51.2, 51.0, NULL, 0);
+
 -- Settings: one row for each keyword, solution, case and model.
 CREATE TEMP TABLE SampleSetting (SettingTypeID INT, Keyword VARCHAR(255), DataTypeID SMALLINT,
     TextValue VARCHAR(255), IntegerValue INT, DoubleValue DOUBLE);
@@ -509,9 +560,9 @@ CREATE TEMP TABLE CaseRows AS SELECT * FROM PrRFGBlend WHERE CaseID = 1;
 UPDATE CaseRows SET CaseID = 2; INSERT INTO PrRFGBlend SELECT * FROM CaseRows; DROP TABLE CaseRows;
 CREATE TEMP TABLE CaseRows AS SELECT * FROM PrStreamQuality WHERE CaseID = 1 AND SolutionID = 1 AND StreamID BETWEEN 50 AND 69;
 UPDATE CaseRows SET CaseID = 2; INSERT INTO PrStreamQuality SELECT * FROM CaseRows; DROP TABLE CaseRows;
-CREATE TEMP TABLE CaseRows AS SELECT * FROM PrGroup WHERE CaseID = 1 AND SolutionID = 1 AND GroupID IN (50, 51);
+CREATE TEMP TABLE CaseRows AS SELECT * FROM PrGroup WHERE CaseID = 1;
 UPDATE CaseRows SET CaseID = 2; INSERT INTO PrGroup SELECT * FROM CaseRows; DROP TABLE CaseRows;
-CREATE TEMP TABLE CaseRows AS SELECT * FROM PrGroupMember WHERE CaseID = 1 AND SolutionID = 1 AND GroupID IN (50, 51);
+CREATE TEMP TABLE CaseRows AS SELECT * FROM PrGroupMember WHERE CaseID = 1;
 UPDATE CaseRows SET CaseID = 2; INSERT INTO PrGroupMember SELECT * FROM CaseRows; DROP TABLE CaseRows;
 CREATE TEMP TABLE CaseRows AS SELECT * FROM PrGroupQuality WHERE CaseID = 1;
 UPDATE CaseRows SET CaseID = 2; INSERT INTO PrGroupQuality SELECT * FROM CaseRows; DROP TABLE CaseRows;
@@ -521,3 +572,13 @@ CREATE TEMP TABLE CaseRows AS SELECT * FROM PrBound WHERE CaseID = 1;
 UPDATE CaseRows SET CaseID = 2, Activity = Activity * 1.1; INSERT INTO PrBound SELECT * FROM CaseRows; DROP TABLE CaseRows;
 CREATE TEMP TABLE CaseRows AS SELECT * FROM PrUtilityBalance WHERE CaseID = 1;
 UPDATE CaseRows SET CaseID = 2, Activity = Activity * 1.1; INSERT INTO PrUtilityBalance SELECT * FROM CaseRows; DROP TABLE CaseRows;
+CREATE TEMP TABLE CaseRows AS SELECT * FROM PrGroupInventory WHERE CaseID = 1;
+UPDATE CaseRows SET CaseID = 2; INSERT INTO PrGroupInventory SELECT * FROM CaseRows; DROP TABLE CaseRows;
+CREATE TEMP TABLE CaseRows AS SELECT * FROM PrOpenInventoryQuality WHERE CaseID = 1;
+UPDATE CaseRows SET CaseID = 2; INSERT INTO PrOpenInventoryQuality SELECT * FROM CaseRows; DROP TABLE CaseRows;
+CREATE TEMP TABLE CaseRows AS SELECT * FROM PrGroupPeriodSpanning WHERE CaseID = 1;
+UPDATE CaseRows SET CaseID = 2; INSERT INTO PrGroupPeriodSpanning SELECT * FROM CaseRows; DROP TABLE CaseRows;
+CREATE TEMP TABLE CaseRows AS SELECT * FROM PrGroupInventoryQuantity WHERE CaseID = 1;
+UPDATE CaseRows SET CaseID = 2; INSERT INTO PrGroupInventoryQuantity SELECT * FROM CaseRows; DROP TABLE CaseRows;
+CREATE TEMP TABLE CaseRows AS SELECT * FROM PrVTW WHERE CaseID = 1;
+UPDATE CaseRows SET CaseID = 2; INSERT INTO PrVTW SELECT * FROM CaseRows; DROP TABLE CaseRows;
