@@ -3189,6 +3189,7 @@ namespace PimsReporting
 							else
 							{
 								totalVal = (TotalStreamValue) tempUGI.periodYieldTotalMap[periodID];
+								totalFeed = (TotalStreamValue) tempUGI.periodFeedTotalMap[periodID];
 							}
 
 							cd = row.AddCell();
