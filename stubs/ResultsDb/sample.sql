@@ -26,8 +26,8 @@ INSERT INTO PrDepot (SolutionID, DepotID, Tag, Description) VALUES (2, 20, 'DEPO
 
 INSERT INTO PrCase (SolutionID, CaseID, Description, ObjectiveFunction, SolutionStatus, Passes,
     PropOutofTolerance, DistrOutofTolerance, OptimizerVersion, NOTE01, NOTE02, LimitedByMinMax)
-VALUES (1, 1, 'Base plan', 17123.10, 1, 6, 0, 0, '14.05', 'Crude slate as contracted', 'Fuel oil and naphtha balances relaxed by penalties', 0),
-       (1, 2, 'High diesel demand', 18835.41, 1, 7, 0, 0, '14.05', 'Diesel demand up ten percent', 'Brent limited', 0),
+VALUES (1, 1, 'Base plan', 27682.48, 1, 6, 0, 0, '14.05', 'Crude slate as contracted', 'Fuel oil and naphtha balances relaxed by penalties', 0),
+       (1, 2, 'High diesel demand', 30450.73, 1, 7, 0, 0, '14.05', 'Diesel demand up ten percent', 'Brent limited', 0),
        (2, 1, 'Base plan', 2410.50, 1, 8, 0, 0, '14.05', 'Both plants running', NULL, 0),
        (2, 2, 'North turnaround', 2105.10, 1, 9, 0, 0, '14.05', 'North crude unit at half rate', NULL, 0);
 
@@ -71,15 +71,15 @@ VALUES (1, 1, 1, 1, 1, 100.0, 62.50, 0, 150, 0, 'Alaska North Slope crude', 1, 1
 
 INSERT INTO PrSale (SolutionID, CaseID, NodeID, PeriodID, StreamID, MarketID, Activity, Price, VPRICE,
     MinValue, MaxValue, MarginalValue, Description, ReportGroup, ReportOrder, VWBasisID)
-VALUES (1, 1, 1, 1, 3, 0, 30.0, 58.20, 58.20, 0, 60, 0, 'Naphtha', 1, 3, 1),
-       (1, 1, 1, 2, 3, 0, 33.0, 58.60, 58.60, 0, 60, 0, 'Naphtha', 1, 3, 1),
-       (1, 1, 1, 3, 3, 0, 29.5, 57.90, 57.90, 0, 60, 0, 'Naphtha', 1, 3, 1),
-       (1, 1, 1, 1, 4, 0, 70.0, 78.40, 78.40, 0, 80, 0, 'Diesel', 1, 4, 1),
-       (1, 1, 1, 2, 4, 0, 75.0, 79.10, 79.10, 0, 80, 0, 'Diesel', 1, 4, 1),
-       (1, 1, 1, 3, 4, 0, 66.0, 77.80, 77.80, 0, 80, 0, 'Diesel', 1, 4, 1),
-       (1, 1, 1, 1, 5, 0, 40.0, 48.00, 48.00, 0, 50, 0, 'Fuel oil', 1, 5, 1),
-       (1, 1, 1, 2, 5, 0, 42.0, 48.30, 48.30, 0, 50, 0, 'Fuel oil', 1, 5, 1),
-       (1, 1, 1, 3, 5, 0, 35.0, 47.60, 47.60, 0, 50, 0, 'Fuel oil', 1, 5, 1),
+VALUES (1, 1, 1, 1, 3, 0, 30.0, 58.20, 58.20, 0, 60, 0, 'Naphtha', 3, 3, 1),
+       (1, 1, 1, 2, 3, 0, 33.0, 58.60, 58.60, 0, 60, 0, 'Naphtha', 3, 3, 1),
+       (1, 1, 1, 3, 3, 0, 29.5, 57.90, 57.90, 0, 60, 0, 'Naphtha', 3, 3, 1),
+       (1, 1, 1, 1, 4, 0, 70.0, 78.40, 78.40, 0, 80, 0, 'Diesel', 3, 4, 1),
+       (1, 1, 1, 2, 4, 0, 75.0, 79.10, 79.10, 0, 80, 0, 'Diesel', 3, 4, 1),
+       (1, 1, 1, 3, 4, 0, 66.0, 77.80, 77.80, 0, 80, 0, 'Diesel', 3, 4, 1),
+       (1, 1, 1, 1, 5, 0, 40.0, 48.00, 48.00, 0, 50, 0, 'Fuel oil', 3, 5, 1),
+       (1, 1, 1, 2, 5, 0, 42.0, 48.30, 48.30, 0, 50, 0, 'Fuel oil', 3, 5, 1),
+       (1, 1, 1, 3, 5, 0, 35.0, 47.60, 47.60, 0, 50, 0, 'Fuel oil', 3, 5, 1),
        (2, 1, 11, 1, 4, 1, 50.0, 78.40, 78.40, 0, 70, 0, 'Diesel', 1, 4, 1),
        (2, 1, 11, 2, 4, 1, 52.0, 79.10, 79.10, 0, 70, 0, 'Diesel', 1, 4, 1),
        (2, 1, 12, 1, 4, 2, 38.0, 78.90, 78.90, 0, 50, 0, 'Diesel', 1, 4, 1),
@@ -105,17 +105,14 @@ VALUES (1, 1, 1, 1, 1, 0, 0, 62.50, 1, 0, 0), (1, 1, 1, 1, 2, 0, 0, 67.35, 1, 0,
 -- Process units and what they take in (FeedFlag 1) and give out.
 INSERT INTO PrUnit (SolutionID, CaseID, ModelID, UnitID, Tag, Description, ReportFlag, ReportOrder,
     MarginalFlag, SpecialUnitFlag, CrudeUnitFlag)
-VALUES (1, 1, 1, 1, 'CDU', 'Crude distillation', 1, 1, 0, 0, 1),
+VALUES (1, 1, 1, 1, 'CDU', 'Crude distillation', 1, 1, 1, 0, 1),
        (1, 1, 1, 2, 'HDS', 'Diesel hydrotreater', 1, 2, 0, 0, 0),
        (2, 1, 11, 1, 'CDU', 'Crude distillation', 1, 1, 0, 0, 1),
        (2, 1, 12, 1, 'CDU', 'Crude distillation', 1, 1, 0, 0, 1);
 
 INSERT INTO PrUnitOperationMaterial (SolutionID, CaseID, ModelID, PeriodID, UnitID, StreamID, Activity,
     FeedFlag, ReportOrder)
-VALUES (1, 1, 1, 1, 1, 1, 100.0, 1, 1), (1, 1, 1, 1, 1, 3, 30.0, 0, 2), (1, 1, 1, 1, 1, 4, 70.0, 0, 3),
-       (1, 1, 1, 2, 1, 1, 110.0, 1, 1), (1, 1, 1, 2, 1, 4, 75.0, 0, 3),
-       (1, 1, 1, 1, 2, 4, 70.0, 1, 1), (1, 1, 1, 2, 2, 4, 75.0, 1, 1),
-       (2, 1, 11, 1, 1, 1, 80.0, 1, 1), (2, 1, 12, 1, 1, 1, 60.0, 1, 1);
+VALUES (2, 1, 11, 1, 1, 1, 80.0, 1, 1), (2, 1, 12, 1, 1, 1, 60.0, 1, 1);
 
 INSERT INTO PrUtility (SolutionID, CaseID, ModelID, UtilityID, Tag, Description, ReportOrder)
 VALUES (1, 1, 1, 1, 'KWH', 'Electric power', 1), (1, 1, 1, 2, 'FUL', 'Fuel', 2),
@@ -123,13 +120,9 @@ VALUES (1, 1, 1, 1, 'KWH', 'Electric power', 1), (1, 1, 1, 2, 'FUL', 'Fuel', 2),
 
 INSERT INTO PrUtilityPurchase (SolutionID, CaseID, NodeID, PeriodID, UtilityID, Activity, Cost, MinValue,
     MaxValue, MarginalValue, ShadowPrice, ReportGroup, ReportOrder)
-VALUES (1, 1, 1, 1, 1, 1200.0, 0.08, 0, 5000, 0, 0.08, 1, 1), (1, 1, 1, 2, 1, 1300.0, 0.08, 0, 5000, 0, 0.08, 1, 1),
-       (1, 1, 1, 3, 1, 1150.0, 0.08, 0, 5000, 0, 0.08, 1, 1),
+VALUES (1, 1, 1, 1, 1, 1200.0, 0.08, 0, 5000, 0, 0.08, 5, 1), (1, 1, 1, 2, 1, 1300.0, 0.08, 0, 5000, 0, 0.08, 5, 1),
+       (1, 1, 1, 3, 1, 1150.0, 0.08, 0, 5000, 0, 0.08, 5, 1),
        (2, 1, 11, 1, 1, 900.0, 0.07, 0, 4000, 0, 0.07, 1, 1), (2, 1, 12, 1, 1, 700.0, 0.09, 0, 4000, 0, 0.09, 1, 1);
-
-INSERT INTO PrUnitOperationUtility (SolutionID, CaseID, ModelID, PeriodID, UnitID, UtilityID, Activity,
-    FeedFlag, ReportOrder)
-VALUES (1, 1, 1, 1, 1, 1, 800.0, 1, 1), (1, 1, 1, 1, 2, 1, 400.0, 1, 1), (1, 1, 1, 2, 1, 1, 880.0, 1, 1);
 
 INSERT INTO PrCapacity (SolutionID, CaseID, ModelID, CapacityID, Tag, Description, ReportFlag, ReportOrder)
 VALUES (1, 1, 1, 1, 'CCDU', 'Crude unit capacity', 1, 1), (1, 1, 1, 2, 'CHDS', 'Hydrotreater capacity', 1, 2),
@@ -142,16 +135,19 @@ VALUES (1, 1, 1, 1, 1, 140.0, 50, 150, 0), (1, 1, 1, 2, 1, 150.0, 50, 150, 2.75)
        (2, 1, 11, 1, 1, 80.0, 40, 120, 0), (2, 1, 12, 1, 1, 60.0, 30, 90, 0);
 
 -- Economic summary lines of a plant (EconomicSummaryDataSrc.CreateEconomicSumList): 8 sales and
--- 7 purchases make the Gross Margin; 9 utility purchases and the fixed costs make the Net Operating
--- Margin; 17 penalties joins 9 in the Net Variable Margin, which is the objective. Activity is
+-- 7 purchases make the Gross Margin; 9 utility purchases, 10 utility sales and the fixed costs make
+-- the Net Operating Margin; 17 penalties joins 9 and 10 in the Net Variable Margin, which is the
+-- objective. Activity is
 -- signed (costs negative) in thousands of money a day; the Obj Fn sums them times the period days.
 INSERT INTO PrEconomicSummaryType (EconomicSummaryTypeID, Description)
-VALUES (7, 'Raw Material Purchases'), (8, 'Product Sales'), (9, 'Utility Purchases'), (17, 'Penalty Costs');
+VALUES (7, 'Raw Material Purchases'), (8, 'Product Sales'), (9, 'Utility Purchases'), (10, 'Utility Sales'),
+       (17, 'Penalty Costs');
 
 INSERT INTO PrEconomicSummary (SolutionID, CaseID, ModelID, PeriodID, EconomicSummaryTypeID, Activity)
-VALUES (1, 1, 1, 1, 8, 9154.0), (1, 1, 1, 1, 7, -8894.0), (1, 1, 1, 1, 9, -96.0), (1, 1, 1, 1, 17, -3.0),
-       (1, 1, 1, 2, 8, 9894.9), (1, 1, 1, 2, 7, -9586.0), (1, 1, 1, 2, 9, -104.0), (1, 1, 1, 2, 17, -4.0),
-       (1, 1, 1, 3, 8, 8508.85), (1, 1, 1, 3, 7, -8205.7), (1, 1, 1, 3, 9, -92.0), (1, 1, 1, 3, 17, -1.25),
+VALUES (1, 1, 1, 1, 8, 9154.0), (1, 1, 1, 1, 7, -8894.0), (1, 1, 1, 1, 9, -140.1978), (1, 1, 1, 1, 10, 162.0),
+       (1, 1, 1, 1, 17, -3.0), (1, 1, 1, 2, 8, 9894.9), (1, 1, 1, 2, 7, -9586.0), (1, 1, 1, 2, 9, -155.56994),
+       (1, 1, 1, 2, 10, 177.5), (1, 1, 1, 2, 17, -4.0), (1, 1, 1, 3, 8, 8508.85), (1, 1, 1, 3, 7, -8205.7),
+       (1, 1, 1, 3, 9, -132.4202), (1, 1, 1, 3, 10, 149.5), (1, 1, 1, 3, 17, -1.25),
        (2, 1, 11, 1, 7, -5000.0), (2, 1, 11, 1, 8, 5375.0), (2, 1, 12, 1, 7, -3768.0), (2, 1, 12, 1, 8, 4050.0);
 
 -- Fixed costs are in money a day (not thousands): the reports scale them by MSCALE only.
@@ -184,12 +180,6 @@ INSERT INTO PrProcessCapacityLimit (SolutionID, CaseID, ModelID, PeriodID, Proce
 VALUES (1, 1, 1, 1, 10, 85.2, 0, 95, 0), (1, 1, 1, 2, 10, 91.3, 0, 95, 0), (1, 1, 1, 3, 10, 79.4, 0, 95, 0),
        (1, 1, 1, 1, 11, 12.6, 2, 13.5, 0), (1, 1, 1, 2, 11, 13.5, 2, 13.5, 4.2), (1, 1, 1, 3, 11, 11.9, 2, 13.5, 0);
 
--- Blend components pumped to the blenders.
-INSERT INTO PrStream (SolutionID, CaseID, NodeID, StreamID, Tag, ReportTag, Description, DomainTag,
-    DummyFlag, ReportOrder, GlobalReportOrder, UserDefinedReportOrder, LiquidConversion)
-VALUES (1, 1, 1, 30, 'HDD', 'HDD', 'Hydrotreated diesel', 'HDD', 0, 30, 30, 30, 6.29),
-       (1, 1, 1, 31, 'ATR', 'ATR', 'Atmospheric residue', 'ATR', 0, 31, 31, 31, 6.29);
-
 INSERT INTO PrBlenderCapacity (SolutionID, CaseID, ModelID, BlenderCapacityID, Tag, Description, ReportOrder)
 VALUES (1, 1, 1, 1, 'BLN1', 'Distillate blender', 1), (1, 1, 1, 2, 'BLN2', 'Fuel oil blender', 2);
 
@@ -207,15 +197,15 @@ VALUES (1, 1, 1, 1, 1, 4, 70.0), (1, 1, 1, 2, 1, 4, 75.0), (1, 1, 1, 3, 1, 4, 66
 
 INSERT INTO PrPumpCapacityLimit (SolutionID, CaseID, ModelID, PeriodID, StreamID, Activity, MinValue,
     MaxValue, MarginalValue)
-VALUES (1, 1, 1, 1, 30, 62.0, 0, 75, 0), (1, 1, 1, 2, 30, 66.5, 0, 75, 0), (1, 1, 1, 3, 30, 58.0, 0, 75, 0),
-       (1, 1, 1, 1, 31, 34.0, 0, 38, 0), (1, 1, 1, 2, 31, 38.0, 0, 38, 0.65), (1, 1, 1, 3, 31, 30.5, 0, 38, 0);
+VALUES (1, 1, 1, 1, 51, 62.0, 0, 75, 0), (1, 1, 1, 2, 51, 66.5, 0, 75, 0), (1, 1, 1, 3, 51, 58.0, 0, 75, 0),
+       (1, 1, 1, 1, 54, 34.0, 0, 38, 0), (1, 1, 1, 2, 54, 38.0, 0, 38, 0.65), (1, 1, 1, 3, 54, 30.5, 0, 38, 0);
 
 -- Recursion: six passes (PrCase.Passes), converging on the case's objective function.
 INSERT INTO PrRecursionLog (SolutionID, CaseID, SequenceID, ObjectiveFunction, SolutionStatus,
     RecursionTypeID, LPIterations, PropOutofTolerance, DistrOutofTolerance)
-VALUES (1, 1, 1, 1498.2150, 1, 1, 142, 9, 4), (1, 1, 2, 1517.6040, 1, 1, 37, 5, 2),
-       (1, 1, 3, 1521.9380, 1, 1, 21, 3, 1), (1, 1, 4, 1523.3125, 1, 1, 12, 1, 0),
-       (1, 1, 5, 1523.7310, 1, 1, 6, 0, 0), (1, 1, 6, 1523.7500, 1, 1, 3, 0, 0);
+VALUES (1, 1, 1, 27215.3920, 1, 1, 142, 9, 4), (1, 1, 2, 27583.0410, 1, 1, 37, 5, 2),
+       (1, 1, 3, 27655.2870, 1, 1, 21, 3, 1), (1, 1, 4, 27676.9140, 1, 1, 12, 1, 0),
+       (1, 1, 5, 27682.1120, 1, 1, 6, 0, 0), (1, 1, 6, 27682.4800, 1, 1, 3, 0, 0);
 
 INSERT INTO PrRecursionLogModel (SolutionID, CaseID, ModelID, SequenceID, PropOutofTolerance, DistrOutofTolerance)
 VALUES (1, 1, 1, 1, 9, 4), (1, 1, 1, 2, 5, 2), (1, 1, 1, 3, 3, 1), (1, 1, 1, 4, 1, 0), (1, 1, 1, 5, 0, 0),
@@ -333,9 +323,9 @@ INSERT INTO PrUtility (SolutionID, CaseID, ModelID, UtilityID, Tag, Description,
 VALUES (1, 1, 1, 50, 'CTI', 'Cetane improver', 50), (1, 1, 1, 51, 'PPD', 'Pour point depressant', 51);
 INSERT INTO PrUtilityPurchase (SolutionID, CaseID, NodeID, PeriodID, UtilityID, Activity, Cost, MinValue,
     MaxValue, MarginalValue, ShadowPrice, ReportGroup, ReportOrder)
-VALUES (1, 1, 1, 1, 50, 1.47, 11.5, 0, 5, 0, 11.5, 1, 50), (1, 1, 1, 1, 51, 0.336, 9.8, 0, 2, 0, 9.8, 1, 51),
-       (1, 1, 1, 2, 50, 1.575, 11.5, 0, 5, 0, 11.5, 1, 50), (1, 1, 1, 2, 51, 0.3528, 9.8, 0, 2, 0, 9.8, 1, 51),
-       (1, 1, 1, 3, 50, 1.386, 11.5, 0, 5, 0, 11.5, 1, 50), (1, 1, 1, 3, 51, 0.294, 9.8, 0, 2, 0, 9.8, 1, 51);
+VALUES (1, 1, 1, 1, 50, 1.47, 11.5, 0, 5, 0, 11.5, 0, 50), (1, 1, 1, 1, 51, 0.336, 9.8, 0, 2, 0, 9.8, 0, 51),
+       (1, 1, 1, 2, 50, 1.575, 11.5, 0, 5, 0, 11.5, 0, 50), (1, 1, 1, 2, 51, 0.3528, 9.8, 0, 2, 0, 9.8, 0, 51),
+       (1, 1, 1, 3, 50, 1.386, 11.5, 0, 5, 0, 11.5, 0, 50), (1, 1, 1, 3, 51, 0.294, 9.8, 0, 2, 0, 9.8, 0, 51);
 INSERT INTO PrSusceptibility (SolutionID, CaseID, NodeID, PeriodID, BlendID, QualityID, UtilityID, Value,
     InitialValue)
 VALUES (1, 1, 1, 1, 4, 3, 50, 1500.0, 1500.0), (1, 1, 1, 1, 5, 5, 51, -15000.0, -15000.0),
@@ -417,10 +407,9 @@ VALUES (1, 1, 1, 1, 52, 15.0, 9.0, 12.0, 4, 25, 0, 52, 1), (1, 1, 1, 2, 52, 9.0,
        (1, 1, 1, 1, 71, 2.0, 2.6, 2.0, 0.5, 4, 0, 71, 0), (1, 1, 1, 2, 71, 2.6, 1.8, 2.0, 0.5, 4, 0, 71, 0),
        (1, 1, 1, 3, 71, 1.8, 2.1, 2.0, 0.5, 4, 0, 71, 0);
 
--- Weight per barrel of the volume streams with inventory, for each period.
+-- Weight per barrel of kerosene, for each period.
 INSERT INTO PrVTW (SolutionID, CaseID, NodeID, PeriodID, StreamID, Value)
-VALUES (1, 1, 1, 1, 4, 0.1328), (1, 1, 1, 2, 4, 0.1328), (1, 1, 1, 3, 4, 0.1328),
-       (1, 1, 1, 1, 52, 0.1272), (1, 1, 1, 2, 52, 0.1272), (1, 1, 1, 3, 52, 0.1272);
+VALUES (1, 1, 1, 1, 52, 0.1272), (1, 1, 1, 2, 52, 0.1272), (1, 1, 1, 3, 52, 0.1272);
 
 INSERT INTO PrGroup (SolutionID, CaseID, NodeID, GroupID, GroupNumber, Tag, ReportTag, Description)
 VALUES (1, 1, 1, 70, 70, 'DTK', 'DTK', 'Distillate tankage'),
@@ -452,13 +441,234 @@ INSERT INTO PrGroupQuality (SolutionID, CaseID, NodeID, PeriodID, GroupID, Quali
     MaxValue, MarginalValue)
 VALUES (1, 1, 1, -999, 71, 2, 0.048, NULL, 0.05, -12.0), (1, 1, 1, -999, 71, 3, 51.2, 51.0, NULL, 0);
 
+-- Process submodels and dispositions
+-- GULF's units: the crude unit CDU cuts ANS and BRT into straight-run naphtha SRN, kerosene KER,
+-- diesel SRD, gasoil SGO, light cycle oil LCO and residue RES; the naphtha hydrotreater NHT turns SRN
+-- into NAP; the diesel hydrotreater HDS turns SGO into the diesel component HDD and a little NAP.
+-- NHT and HDS form the group HTU. Each period the CDU feed equals the crude purchases, NAP made
+-- equals NAP sales, and KER, SRD, HDD, LCO and RES are what the DSL and FO blends take.
+INSERT INTO PrStream (SolutionID, CaseID, NodeID, StreamID, Tag, ReportTag, Description, DomainTag,
+    DummyFlag, ReportOrder, GlobalReportOrder, UserDefinedReportOrder, LiquidConversion)
+VALUES (1, 1, 1, 40, 'SRN', 'SRN', 'Straight-run naphtha', 'SRN', 0, 40, 40, 40, 6.29),
+       (1, 1, 1, 41, 'SGO', 'SGO', 'Straight-run gasoil', 'SGO', 0, 41, 41, 41, 6.29);
+
+INSERT INTO PrMaterialBalance (SolutionID, CaseID, ModelID, PeriodID, StreamID, Activity, Slack,
+    MarginalValue, VWBasisID, VWBasisConverted, OutofBalanceFlag)
+VALUES (1, 1, 1, 1, 40, 0, 0, 55.40, 1, 0, 0), (1, 1, 1, 2, 40, 0, 0, 55.80, 1, 0, 0),
+       (1, 1, 1, 3, 40, 0, 0, 55.10, 1, 0, 0),
+       (1, 1, 1, 1, 41, 0, 0, 74.20, 1, 0, 0), (1, 1, 1, 2, 41, 0, 0, 74.90, 1, 0, 0),
+       (1, 1, 1, 3, 41, 0, 0, 73.60, 1, 0, 0),
+       (1, 1, 1, 1, 50, 0, 0, 75.10, 1, 0, 0), (1, 1, 1, 2, 50, 0, 0, 75.60, 1, 0, 0),
+       (1, 1, 1, 3, 50, 0, 0, 74.70, 1, 0, 0),
+       (1, 1, 1, 1, 51, 0, 0, 78.40, 1, 0, 0), (1, 1, 1, 2, 51, 0, 0, 79.10, 1, 0, 0),
+       (1, 1, 1, 3, 51, 0, 0, 77.80, 1, 0, 0),
+       (1, 1, 1, 1, 52, 0, 0, 76.20, 1, 0, 0), (1, 1, 1, 2, 52, 0, 0, 76.80, 1, 0, 0),
+       (1, 1, 1, 3, 52, 0, 0, 75.90, 1, 0, 0),
+       (1, 1, 1, 1, 53, 0, 0, 52.30, 1, 0, 0), (1, 1, 1, 2, 53, 0, 0, 52.70, 1, 0, 0),
+       (1, 1, 1, 3, 53, 0, 0, 51.90, 1, 0, 0),
+       (1, 1, 1, 1, 54, 0, 0, 46.10, 1, 0, 0), (1, 1, 1, 2, 54, 0, 0, 46.40, 1, 0, 0),
+       (1, 1, 1, 3, 54, 0, 0, 45.70, 1, 0, 0);
+
+-- Units of measure (VWBasisID 1 volume, 0 weight) and volume-to-weight factors (TON/BBL).
+INSERT INTO PrUOMType (SolutionID, CaseID, ModelID, UOMTypeID, Description, STDCONV)
+VALUES (1, 1, 1, 0, 'BBL', 1.0), (1, 1, 1, 2, 'TON', 1.0);
+
+INSERT INTO PrUnitOfMeasure (SolutionID, CaseID, ModelID, StreamID, VWBasisID, UOMTypeID)
+VALUES (1, 1, 1, 1, 1, 0), (1, 1, 1, 1, 0, 2), (1, 1, 1, 2, 1, 0), (1, 1, 1, 2, 0, 2),
+       (1, 1, 1, 3, 1, 0), (1, 1, 1, 3, 0, 2), (1, 1, 1, 4, 1, 0), (1, 1, 1, 4, 0, 2),
+       (1, 1, 1, 5, 1, 0), (1, 1, 1, 5, 0, 2), (1, 1, 1, 40, 1, 0), (1, 1, 1, 40, 0, 2),
+       (1, 1, 1, 41, 1, 0), (1, 1, 1, 41, 0, 2), (1, 1, 1, 50, 1, 0), (1, 1, 1, 50, 0, 2),
+       (1, 1, 1, 51, 1, 0), (1, 1, 1, 51, 0, 2), (1, 1, 1, 52, 1, 0), (1, 1, 1, 52, 0, 2),
+       (1, 1, 1, 53, 1, 0), (1, 1, 1, 53, 0, 2), (1, 1, 1, 54, 1, 0), (1, 1, 1, 54, 0, 2);
+
+INSERT INTO PrVTW (SolutionID, CaseID, NodeID, PeriodID, StreamID, Value)
+SELECT 1, 1, 1, p.PeriodID, v.StreamID, v.Value
+FROM (SELECT 1 AS PeriodID UNION ALL SELECT 2 UNION ALL SELECT 3) p,
+     (SELECT 1 AS StreamID, 0.138 AS Value UNION ALL SELECT 2, 0.134 UNION ALL SELECT 3, 0.117
+      UNION ALL SELECT 4, 0.1328 UNION ALL SELECT 5, 0.152 UNION ALL SELECT 40, 0.115
+      UNION ALL SELECT 41, 0.134 UNION ALL SELECT 50, 0.1344 UNION ALL SELECT 51, 0.1328
+      UNION ALL SELECT 53, 0.1479 UNION ALL SELECT 54, 0.1566) v;
+
+INSERT INTO PrUnit (SolutionID, CaseID, ModelID, UnitID, Tag, Description, ReportFlag, ReportOrder,
+    MarginalFlag, SpecialUnitFlag, CrudeUnitFlag)
+VALUES (1, 1, 1, 10, 'NHT', 'Naphtha hydrotreater', 1, 3, 0, 0, 0);
+
+INSERT INTO PrGroupUnit (SolutionID, CaseID, ModelID, GroupUnitID, GroupNumber, ReportTag, Description)
+VALUES (1, 1, 1, 10, 1, 'HTU', 'Hydrotreaters');
+
+INSERT INTO PrGroupUnitMember (SolutionID, CaseID, ModelID, GroupUnitID, UnitID)
+VALUES (1, 1, 1, 10, 2), (1, 1, 1, 10, 10);
+
+INSERT INTO PrUnitOperationMaterial (SolutionID, CaseID, ModelID, PeriodID, UnitID, StreamID, Activity,
+    FeedFlag, ReportOrder)
+VALUES (1, 1, 1, 1, 1, 1, 100.0, 1, 1), (1, 1, 1, 1, 1, 2, 40.0, 1, 2), (1, 1, 1, 1, 1, 40, 28.0, 0, 3),
+       (1, 1, 1, 1, 1, 52, 8.6, 0, 4), (1, 1, 1, 1, 1, 50, 29.5, 0, 5), (1, 1, 1, 1, 1, 41, 37.0, 0, 6),
+       (1, 1, 1, 1, 1, 53, 3.9, 0, 7), (1, 1, 1, 1, 1, 54, 33.0, 0, 8),
+       (1, 1, 1, 2, 1, 1, 110.0, 1, 1), (1, 1, 1, 2, 1, 2, 40.0, 1, 2), (1, 1, 1, 2, 1, 40, 31.0, 0, 3),
+       (1, 1, 1, 2, 1, 52, 9.3, 0, 4), (1, 1, 1, 2, 1, 50, 30.5, 0, 5), (1, 1, 1, 2, 1, 41, 40.5, 0, 6),
+       (1, 1, 1, 2, 1, 53, 4.2, 0, 7), (1, 1, 1, 2, 1, 54, 34.5, 0, 8),
+       (1, 1, 1, 3, 1, 1, 95.0, 1, 1), (1, 1, 1, 3, 1, 2, 35.5, 1, 2), (1, 1, 1, 3, 1, 40, 27.5, 0, 3),
+       (1, 1, 1, 3, 1, 52, 8.0, 0, 4), (1, 1, 1, 3, 1, 50, 27.7125, 0, 5), (1, 1, 1, 3, 1, 41, 35.0, 0, 6),
+       (1, 1, 1, 3, 1, 53, 3.4125, 0, 7), (1, 1, 1, 3, 1, 54, 28.875, 0, 8),
+       (1, 1, 1, 1, 2, 41, 37.0, 1, 1), (1, 1, 1, 1, 2, 51, 35.0, 0, 2), (1, 1, 1, 1, 2, 3, 2.0, 0, 3),
+       (1, 1, 1, 2, 2, 41, 40.5, 1, 1), (1, 1, 1, 2, 2, 51, 38.5, 0, 2), (1, 1, 1, 2, 2, 3, 2.0, 0, 3),
+       (1, 1, 1, 3, 2, 41, 35.0, 1, 1), (1, 1, 1, 3, 2, 51, 33.0, 0, 2), (1, 1, 1, 3, 2, 3, 2.0, 0, 3),
+       (1, 1, 1, 1, 10, 40, 28.0, 1, 1), (1, 1, 1, 1, 10, 3, 28.0, 0, 2),
+       (1, 1, 1, 2, 10, 40, 31.0, 1, 1), (1, 1, 1, 2, 10, 3, 31.0, 0, 2),
+       (1, 1, 1, 3, 10, 40, 27.5, 1, 1), (1, 1, 1, 3, 10, 3, 27.5, 0, 2);
+
+INSERT INTO PrGroupUnitMaterial (SolutionID, CaseID, ModelID, PeriodID, GroupUnitID, StreamID, Activity,
+    FeedFlag, ReportOrder)
+VALUES (1, 1, 1, 1, 10, 40, 28.0, 1, 1), (1, 1, 1, 1, 10, 41, 37.0, 1, 2), (1, 1, 1, 1, 10, 3, 30.0, 0, 3),
+       (1, 1, 1, 1, 10, 51, 35.0, 0, 4),
+       (1, 1, 1, 2, 10, 40, 31.0, 1, 1), (1, 1, 1, 2, 10, 41, 40.5, 1, 2), (1, 1, 1, 2, 10, 3, 33.0, 0, 3),
+       (1, 1, 1, 2, 10, 51, 38.5, 0, 4),
+       (1, 1, 1, 3, 10, 40, 27.5, 1, 1), (1, 1, 1, 3, 10, 41, 35.0, 1, 2), (1, 1, 1, 3, 10, 3, 29.5, 0, 3),
+       (1, 1, 1, 3, 10, 51, 33.0, 0, 4);
+
+-- KWH used adds up to the KWH purchases; the fuel FUL burnt in the CDU is the off-gas of NHT and
+-- HDS (FeedFlag 0: produced).
+INSERT INTO PrUnitOperationUtility (SolutionID, CaseID, ModelID, PeriodID, UnitID, UtilityID, Activity,
+    FeedFlag, ReportOrder)
+VALUES (1, 1, 1, 1, 1, 1, 700.0, 1, 1), (1, 1, 1, 1, 1, 2, 3.0, 1, 2),
+       (1, 1, 1, 2, 1, 1, 760.0, 1, 1), (1, 1, 1, 2, 1, 2, 3.3, 1, 2),
+       (1, 1, 1, 3, 1, 1, 670.0, 1, 1), (1, 1, 1, 3, 1, 2, 2.9, 1, 2),
+       (1, 1, 1, 1, 2, 1, 380.0, 1, 1), (1, 1, 1, 1, 2, 2, 2.0, 0, 2),
+       (1, 1, 1, 2, 2, 1, 410.0, 1, 1), (1, 1, 1, 2, 2, 2, 2.2, 0, 2),
+       (1, 1, 1, 3, 2, 1, 360.0, 1, 1), (1, 1, 1, 3, 2, 2, 1.9, 0, 2),
+       (1, 1, 1, 1, 10, 1, 120.0, 1, 1), (1, 1, 1, 1, 10, 2, 1.0, 0, 2),
+       (1, 1, 1, 2, 10, 1, 130.0, 1, 1), (1, 1, 1, 2, 10, 2, 1.1, 0, 2),
+       (1, 1, 1, 3, 10, 1, 120.0, 1, 1), (1, 1, 1, 3, 10, 2, 1.0, 0, 2);
+
+INSERT INTO PrGroupUnitUtility (SolutionID, CaseID, ModelID, PeriodID, GroupUnitID, UtilityID, Activity,
+    FeedFlag, ReportOrder)
+VALUES (1, 1, 1, 1, 10, 1, 500.0, 1, 1), (1, 1, 1, 1, 10, 2, 3.0, 0, 2),
+       (1, 1, 1, 2, 10, 1, 540.0, 1, 1), (1, 1, 1, 2, 10, 2, 3.3, 0, 2),
+       (1, 1, 1, 3, 10, 1, 480.0, 1, 1), (1, 1, 1, 3, 10, 2, 2.9, 0, 2);
+
+-- Capacity use: CCDU is the CDU feed, CHDS the HDS diesel yield (as in PrCapacityLimit).
+INSERT INTO PrUnitOperationCapacity (SolutionID, CaseID, ModelID, PeriodID, UnitID, CapacityID, Activity,
+    FeedFlag, ReportOrder)
+VALUES (1, 1, 1, 1, 1, 1, 140.0, 1, 1), (1, 1, 1, 2, 1, 1, 150.0, 1, 1), (1, 1, 1, 3, 1, 1, 130.5, 1, 1),
+       (1, 1, 1, 1, 2, 2, 70.0, 1, 1), (1, 1, 1, 2, 2, 2, 75.0, 1, 1), (1, 1, 1, 3, 2, 2, 66.0, 1, 1);
+
+INSERT INTO PrGroupUnitCapacity (SolutionID, CaseID, ModelID, PeriodID, GroupUnitID, CapacityID, Activity,
+    FeedFlag, ReportOrder)
+VALUES (1, 1, 1, 1, 10, 2, 70.0, 1, 1), (1, 1, 1, 2, 10, 2, 75.0, 1, 1), (1, 1, 1, 3, 10, 2, 66.0, 1, 1);
+
+-- Process parameters: type 1 is a heading line, type 2 a value shown with NumberofDecimals.
+INSERT INTO PrPRow (SolutionID, CaseID, ModelID, PeriodID, UnitID, PRowID, PRowTypeID, Activity,
+    NumberofDecimals, PRowText, Tag)
+VALUES (1, 1, 1, 1, 1, 1, 1, NULL, NULL, 'Furnace', 'FRN'),
+       (1, 1, 1, 1, 1, 2, 2, 680.0, 0, 'Outlet temperature, F', 'COT'),
+       (1, 1, 1, 1, 1, 3, 2, 2.5, 1, 'Overflash, vol%', 'OVF'),
+       (1, 1, 1, 2, 1, 1, 1, NULL, NULL, 'Furnace', 'FRN'),
+       (1, 1, 1, 2, 1, 2, 2, 685.0, 0, 'Outlet temperature, F', 'COT'),
+       (1, 1, 1, 2, 1, 3, 2, 2.8, 1, 'Overflash, vol%', 'OVF'),
+       (1, 1, 1, 3, 1, 1, 1, NULL, NULL, 'Furnace', 'FRN'),
+       (1, 1, 1, 3, 1, 2, 2, 678.0, 0, 'Outlet temperature, F', 'COT'),
+       (1, 1, 1, 3, 1, 3, 2, 2.4, 1, 'Overflash, vol%', 'OVF'),
+       (1, 1, 1, 1, 2, 1, 2, 655.0, 0, 'Reactor WABT, F', 'WAB'),
+       (1, 1, 1, 1, 2, 2, 2, 420.0, 0, 'H2 used, SCF/BBL', 'H2C'),
+       (1, 1, 1, 2, 2, 1, 2, 658.0, 0, 'Reactor WABT, F', 'WAB'),
+       (1, 1, 1, 2, 2, 2, 2, 425.0, 0, 'H2 used, SCF/BBL', 'H2C'),
+       (1, 1, 1, 3, 2, 1, 2, 652.0, 0, 'Reactor WABT, F', 'WAB'),
+       (1, 1, 1, 3, 2, 2, 2, 418.0, 0, 'H2 used, SCF/BBL', 'H2C'),
+       (1, 1, 1, 1, 10, 1, 2, 560.0, 0, 'Reactor inlet, F', 'RIT'),
+       (1, 1, 1, 2, 10, 1, 2, 562.0, 0, 'Reactor inlet, F', 'RIT'),
+       (1, 1, 1, 3, 10, 1, 2, 558.0, 0, 'Reactor inlet, F', 'RIT');
+
+-- Flowsheet links (unit types: 1 process, 2 buy, 3 sell); values as the unit operations above.
+INSERT INTO PrLink (SolutionID, CaseID, ModelID, PeriodID, SourceID, SourceUnitTypeID, DestinationID,
+    DestinationUnitTypeID, StreamID, FromValue, ToValue)
+VALUES (1, 1, 1, 1, 0, 2, 1, 1, 1, 100.0, 100.0), (1, 1, 1, 1, 0, 2, 1, 1, 2, 40.0, 40.0),
+       (1, 1, 1, 1, 1, 1, 10, 1, 40, 28.0, 28.0), (1, 1, 1, 1, 1, 1, 2, 1, 41, 37.0, 37.0),
+       (1, 1, 1, 1, 10, 1, 0, 3, 3, 28.0, 28.0), (1, 1, 1, 1, 2, 1, 0, 3, 3, 2.0, 2.0),
+       (1, 1, 1, 2, 0, 2, 1, 1, 1, 110.0, 110.0), (1, 1, 1, 2, 0, 2, 1, 1, 2, 40.0, 40.0),
+       (1, 1, 1, 2, 1, 1, 10, 1, 40, 31.0, 31.0), (1, 1, 1, 2, 1, 1, 2, 1, 41, 40.5, 40.5),
+       (1, 1, 1, 2, 10, 1, 0, 3, 3, 31.0, 31.0), (1, 1, 1, 2, 2, 1, 0, 3, 3, 2.0, 2.0),
+       (1, 1, 1, 3, 0, 2, 1, 1, 1, 95.0, 95.0), (1, 1, 1, 3, 0, 2, 1, 1, 2, 35.5, 35.5),
+       (1, 1, 1, 3, 1, 1, 10, 1, 40, 27.5, 27.5), (1, 1, 1, 3, 1, 1, 2, 1, 41, 35.0, 35.0),
+       (1, 1, 1, 3, 10, 1, 0, 3, 3, 27.5, 27.5), (1, 1, 1, 3, 2, 1, 0, 3, 3, 2.0, 2.0);
+
+INSERT INTO PrUtilityLink (SolutionID, CaseID, ModelID, PeriodID, SourceID, SourceUnitTypeID,
+    DestinationID, DestinationUnitTypeID, UtilityID, FromValue, ToValue)
+VALUES (1, 1, 1, 1, 0, 2, 1, 1, 1, 700.0, 700.0), (1, 1, 1, 1, 0, 2, 2, 1, 1, 380.0, 380.0),
+       (1, 1, 1, 1, 0, 2, 10, 1, 1, 120.0, 120.0), (1, 1, 1, 1, 2, 1, 1, 1, 2, 2.0, 2.0),
+       (1, 1, 1, 1, 10, 1, 1, 1, 2, 1.0, 1.0),
+       (1, 1, 1, 2, 0, 2, 1, 1, 1, 760.0, 760.0), (1, 1, 1, 2, 0, 2, 2, 1, 1, 410.0, 410.0),
+       (1, 1, 1, 2, 0, 2, 10, 1, 1, 130.0, 130.0), (1, 1, 1, 2, 2, 1, 1, 1, 2, 2.2, 2.2),
+       (1, 1, 1, 2, 10, 1, 1, 1, 2, 1.1, 1.1),
+       (1, 1, 1, 3, 0, 2, 1, 1, 1, 670.0, 670.0), (1, 1, 1, 3, 0, 2, 2, 1, 1, 360.0, 360.0),
+       (1, 1, 1, 3, 0, 2, 10, 1, 1, 120.0, 120.0), (1, 1, 1, 3, 2, 1, 1, 1, 2, 1.9, 1.9),
+       (1, 1, 1, 3, 10, 1, 1, 1, 2, 1.0, 1.0);
+
+
+-- Purchases and sales
+-- Solution 1 (GULF, node 1): purchase, sale, utility purchase and utility sale groups. A group's
+-- GroupNumber is its GroupID, and each purchase or sale row's ReportGroup names the group whose
+-- subtotal it falls in: 1 crudes, 3 products, 5 grid power, 7 steam exports. Groups 2, 4, 6 and 8
+-- hold a subset of those members under a tighter limit.
+INSERT INTO PrGroup (SolutionID, CaseID, NodeID, GroupID, GroupNumber, Tag, ReportTag, Description)
+VALUES (1, 1, 1, 1, 1, 'CRD', 'CRD', 'Crude slate'), (1, 1, 1, 2, 2, 'FCR', 'FCR', 'Foreign crude'),
+       (1, 1, 1, 3, 3, 'PRD', 'PRD', 'Refined products'), (1, 1, 1, 4, 4, 'CLN', 'CLN', 'Clean products'),
+       (1, 1, 1, 5, 5, 'GRD', 'GRD', 'Grid power'), (1, 1, 1, 6, 6, 'PKT', 'PKT', 'Peak tariff'),
+       (1, 1, 1, 7, 7, 'STX', 'STX', 'Steam exports'), (1, 1, 1, 8, 8, 'HPC', 'HPC', 'HP steam contract');
+
+INSERT INTO PrGroupPurchase (SolutionID, CaseID, NodeID, PeriodID, GroupID, MinValue, MaxValue, MarginalValue)
+VALUES (1, 1, 1, 1, 1, 100, 150, 0), (1, 1, 1, 2, 1, 100, 150, 0.40), (1, 1, 1, 3, 1, 100, 150, 0),
+       (1, 1, 1, 1, 2, 20, 45, 0), (1, 1, 1, 2, 2, 20, 45, 0), (1, 1, 1, 3, 2, 20, 45, 0);
+
+INSERT INTO PrGroupSale (SolutionID, CaseID, NodeID, PeriodID, GroupID, MinValue, MaxValue, MarginalValue)
+VALUES (1, 1, 1, 1, 3, 120, 160, 0), (1, 1, 1, 2, 3, 120, 160, 0), (1, 1, 1, 3, 3, 120, 160, 0),
+       (1, 1, 1, 1, 4, 90, 108, 0), (1, 1, 1, 2, 4, 90, 108, 1.15), (1, 1, 1, 3, 4, 90, 108, 0);
+
+-- Group members, one row per group, period and member stream (MarketID 0: no market).
+INSERT INTO PrGroupMember (SolutionID, CaseID, GroupID, GroupNodeID, GroupPeriodID, MarketID, MemberID,
+    MemberNodeID, MemberPeriodID)
+VALUES (1, 1, 1, 1, 1, 0, 1, 1, 1), (1, 1, 1, 1, 2, 0, 1, 1, 2), (1, 1, 1, 1, 3, 0, 1, 1, 3),
+       (1, 1, 1, 1, 1, 0, 2, 1, 1), (1, 1, 1, 1, 2, 0, 2, 1, 2), (1, 1, 1, 1, 3, 0, 2, 1, 3),
+       (1, 1, 2, 1, 1, 0, 2, 1, 1), (1, 1, 2, 1, 2, 0, 2, 1, 2), (1, 1, 2, 1, 3, 0, 2, 1, 3),
+       (1, 1, 3, 1, 1, 0, 3, 1, 1), (1, 1, 3, 1, 2, 0, 3, 1, 2), (1, 1, 3, 1, 3, 0, 3, 1, 3),
+       (1, 1, 3, 1, 1, 0, 4, 1, 1), (1, 1, 3, 1, 2, 0, 4, 1, 2), (1, 1, 3, 1, 3, 0, 4, 1, 3),
+       (1, 1, 3, 1, 1, 0, 5, 1, 1), (1, 1, 3, 1, 2, 0, 5, 1, 2), (1, 1, 3, 1, 3, 0, 5, 1, 3),
+       (1, 1, 4, 1, 1, 0, 3, 1, 1), (1, 1, 4, 1, 2, 0, 3, 1, 2), (1, 1, 4, 1, 3, 0, 3, 1, 3),
+       (1, 1, 4, 1, 1, 0, 4, 1, 1), (1, 1, 4, 1, 2, 0, 4, 1, 2), (1, 1, 4, 1, 3, 0, 4, 1, 3);
+
+-- Utilities 10-12: steam sold to a neighbouring plant, and peak-hour power bought.
+INSERT INTO PrUtility (SolutionID, CaseID, ModelID, UtilityID, Tag, Description, ReportOrder)
+VALUES (1, 1, 1, 10, 'HPS', 'High pressure steam', 10), (1, 1, 1, 11, 'LPS', 'Low pressure steam', 11),
+       (1, 1, 1, 12, 'KWP', 'Peak-hour power', 12);
+
+INSERT INTO PrUtilityPurchase (SolutionID, CaseID, NodeID, PeriodID, UtilityID, Activity, Cost, MinValue,
+    MaxValue, MarginalValue, ShadowPrice, ReportGroup, ReportOrder)
+VALUES (1, 1, 1, 1, 12, 200.0, 0.12, 0, 300, 0, 0.12, 5, 2), (1, 1, 1, 2, 12, 250.0, 0.12, 0, 300, 0, 0.12, 5, 2),
+       (1, 1, 1, 3, 12, 180.0, 0.12, 0, 300, 0, 0.12, 5, 2);
+
+INSERT INTO PrUtilitySale (SolutionID, CaseID, NodeID, PeriodID, UtilityID, Activity, Price, MinValue,
+    MaxValue, MarginalValue, ReportGroup, ReportOrder)
+VALUES (1, 1, 1, 1, 10, 12.0, 9.50, 0, 15, 0, 7, 1), (1, 1, 1, 2, 10, 13.0, 9.50, 0, 15, 0, 7, 1),
+       (1, 1, 1, 3, 10, 11.0, 9.50, 0, 15, 0, 7, 1),
+       (1, 1, 1, 1, 11, 8.0, 6.00, 0, 10, 0, 7, 2), (1, 1, 1, 2, 11, 9.0, 6.00, 0, 10, 0, 7, 2),
+       (1, 1, 1, 3, 11, 7.5, 6.00, 0, 10, 0, 7, 2);
+
+INSERT INTO PrGroupUtilityPurchase (SolutionID, CaseID, NodeID, PeriodID, GroupID, MinValue, MaxValue, MarginalValue)
+VALUES (1, 1, 1, 1, 5, 0, 1550, 0), (1, 1, 1, 2, 5, 0, 1550, 0.015), (1, 1, 1, 3, 5, 0, 1550, 0),
+       (1, 1, 1, 1, 6, 0, 300, 0), (1, 1, 1, 2, 6, 0, 300, 0), (1, 1, 1, 3, 6, 0, 300, 0);
+
+INSERT INTO PrGroupUtilitySale (SolutionID, CaseID, NodeID, PeriodID, GroupID, MinValue, MaxValue, MarginalValue)
+VALUES (1, 1, 1, 1, 7, 0, 25, 0), (1, 1, 1, 2, 7, 0, 25, 0), (1, 1, 1, 3, 7, 0, 25, 0),
+       (1, 1, 1, 1, 8, 10, 15, 0), (1, 1, 1, 2, 8, 10, 15, 0), (1, 1, 1, 3, 8, 10, 15, 0);
+
+INSERT INTO PrGroupUtilityMember (SolutionID, CaseID, GroupID, ModelID, UtilityID)
+VALUES (1, 1, 5, 1, 1), (1, 1, 5, 1, 12), (1, 1, 6, 1, 12), (1, 1, 7, 1, 10), (1, 1, 7, 1, 11), (1, 1, 8, 1, 10);
 -- Settings: one row for each keyword, solution, case and model.
 CREATE TEMP TABLE SampleSetting (SettingTypeID INT, Keyword VARCHAR(255), DataTypeID SMALLINT,
     TextValue VARCHAR(255), IntegerValue INT, DoubleValue DOUBLE);
 INSERT INTO SampleSetting (SettingTypeID, Keyword, DataTypeID, TextValue, IntegerValue, DoubleValue)
 VALUES (1, 'ZeroPSSectionOn', 2, NULL, 1, NULL), (2, 'BLNREP', 2, NULL, 1, NULL),
        (3, 'XDR_InventorySpecBlendsInRecursedPools', 2, NULL, 0, NULL), (4, 'UseExtendedTagsOn', 2, NULL, 0, NULL),
-       (5, 'TextLinesPerPage', 2, NULL, 60, NULL), (6, 'SUBREP', 2, NULL, 1, NULL),
+       (5, 'TextLinesPerPage', 2, NULL, 60, NULL), (6, 'SUBREP', 2, NULL, 2, NULL),
        (7, 'LimitFlagAlignSectionOn', 2, NULL, 0, NULL), (8, 'HtmlLinesPerPage', 2, NULL, 60, NULL),
        (9, 'XNLP_MS_On', 2, NULL, 0, NULL), (10, 'XNLP_HoldingCostOnClosingInv', 2, NULL, 0, NULL),
        (11, 'XNLP_GO_ProveGlobalOptimalityOn', 2, NULL, 0, NULL), (12, 'VOLBASIS', 2, NULL, 1, NULL),
@@ -582,3 +792,37 @@ CREATE TEMP TABLE CaseRows AS SELECT * FROM PrGroupInventoryQuantity WHERE CaseI
 UPDATE CaseRows SET CaseID = 2; INSERT INTO PrGroupInventoryQuantity SELECT * FROM CaseRows; DROP TABLE CaseRows;
 CREATE TEMP TABLE CaseRows AS SELECT * FROM PrVTW WHERE CaseID = 1;
 UPDATE CaseRows SET CaseID = 2; INSERT INTO PrVTW SELECT * FROM CaseRows; DROP TABLE CaseRows;
+CREATE TEMP TABLE CaseRows AS SELECT * FROM PrUOMType WHERE CaseID = 1;
+UPDATE CaseRows SET CaseID = 2; INSERT INTO PrUOMType SELECT * FROM CaseRows; DROP TABLE CaseRows;
+CREATE TEMP TABLE CaseRows AS SELECT * FROM PrUnitOfMeasure WHERE CaseID = 1;
+UPDATE CaseRows SET CaseID = 2; INSERT INTO PrUnitOfMeasure SELECT * FROM CaseRows; DROP TABLE CaseRows;
+CREATE TEMP TABLE CaseRows AS SELECT * FROM PrGroupUnit WHERE CaseID = 1;
+UPDATE CaseRows SET CaseID = 2; INSERT INTO PrGroupUnit SELECT * FROM CaseRows; DROP TABLE CaseRows;
+CREATE TEMP TABLE CaseRows AS SELECT * FROM PrGroupUnitMember WHERE CaseID = 1;
+UPDATE CaseRows SET CaseID = 2; INSERT INTO PrGroupUnitMember SELECT * FROM CaseRows; DROP TABLE CaseRows;
+CREATE TEMP TABLE CaseRows AS SELECT * FROM PrGroupUnitMaterial WHERE CaseID = 1;
+UPDATE CaseRows SET CaseID = 2, Activity = Activity * 1.1; INSERT INTO PrGroupUnitMaterial SELECT * FROM CaseRows; DROP TABLE CaseRows;
+CREATE TEMP TABLE CaseRows AS SELECT * FROM PrGroupUnitUtility WHERE CaseID = 1;
+UPDATE CaseRows SET CaseID = 2, Activity = Activity * 1.1; INSERT INTO PrGroupUnitUtility SELECT * FROM CaseRows; DROP TABLE CaseRows;
+CREATE TEMP TABLE CaseRows AS SELECT * FROM PrUnitOperationCapacity WHERE CaseID = 1;
+UPDATE CaseRows SET CaseID = 2, Activity = Activity * 1.1; INSERT INTO PrUnitOperationCapacity SELECT * FROM CaseRows; DROP TABLE CaseRows;
+CREATE TEMP TABLE CaseRows AS SELECT * FROM PrGroupUnitCapacity WHERE CaseID = 1;
+UPDATE CaseRows SET CaseID = 2, Activity = Activity * 1.1; INSERT INTO PrGroupUnitCapacity SELECT * FROM CaseRows; DROP TABLE CaseRows;
+CREATE TEMP TABLE CaseRows AS SELECT * FROM PrPRow WHERE CaseID = 1;
+UPDATE CaseRows SET CaseID = 2; INSERT INTO PrPRow SELECT * FROM CaseRows; DROP TABLE CaseRows;
+CREATE TEMP TABLE CaseRows AS SELECT * FROM PrLink WHERE CaseID = 1;
+UPDATE CaseRows SET CaseID = 2, FromValue = FromValue * 1.1, ToValue = ToValue * 1.1; INSERT INTO PrLink SELECT * FROM CaseRows; DROP TABLE CaseRows;
+CREATE TEMP TABLE CaseRows AS SELECT * FROM PrUtilityLink WHERE CaseID = 1;
+UPDATE CaseRows SET CaseID = 2, FromValue = FromValue * 1.1, ToValue = ToValue * 1.1; INSERT INTO PrUtilityLink SELECT * FROM CaseRows; DROP TABLE CaseRows;
+CREATE TEMP TABLE CaseRows AS SELECT * FROM PrGroupPurchase WHERE CaseID = 1;
+UPDATE CaseRows SET CaseID = 2; INSERT INTO PrGroupPurchase SELECT * FROM CaseRows; DROP TABLE CaseRows;
+CREATE TEMP TABLE CaseRows AS SELECT * FROM PrGroupSale WHERE CaseID = 1;
+UPDATE CaseRows SET CaseID = 2; INSERT INTO PrGroupSale SELECT * FROM CaseRows; DROP TABLE CaseRows;
+CREATE TEMP TABLE CaseRows AS SELECT * FROM PrUtilitySale WHERE CaseID = 1;
+UPDATE CaseRows SET CaseID = 2, Activity = Activity * 1.1; INSERT INTO PrUtilitySale SELECT * FROM CaseRows; DROP TABLE CaseRows;
+CREATE TEMP TABLE CaseRows AS SELECT * FROM PrGroupUtilityPurchase WHERE CaseID = 1;
+UPDATE CaseRows SET CaseID = 2; INSERT INTO PrGroupUtilityPurchase SELECT * FROM CaseRows; DROP TABLE CaseRows;
+CREATE TEMP TABLE CaseRows AS SELECT * FROM PrGroupUtilitySale WHERE CaseID = 1;
+UPDATE CaseRows SET CaseID = 2; INSERT INTO PrGroupUtilitySale SELECT * FROM CaseRows; DROP TABLE CaseRows;
+CREATE TEMP TABLE CaseRows AS SELECT * FROM PrGroupUtilityMember WHERE CaseID = 1;
+UPDATE CaseRows SET CaseID = 2; INSERT INTO PrGroupUtilityMember SELECT * FROM CaseRows; DROP TABLE CaseRows;
