@@ -110,7 +110,7 @@ namespace PimsReporting.Tests
         public void DownTextReportShowsEachPeriodsPurchaseActivity()
         {
             string[] brent = TextRow(sample.Read("DownReport000001.txt"), "BRT");
-            Assert.Equal("40,000", brent[3]);
+            Assert.Equal("40,000", brent[4]);
         }
 
         [Fact]
@@ -124,7 +124,7 @@ namespace PimsReporting.Tests
         public void AcrossTextReportShowsThePurchaseActivityOfEachPeriodInARow()
         {
             string[] ans = TextRow(sample.Read("AcrossReport000001.txt"), "ANS");
-            Assert.Equal(new[] { "100,000", "110,000", "95,000" }, ans.Skip(5).Take(3));
+            Assert.Equal(new[] { "100,000", "110,000", "95,000" }, ans.Skip(6).Take(3));
         }
 
         [Fact]
@@ -137,6 +137,47 @@ namespace PimsReporting.Tests
         public void SummarySolutionTextReportShowsThePurchaseActivity()
         {
             Assert.Contains("100.000", TextRow(sample.Read("SummarySolutionReport000001.txt"), "ANS"));
+        }
+
+        [Fact]
+        public void TheBannerShowsTheNotesPenaltiesAndOutOfBalanceWarningsThatTheResultsHold()
+        {
+            string banner = sample.Read("DownReport000001.txt");
+            banner = banner.Substring(0, banner.IndexOf("Table of Contents"));
+            Assert.Contains("Fuel oil and naphtha balances relaxed by penalties", banner);
+            Assert.Contains("*** Model has active penalties ***", banner);
+            Assert.Contains("*** 2 utilities out of balance ***", banner);
+            Assert.Contains("*** 2 streams out of balance ***", banner);
+
+            string balanced = "DELETE FROM PrPenalty WHERE SolutionID = ?; UPDATE PrMaterialBalance SET OutofBalanceFlag = 0 WHERE SolutionID = ?;"
+                + " UPDATE PrUtilityBalance SET OutofBalanceFlag = 0 WHERE SolutionID = ?";
+            string plain = File.ReadAllText(Path.Combine(WriteReports(TextReportConfig("DownTextReport", "MaterialPurchases"), true, new List<string>(), balanced, 1, 1, 1), "DownReport000001.txt"));
+            plain = plain.Substring(0, plain.IndexOf("Table of Contents"));
+            Assert.Contains("Fuel oil and naphtha balances relaxed by penalties", plain);
+            Assert.DoesNotContain("***", plain);
+        }
+
+        [Fact]
+        public void SpecificationBlendsShowInTheDownAndAcrossReports()
+        {
+            string down = sample.Read("DownReport000001.txt");
+            down = down.Substring(down.IndexOf("Specification Blend -- Period: January"));
+            Assert.Equal("3,762", TextRow(down, "SRD")[3]);
+
+            string across = sample.Read("AcrossReport000001.txt");
+            string rates = across.Substring(across.IndexOf("Specification Blend -- Unit/DAY\n"));
+            Assert.Equal(new[] { "3,762", "3,896", "3,547", "3,730" }, TextRow(rates, "SRD").Skip(3));
+        }
+
+        [Fact]
+        public void WeightBasedSubmodelYieldsTotalEachPeriodsFeed()
+        {
+            string weightBasis = "UPDATE PrSetting SET IntegerValue = ? WHERE SettingTypeID IN (SELECT SettingTypeID FROM PrSettingType WHERE Keyword = ?)";
+            string report = File.ReadAllText(Path.Combine(WriteReports(TextReportConfig("AcrossTextReport", "ProcessSubmodel-Rate"), true,
+                new List<string>(), weightBasis, 1, "SUBREP"), "AcrossReport000001.txt"));
+
+            string yields = report.Substring(report.IndexOf("Process Yields"));
+            Assert.Equal(new[] { "19,160", "20,540", "17,867" }, TextRow(yields, "Total").Skip(1).Take(3));
         }
 
         [Fact]
@@ -154,7 +195,7 @@ namespace PimsReporting.Tests
             Assert.DoesNotContain("Alaska North Slope", hiddenJanuary.Substring(hiddenJanuary.IndexOf("Period: January")));
             Assert.Contains("Alaska North Slope", hidden.Substring(hidden.IndexOf("Period: February")));
             string shownJanuary = shown.Substring(shown.IndexOf("Period: January"));
-            Assert.Equal("0", TextRow(shownJanuary, "ANS")[5]);
+            Assert.Equal("0", TextRow(shownJanuary, "ANS")[6]);
         }
 
         [Fact]
@@ -176,8 +217,8 @@ namespace PimsReporting.Tests
             string totals = report.Substring(report.IndexOf("Material Purchases -- Period Totals\n"));
 
             // 100, 110 and 95 a day over 31, 28 and 31 days; the average is weighted by the days.
-            Assert.Equal(new[] { "100,000", "110,000", "95,000", "101,389" }, TextRow(rates, "ANS").Skip(5));
-            Assert.Equal(new[] { "3,100,000", "3,080,000", "2,945,000", "9,125,000" }, TextRow(totals, "ANS").Skip(5));
+            Assert.Equal(new[] { "100,000", "110,000", "95,000", "101,389" }, TextRow(rates, "ANS").Skip(6));
+            Assert.Equal(new[] { "3,100,000", "3,080,000", "2,945,000", "9,125,000" }, TextRow(totals, "ANS").Skip(6));
         }
     }
 }
