@@ -1324,8 +1324,8 @@ namespace PimsReporting
 					if(streamDataSrc.GetStreamInfo(drow, ref streamID, ref streamName, 
 						ref streamDescription, ref streamType) && (streamType!=(int)StreamProperties.PR_STREAMTYPE_DIESEL))
 					{
-						// A non-null StreamDescription column replaces the tag in the first cell.
-						if(!drow.IsNull("StreamDescription"))
+						// A non-null StreamDescription column, where the row has one, replaces the tag in the first cell.
+						if(drow.Table.Columns.Contains("StreamDescription") && !drow.IsNull("StreamDescription"))
 						{ 
 							streamName = (string)drow["StreamDescription"];
 						}
