@@ -686,7 +686,13 @@ VALUES (1, 'ZeroPSSectionOn', 2, NULL, 1, NULL), (2, 'BLNREP', 2, NULL, 1, NULL)
        (43, 'SummarySolutionExcelSheet', 1, 'SummarySolution######', NULL, NULL),
        (44, 'GlobalFullSolutionReport', 1, 'GlobalFullSolutionReport######', NULL, NULL),
        (45, 'GlobalPeriodicFullSolutionReport', 1, 'GlobalPeriodicFullSolutionReport######', NULL, NULL),
-       (46, 'GlobalSummarySolutionExcelSheet', 1, 'GlobalSummarySolution######', NULL, NULL);
+       (46, 'GlobalSummarySolutionExcelSheet', 1, 'GlobalSummarySolution######', NULL, NULL),
+       (47, 'BlendMapExcelSheet', 1, 'BlendMap######', NULL, NULL),
+       (48, 'ProcessParameterExcelSheet', 1, 'ProcessParameter######', NULL, NULL),
+       (49, 'StreamDispositionMapExcelSheet', 1, 'StreamDispositionMap######', NULL, NULL),
+       (50, 'StreamDispositionSumExcelSheet', 1, 'StreamDispositionSum######', NULL, NULL),
+       (51, 'UtilityDispositionMapExcelSheet', 1, 'UtilityDispositionMap######', NULL, NULL),
+       (52, 'FlowsheetDataFile', 1, 'Flowsheet######', NULL, NULL);
 INSERT INTO PrSettingType (SettingTypeID, Keyword, DataTypeID) SELECT SettingTypeID, Keyword, DataTypeID FROM SampleSetting;
 INSERT INTO PrSetting (SolutionID, CaseID, ModelID, SettingTypeID, TextValue, IntegerValue, DoubleValue)
 SELECT c.SolutionID, c.CaseID, m.ModelID, s.SettingTypeID, s.TextValue, s.IntegerValue, s.DoubleValue

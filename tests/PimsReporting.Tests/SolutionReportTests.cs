@@ -13,9 +13,9 @@ namespace PimsReporting.Tests
     /// The Down, Across and Summary reports of the sample's single-plant solution, written through
     /// ReportGenerator with the example's SolutionReports.xml, and the rules their sections rest on.
     /// </summary>
-    public class SolutionReportTests : IClassFixture<SolutionReportTests.SampleReports>
+    public partial class SolutionReportTests : IClassFixture<SolutionReportTests.SampleReports>
     {
-        /// <summary>The six reports of solution 1, written once for the tests of this class.</summary>
+        /// <summary>The reports of solution 1 that SolutionReports.xml turns on, written once for the tests of this class.</summary>
         public class SampleReports
         {
             public readonly List<string> Messages = new List<string>();
