@@ -110,11 +110,11 @@ namespace PimsReporting
 
 					foreach(DataRow aRow in datarowList)
 					{
-						if(aRow.IsNull("IDNumber") || aRow.IsNull("StrmID") || aRow.IsNull("StrmName") 
-							|| aRow.IsNull("MktID")) continue;
+						if(aRow.IsNull("PeriodID") || aRow.IsNull("StreamID") || aRow.IsNull("ReportTag") 
+							|| aRow.IsNull("MarketID")) continue;
 
-						int globalStreamID = (int)aRow["StrmID"];
-						int marketID = (int)aRow["MktID"];
+						int globalStreamID = (int)aRow["StreamID"];
+						int marketID = (int)aRow["MarketID"];
 
 						ArrayList aGlobalStreams = (ArrayList)marketStrmGroupsMap[marketID];
 						if(aGlobalStreams == null)
@@ -134,14 +134,14 @@ namespace PimsReporting
 						// a new group
 						GlobalStreamGroup newGroup = new GlobalStreamGroup();
 						newGroup.GlobalStreamID = globalStreamID;
-						newGroup.Name = (string)aRow["StrmName"];
-						if(!aRow.IsNull("TonsWorking"))
+						newGroup.Name = (string)aRow["ReportTag"];
+						if(!aRow.IsNull("VWBasisID"))
 						{
-							newGroup.VWBasisID = (short)aRow["TonsWorking"];
+							newGroup.VWBasisID = (short)aRow["VWBasisID"];
 						}
-						if(!aRow.IsNull("StrmComment"))
+						if(!aRow.IsNull("Description"))
 						{
-							newGroup.Description = (string)aRow["StrmComment"];
+							newGroup.Description = (string)aRow["Description"];
 						}
 
 						marketToGlobalStreamGroup.Add(mKey, newGroup);
@@ -154,14 +154,14 @@ namespace PimsReporting
 					MultiIntHashtable marketCombStrmMap = new MultiIntHashtable(3);
 					foreach(DataRow aRow in allrows)
 					{
-						if(aRow.IsNull("IDNumber") || aRow.IsNull("NodeID") || aRow.IsNull("StrmID")
-							|| aRow.IsNull("StrmName") || aRow.IsNull("MktID"))
+						if(aRow.IsNull("PeriodID") || aRow.IsNull("NodeID") || aRow.IsNull("StreamID")
+							|| aRow.IsNull("ReportTag") || aRow.IsNull("MarketID"))
 							continue;
 
-						int idNumber = (int)aRow["IDNumber"];
-						int globalStreamID = (int)aRow["StrmID"];
+						int idNumber = (int)aRow["PeriodID"];
+						int globalStreamID = (int)aRow["StreamID"];
 						int sourceNodeID = (int)aRow["NodeID"];
-						int marketID = (int)aRow["MktID"];
+						int marketID = (int)aRow["MarketID"];
 						// An external node's local stream id is translated to a global id so that
 						// it can find the group the global model defined for that market.
 						int globalStreamID2 = strmDataSrc.GetGlobalStreamID(sourceNodeID, globalStreamID);
@@ -191,11 +191,11 @@ namespace PimsReporting
 									StreamIdentity aStrmIdnt = new StreamIdentity();
 									aStrmIdnt.ID = globalStreamID;
 									aStrmIdnt.NodeID = sourceNodeID; // store original
-									aStrmIdnt.Name = (string)aRow["StrmName"];
-									if(!aRow.IsNull("StrmComment"))
-										aStrmIdnt.Description = (string)aRow["StrmComment"]; 
-									if(!aRow.IsNull("TonsWorking"))
-										aStrmIdnt.VWBasisID = (short)aRow["TonsWorking"];
+									aStrmIdnt.Name = (string)aRow["ReportTag"];
+									if(!aRow.IsNull("Description"))
+										aStrmIdnt.Description = (string)aRow["Description"]; 
+									if(!aRow.IsNull("VWBasisID"))
+										aStrmIdnt.VWBasisID = (short)aRow["VWBasisID"];
 
 									aGroup.AddLocalStream(aStrmIdnt);
 									marketCombStrmMap.Add(mKey2, mKey2);
@@ -229,9 +229,8 @@ namespace PimsReporting
 							strmValuesMap = (Hashtable)aStrmValueMap[mkey];
 						}
 
-						// The inner map is keyed by IDNumber and later looked up with periodIDs
-						// entries, so IDNumber acts as the period key here. On duplicates the
-						// first row wins.
+						// The inner map is keyed by the row's PeriodID and later looked up with
+						// periodIDs entries. On duplicates the first row wins.
 						if(!strmValuesMap.ContainsKey(idNumber))
 						strmValuesMap.Add(idNumber, aRow);
 					}
@@ -337,11 +336,11 @@ namespace PimsReporting
 										dRow = (DataRow)strmValueMap[k];
 										// The cell has already been added, so skipping leaves it
 										// blank and the period columns stay aligned.
-										if(dRow.IsNull("MktActivity")) continue;
+										if(dRow.IsNull("Activity")) continue;
 										
 										// Activity is multiplied by 1000 and shown without
 										// decimals, for example 1.2345 becomes "1,235".
-										cell.Text = (((double)(dRow["MktActivity"])*1000))
+										cell.Text = (((double)(dRow["Activity"])*1000))
 											.ToString("N", nf0);
 									}
 								}
@@ -369,9 +368,9 @@ namespace PimsReporting
 									if(strmValueMap.ContainsKey(k))
 									{
 										dRow = (DataRow)strmValueMap[k];
-										if(dRow.IsNull("MktMin")) continue;
+										if(dRow.IsNull("MinValue")) continue;
 										
-										cell.Text = (((double)(dRow["MktMin"])*1000))
+										cell.Text = (((double)(dRow["MinValue"])*1000))
 											.ToString("N", nf0);
 									}
 								}
@@ -393,9 +392,9 @@ namespace PimsReporting
 									if(strmValueMap.ContainsKey(k))
 									{
 										dRow = (DataRow)strmValueMap[k];
-										if(dRow.IsNull("MktMax")) continue;
+										if(dRow.IsNull("MaxValue")) continue;
 										
-										cell.Text = (((double)(dRow["MktMax"])*1000))
+										cell.Text = (((double)(dRow["MaxValue"])*1000))
 											.ToString("N", nf0);
 									}
 								}
@@ -419,8 +418,8 @@ namespace PimsReporting
 									if(strmValueMap.ContainsKey(k))
 									{
 										dRow = (DataRow)strmValueMap[k];
-										if(dRow.IsNull("MktPrice")) continue;
-										cell.Text = ((double)(dRow["MktPrice"])).ToString("F",
+										if(dRow.IsNull("Price")) continue;
+										cell.Text = ((double)(dRow["Price"])).ToString("F",
 											nf3);
 									}
 								}
@@ -450,10 +449,10 @@ namespace PimsReporting
 									if(strmValueMap.ContainsKey(k))
 									{
 										dRow = (DataRow)strmValueMap[k];
-										if(dRow.IsNull("MktActivity") || dRow.IsNull("MktPrice")) continue;
+										if(dRow.IsNull("Activity") || dRow.IsNull("Price")) continue;
 										// Revenue is activity times price times MSCALE times 1000.
 										// For example 2 × 50 × 0.001 × 1000 shows as "100".
-										cell.Text = (((double)(dRow["MktActivity"])*((double)(dRow["MktPrice"]))*priceScale*1000))
+										cell.Text = (((double)(dRow["Activity"])*((double)(dRow["Price"]))*priceScale*1000))
 											.ToString("N", nf0);
 									}
 								}
@@ -476,8 +475,8 @@ namespace PimsReporting
 									if(strmValueMap.ContainsKey(k))
 									{
 										dRow = (DataRow)strmValueMap[k];
-										if(dRow.IsNull("MktMVal")) continue;
-										cell.Text = ((double)(dRow["MktMVal"])).ToString("F",
+										if(dRow.IsNull("MarginalValue")) continue;
+										cell.Text = ((double)(dRow["MarginalValue"])).ToString("F",
 											nf3);
 									}
 								}
@@ -533,9 +532,9 @@ namespace PimsReporting
 										if(strmValueMap.ContainsKey(k))
 										{
 											dRow = (DataRow)strmValueMap[k];
-											if(dRow.IsNull("MktActivity")) continue;
+											if(dRow.IsNull("Activity")) continue;
 											
-											cell.Text = (((double)(dRow["MktActivity"])*1000))
+											cell.Text = (((double)(dRow["Activity"])*1000))
 												.ToString("N", nf0);
 										}
 									}
@@ -563,9 +562,9 @@ namespace PimsReporting
 										if(strmValueMap.ContainsKey(k))
 										{
 											dRow = (DataRow)strmValueMap[k];
-											if(dRow.IsNull("MktMin")) continue;
+											if(dRow.IsNull("MinValue")) continue;
 											
-											cell.Text = (((double)(dRow["MktMin"])*1000))
+											cell.Text = (((double)(dRow["MinValue"])*1000))
 												.ToString("N", nf0);
 										}
 									}
@@ -588,9 +587,9 @@ namespace PimsReporting
 										if(strmValueMap.ContainsKey(k))
 										{
 											dRow = (DataRow)strmValueMap[k];
-											if(dRow.IsNull("MktMax")) continue;
+											if(dRow.IsNull("MaxValue")) continue;
 											
-											cell.Text = (((double)(dRow["MktMax"])*1000))
+											cell.Text = (((double)(dRow["MaxValue"])*1000))
 												.ToString("N", nf0);
 										}
 									}
@@ -613,8 +612,8 @@ namespace PimsReporting
 										if(strmValueMap.ContainsKey(k))
 										{
 											dRow = (DataRow)strmValueMap[k];
-											if(dRow.IsNull("MktPrice")) continue;
-											cell.Text = ((double)(dRow["MktPrice"])).ToString("F",
+											if(dRow.IsNull("Price")) continue;
+											cell.Text = ((double)(dRow["Price"])).ToString("F",
 												nf3);
 										}
 									}
@@ -638,8 +637,8 @@ namespace PimsReporting
 										if(strmValueMap.ContainsKey(k))
 										{
 											dRow = (DataRow)strmValueMap[k];
-											if(dRow.IsNull("MktActivity") || dRow.IsNull("MktPrice")) continue;
-											cell.Text = (((double)(dRow["MktActivity"])*((double)(dRow["MktPrice"]))*priceScale*1000))
+											if(dRow.IsNull("Activity") || dRow.IsNull("Price")) continue;
+											cell.Text = (((double)(dRow["Activity"])*((double)(dRow["Price"]))*priceScale*1000))
 												.ToString("N", nf0);
 										}
 									}
@@ -662,8 +661,8 @@ namespace PimsReporting
 										if(strmValueMap.ContainsKey(k))
 										{
 											dRow = (DataRow)strmValueMap[k];
-											if(dRow.IsNull("MktMVal")) continue;
-											cell.Text = ((double)(dRow["MktMVal"])).ToString("F",
+											if(dRow.IsNull("MarginalValue")) continue;
+											cell.Text = ((double)(dRow["MarginalValue"])).ToString("F",
 												nf3);
 										}
 									}
@@ -797,18 +796,18 @@ namespace PimsReporting
 				foreach (DataRow aRow in datarowList)
 				{
 					// get already sorted streams
-					if(aRow.IsNull("StrmID") || aRow.IsNull("StrmName")) continue;
+					if(aRow.IsNull("StreamID") || aRow.IsNull("ReportTag")) continue;
 
-					int globalStreamID = (int)aRow["StrmID"];
+					int globalStreamID = (int)aRow["StreamID"];
 					if(!ownStreamPresentMap.ContainsKey(globalStreamID))
 					{
 						StreamIdentity strmIdntNew = new StreamIdentity();
 						strmIdntNew.ID = globalStreamID;
-						strmIdntNew.Name = (string)aRow["StrmName"];
-						if(!aRow.IsNull("TonsWorking"))
-							strmIdntNew.VWBasisID = (short)aRow["TonsWorking"];
-						if(!aRow.IsNull("StrmComment"))
-							strmIdntNew.Description = (string)aRow["StrmComment"];
+						strmIdntNew.Name = (string)aRow["ReportTag"];
+						if(!aRow.IsNull("VWBasisID"))
+							strmIdntNew.VWBasisID = (short)aRow["VWBasisID"];
+						if(!aRow.IsNull("Description"))
+							strmIdntNew.Description = (string)aRow["Description"];
 
 						globalOwnStreamValueList.Add(strmIdntNew);
 						ownStreamPresentMap.Add(globalStreamID, globalStreamID);
@@ -819,11 +818,11 @@ namespace PimsReporting
 				// MktActivity are skipped, so they add nothing.
 				foreach (DataRow aRow in tPrSale.Rows)
 				{
-					if(aRow.IsNull("StrmID") || aRow.IsNull("StrmName") || 
-						aRow.IsNull("NodeID") || aRow.IsNull("MktActivity")) continue;
+					if(aRow.IsNull("StreamID") || aRow.IsNull("ReportTag") || 
+						aRow.IsNull("NodeID") || aRow.IsNull("Activity")) continue;
 
 					int nodeID = (int)aRow["NodeID"];
-					int strmID = (int)aRow["StrmID"];
+					int strmID = (int)aRow["StreamID"];
 					MultipleIntegerKey mKey = new MultipleIntegerKey(2);
 					mKey.SetValue(0, strmID);
 					mKey.SetValue(1, nodeID);
@@ -837,7 +836,7 @@ namespace PimsReporting
 					{
 						actValue = (ActivityValue)myStreamActivity[mKey];
 					}
-					actValue.Activity += (double)(aRow["MktActivity"]);
+					actValue.Activity += (double)(aRow["Activity"]);
 
 					mKey = new MultipleIntegerKey(2);
 					// Keyed by global stream and node, so a summary row can find the node's local
@@ -850,8 +849,8 @@ namespace PimsReporting
 					{
 						StreamIdentity strmIdntNew = new StreamIdentity();
 						strmIdntNew.ID = strmID;
-						if(!aRow.IsNull("TonsWorking"))
-							strmIdntNew.VWBasisID = (short)aRow["TonsWorking"];
+						if(!aRow.IsNull("VWBasisID"))
+							strmIdntNew.VWBasisID = (short)aRow["VWBasisID"];
 
 						localToGlobalStreamMap.Add(mKey, strmIdntNew);
 					}
