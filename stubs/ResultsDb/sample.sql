@@ -6,18 +6,23 @@
 -- Solution 2: a multi-plant multi-period model: the global model GLOBAL (10), the local models
 --   NORTH (11) and SOUTH (12), the depot DEPOT (20) and the markets EAST (1) and WEST (2); two
 --   periods.
+-- Solution 3: solution 2 as a multi-plant model of one period, its first (the copies before case 2).
 
 INSERT INTO PrSolutionStatus (StatusID, Description) VALUES (1, 'Optimal'), (2, 'Infeasible');
 
 INSERT INTO PrSolution (SolutionID, SystemVersion, DateTime, Description, ModelID, CompanyName, UserName, MachineName)
 VALUES (1, '14.05', '2026-12-01 08:30:00', 'Gulf refinery, quarter plan', 1, 'Gulf Refining', 'planner', 'PLANHOST'),
-       (2, '14.05', '2026-12-02 09:15:00', 'North and south plants, two months', 10, 'Gulf Refining', 'planner', 'PLANHOST');
+       (2, '14.05', '2026-12-02 09:15:00', 'North and south plants, two months', 10, 'Gulf Refining', 'planner', 'PLANHOST'),
+       (3, '14.05', '2026-12-03 10:40:00', 'North and south plants, one month', 10, 'Gulf Refining', 'planner', 'PLANHOST');
 
 INSERT INTO PrModel (SolutionID, ModelID, ModelName, HomeDirectory, ModelTypeID, Tag, Description, ReportFlag)
 VALUES (1, 1, 'GULF', '', 1, 'GULF', 'Gulf refinery', 1),
        (2, 10, 'GLOBAL', '', 3, 'GLOBAL', 'Two-plant network', 1),
        (2, 11, 'NORTH', '', 0, 'NORTH', 'North refinery', 1),
-       (2, 12, 'SOUTH', '', 0, 'SOUTH', 'South refinery', 1);
+       (2, 12, 'SOUTH', '', 0, 'SOUTH', 'South refinery', 1),
+       (3, 10, 'GLOBAL', '', 2, 'GLOBAL', 'Two-plant network', 1),
+       (3, 11, 'NORTH', '', 0, 'NORTH', 'North refinery', 1),
+       (3, 12, 'SOUTH', '', 0, 'SOUTH', 'South refinery', 1);
 
 INSERT INTO PrNode (SolutionID, NodeID, VWBasisID, DummyFlag)
 VALUES (1, 1, 1, 0), (2, 10, 1, 0), (2, 11, 1, 0), (2, 12, 1, 0), (2, 20, 1, 1);
@@ -697,6 +702,51 @@ INSERT INTO PrSettingType (SettingTypeID, Keyword, DataTypeID) SELECT SettingTyp
 INSERT INTO PrSetting (SolutionID, CaseID, ModelID, SettingTypeID, TextValue, IntegerValue, DoubleValue)
 SELECT c.SolutionID, c.CaseID, m.ModelID, s.SettingTypeID, s.TextValue, s.IntegerValue, s.DoubleValue
 FROM PrCase c JOIN PrModel m ON m.SolutionID = c.SolutionID, SampleSetting s WHERE c.CaseID = 1;
+
+-- Solution 3: the rows of solution 2 in its first period (PeriodID 1, or 0 and -999 where a row
+-- spans the periods), in case 1; the case 2 copies below take them on.
+CREATE TEMP TABLE SolutionRows AS SELECT * FROM PrCapacity WHERE SolutionID = 2 AND CaseID = 1;
+UPDATE SolutionRows SET SolutionID = 3; INSERT INTO PrCapacity SELECT * FROM SolutionRows; DROP TABLE SolutionRows;
+CREATE TEMP TABLE SolutionRows AS SELECT * FROM PrCapacityLimit WHERE SolutionID = 2 AND CaseID = 1 AND PeriodID <= 1;
+UPDATE SolutionRows SET SolutionID = 3; INSERT INTO PrCapacityLimit SELECT * FROM SolutionRows; DROP TABLE SolutionRows;
+CREATE TEMP TABLE SolutionRows AS SELECT * FROM PrCase WHERE SolutionID = 2;
+UPDATE SolutionRows SET SolutionID = 3; INSERT INTO PrCase SELECT * FROM SolutionRows; DROP TABLE SolutionRows;
+CREATE TEMP TABLE SolutionRows AS SELECT * FROM PrDepot WHERE SolutionID = 2;
+UPDATE SolutionRows SET SolutionID = 3; INSERT INTO PrDepot SELECT * FROM SolutionRows; DROP TABLE SolutionRows;
+CREATE TEMP TABLE SolutionRows AS SELECT * FROM PrEconomicSummary WHERE SolutionID = 2 AND CaseID = 1 AND PeriodID <= 1;
+UPDATE SolutionRows SET SolutionID = 3; INSERT INTO PrEconomicSummary SELECT * FROM SolutionRows; DROP TABLE SolutionRows;
+CREATE TEMP TABLE SolutionRows AS SELECT * FROM PrFixedCost WHERE SolutionID = 2 AND CaseID = 1;
+UPDATE SolutionRows SET SolutionID = 3; INSERT INTO PrFixedCost SELECT * FROM SolutionRows; DROP TABLE SolutionRows;
+CREATE TEMP TABLE SolutionRows AS SELECT * FROM PrInventory WHERE SolutionID = 2 AND CaseID = 1 AND PeriodID <= 1;
+UPDATE SolutionRows SET SolutionID = 3; INSERT INTO PrInventory SELECT * FROM SolutionRows; DROP TABLE SolutionRows;
+CREATE TEMP TABLE SolutionRows AS SELECT * FROM PrMarket WHERE SolutionID = 2 AND CaseID = 1;
+UPDATE SolutionRows SET SolutionID = 3; INSERT INTO PrMarket SELECT * FROM SolutionRows; DROP TABLE SolutionRows;
+CREATE TEMP TABLE SolutionRows AS SELECT * FROM PrMaterialBalance WHERE SolutionID = 2 AND CaseID = 1 AND PeriodID <= 1;
+UPDATE SolutionRows SET SolutionID = 3; INSERT INTO PrMaterialBalance SELECT * FROM SolutionRows; DROP TABLE SolutionRows;
+CREATE TEMP TABLE SolutionRows AS SELECT * FROM PrMode WHERE SolutionID = 2 AND CaseID = 1;
+UPDATE SolutionRows SET SolutionID = 3; INSERT INTO PrMode SELECT * FROM SolutionRows; DROP TABLE SolutionRows;
+CREATE TEMP TABLE SolutionRows AS SELECT * FROM PrNode WHERE SolutionID = 2;
+UPDATE SolutionRows SET SolutionID = 3; INSERT INTO PrNode SELECT * FROM SolutionRows; DROP TABLE SolutionRows;
+CREATE TEMP TABLE SolutionRows AS SELECT * FROM PrPeriod WHERE SolutionID = 2 AND CaseID = 1 AND PeriodID <= 1;
+UPDATE SolutionRows SET SolutionID = 3; INSERT INTO PrPeriod SELECT * FROM SolutionRows; DROP TABLE SolutionRows;
+CREATE TEMP TABLE SolutionRows AS SELECT * FROM PrPurchase WHERE SolutionID = 2 AND CaseID = 1 AND PeriodID <= 1;
+UPDATE SolutionRows SET SolutionID = 3; INSERT INTO PrPurchase SELECT * FROM SolutionRows; DROP TABLE SolutionRows;
+CREATE TEMP TABLE SolutionRows AS SELECT * FROM PrSale WHERE SolutionID = 2 AND CaseID = 1 AND PeriodID <= 1;
+UPDATE SolutionRows SET SolutionID = 3; INSERT INTO PrSale SELECT * FROM SolutionRows; DROP TABLE SolutionRows;
+CREATE TEMP TABLE SolutionRows AS SELECT * FROM PrSetting WHERE SolutionID = 2 AND CaseID = 1;
+UPDATE SolutionRows SET SolutionID = 3; INSERT INTO PrSetting SELECT * FROM SolutionRows; DROP TABLE SolutionRows;
+CREATE TEMP TABLE SolutionRows AS SELECT * FROM PrStream WHERE SolutionID = 2 AND CaseID = 1;
+UPDATE SolutionRows SET SolutionID = 3; INSERT INTO PrStream SELECT * FROM SolutionRows; DROP TABLE SolutionRows;
+CREATE TEMP TABLE SolutionRows AS SELECT * FROM PrTransfer WHERE SolutionID = 2 AND CaseID = 1 AND PeriodID <= 1;
+UPDATE SolutionRows SET SolutionID = 3; INSERT INTO PrTransfer SELECT * FROM SolutionRows; DROP TABLE SolutionRows;
+CREATE TEMP TABLE SolutionRows AS SELECT * FROM PrUnit WHERE SolutionID = 2 AND CaseID = 1;
+UPDATE SolutionRows SET SolutionID = 3; INSERT INTO PrUnit SELECT * FROM SolutionRows; DROP TABLE SolutionRows;
+CREATE TEMP TABLE SolutionRows AS SELECT * FROM PrUnitOperationMaterial WHERE SolutionID = 2 AND CaseID = 1 AND PeriodID <= 1;
+UPDATE SolutionRows SET SolutionID = 3; INSERT INTO PrUnitOperationMaterial SELECT * FROM SolutionRows; DROP TABLE SolutionRows;
+CREATE TEMP TABLE SolutionRows AS SELECT * FROM PrUtility WHERE SolutionID = 2 AND CaseID = 1;
+UPDATE SolutionRows SET SolutionID = 3; INSERT INTO PrUtility SELECT * FROM SolutionRows; DROP TABLE SolutionRows;
+CREATE TEMP TABLE SolutionRows AS SELECT * FROM PrUtilityPurchase WHERE SolutionID = 2 AND CaseID = 1 AND PeriodID <= 1;
+UPDATE SolutionRows SET SolutionID = 3; INSERT INTO PrUtilityPurchase SELECT * FROM SolutionRows; DROP TABLE SolutionRows;
 
 -- Case 2 of each solution: the rows of case 1, with the activities moved.
 CREATE TEMP TABLE CaseRows AS SELECT * FROM PrStream WHERE CaseID = 1;
