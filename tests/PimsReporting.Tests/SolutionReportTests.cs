@@ -40,10 +40,19 @@ namespace PimsReporting.Tests
         }
 
         /// <summary>
-        /// Makes a results database from the sample, runs the given SQL on it, and writes the reports
-        /// of solution 1 that the configuration turns on; gives the model's report folder.
+        /// Writes the reports of solution 1 as WriteSolutionReports does; gives the model's report folder.
         /// </summary>
         private static string WriteReports(string config, bool isXmlString, List<string> messages, string sql = null, params object[] values)
+        {
+            return Path.Combine(WriteSolutionReports(1, config, isXmlString, messages, sql, values), "GULF");
+        }
+
+        /// <summary>
+        /// Makes a results database from the sample, runs the given SQL on it, and writes the reports
+        /// of the solution that the configuration turns on; gives the output folder, which holds a
+        /// folder for each model.
+        /// </summary>
+        internal static string WriteSolutionReports(int solutionID, string config, bool isXmlString, List<string> messages, string sql, object[] values)
         {
             string outputFolder = Path.Combine(Path.GetTempPath(), "pims-tests-" + Guid.NewGuid().ToString("N"));
             string databaseFile = Program.CreateResultsDatabase(outputFolder);
@@ -65,8 +74,8 @@ namespace PimsReporting.Tests
             generator.ConnectionString = Program.ConnectionString(databaseFile);
             generator.CreateDatabaseReader();
             generator.SetReportConfigXml(config, isXmlString);
-            generator.CreateReports(1);
-            return Path.Combine(outputFolder, "GULF");
+            generator.CreateReports(solutionID);
+            return outputFolder;
         }
 
         private static string TextReportConfig(string report, params string[] sections)
@@ -77,14 +86,14 @@ namespace PimsReporting.Tests
         }
 
         /// <summary>The words of the first line of the text that starts with the given row label.</summary>
-        private static string[] TextRow(string text, string label)
+        internal static string[] TextRow(string text, string label)
         {
             string line = text.Split('\n').First(l => l.TrimStart().StartsWith(label + " "));
             return line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
         }
 
         /// <summary>The cell texts of the first HTML table row that holds the given cell text.</summary>
-        private static string[] HtmlRow(string html, string cell)
+        internal static string[] HtmlRow(string html, string cell)
         {
             string row = html.Split(new[] { "</tr>" }, StringSplitOptions.None).First(r => r.Contains(">" + cell + "</td>"));
             return row.Split(new[] { "</td>" }, StringSplitOptions.None).Select(c => c.Substring(c.LastIndexOf('>') + 1)).ToArray();

@@ -13,7 +13,7 @@ namespace PimsReporting.Tests
     public partial class SolutionReportTests
     {
         /// <summary>The number in the given column of the first row that holds the label.</summary>
-        private static double SheetValue(string workbookFile, string label, int column)
+        internal static double SheetValue(string workbookFile, string label, int column)
         {
             using (FileStream stream = File.OpenRead(workbookFile))
             {

@@ -1,0 +1,115 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using Xunit;
+using static PimsReporting.Tests.SolutionReportTests;
+
+namespace PimsReporting.Tests
+{
+    /// <summary>
+    /// The global reports of the sample's multi-plant solutions and the reports of their local
+    /// models, written through ReportGenerator with the example's configurations, and the rules
+    /// their placing rests on.
+    /// </summary>
+    public class MultiPlantReportTests : IClassFixture<MultiPlantReportTests.SampleReports>
+    {
+        /// <summary>The reports of solution 2 (periodic) and solution 3 (one period), written once.</summary>
+        public class SampleReports
+        {
+            public readonly List<string> Messages = new List<string>();
+            public readonly string Periodic;
+            public readonly string OnePeriod;
+
+            public SampleReports()
+            {
+                Periodic = WriteSolutionReports(2, Config("PeriodicMultiPlantReports.xml"), false, Messages, null, new object[0]);
+                OnePeriod = WriteSolutionReports(3, Config("MultiPlantReports.xml"), false, Messages, null, new object[0]);
+            }
+        }
+
+        private readonly SampleReports sample;
+
+        public MultiPlantReportTests(SampleReports sample)
+        {
+            this.sample = sample;
+        }
+
+        private static string Config(string fileName)
+        {
+            return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, fileName);
+        }
+
+        private static string Read(string outputFolder, string model, string fileName)
+        {
+            return File.ReadAllText(Path.Combine(outputFolder, model, fileName));
+        }
+
+        /// <summary>The model names of the menu's tree nodes, in the menu's order.</summary>
+        private static string[] MenuModels(string menu)
+        {
+            return Regex.Matches(menu, "<li child=\"[^\"]*\">([^<]*)</li>").Cast<Match>().Select(m => m.Groups[1].Value).ToArray();
+        }
+
+        [Fact]
+        public void EachReportIsWrittenInItsModelsFolderWithoutAnException()
+        {
+            Assert.DoesNotContain(sample.Messages, message => message.Contains("Exception"));
+            foreach (string caseEnd in new[] { "000001", "000002" })
+            {
+                Assert.True(File.Exists(Path.Combine(sample.Periodic, "GLOBAL", "GlobalPeriodicFullSolutionReport" + caseEnd + ".txt")));
+                Assert.True(File.Exists(Path.Combine(sample.OnePeriod, "GLOBAL", "GlobalFullSolutionReport" + caseEnd + ".txt")));
+                foreach (string folder in new[] { sample.Periodic, sample.OnePeriod })
+                    Assert.True(File.Exists(Path.Combine(folder, "GLOBAL", "GlobalSummarySolution" + caseEnd + ".xls")));
+            }
+            Assert.False(File.Exists(Path.Combine(sample.Periodic, "GLOBAL", "GlobalFullSolutionReport000001.htm")));
+            Assert.False(File.Exists(Path.Combine(sample.Periodic, "GLOBAL", "DownReport000001.htm")));
+        }
+
+        [Fact]
+        public void PeriodicGlobalReportShowsEachPeriodsInterPlantTransfer()
+        {
+            string[] diesel = HtmlRow(Read(sample.Periodic, "GLOBAL", "GlobalPeriodicFullSolutionReport000001.htm"), "Total Diesel");
+            Assert.Equal(new[] { "12,000", "10,000", "11,051" }, diesel.Skip(4).Take(3));
+        }
+
+        [Fact]
+        public void GlobalTextReportShowsTheInterPlantTransfer()
+        {
+            string report = Read(sample.OnePeriod, "GLOBAL", "GlobalFullSolutionReport000001.txt");
+            Assert.Equal("12,000", TextRow(report.Substring(report.IndexOf("Inter-Plant Transfers\n")), "DSL")[4]);
+        }
+
+        [Fact]
+        public void EachLocalModelsReportsShowItsOwnPurchases()
+        {
+            foreach (string folder in new[] { sample.Periodic, sample.OnePeriod })
+            {
+                Assert.Equal("80,000", HtmlRow(Read(folder, "NORTH", "DownReport000001.htm"), "Alaska North Slope crude")[3]);
+                Assert.Equal("60,000", HtmlRow(Read(folder, "SOUTH", "DownReport000001.htm"), "Alaska North Slope crude")[3]);
+                Assert.Contains("80.000", TextRow(Read(folder, "NORTH", "SummarySolutionReport000001.txt"), "ANS"));
+            }
+        }
+
+        [Fact]
+        public void TheMenuIsInTheGlobalModelsFolderWithTheGlobalModelFirst()
+        {
+            string menu = Read(sample.Periodic, "GLOBAL", "mainmenu000001.htm");
+            Assert.Equal(new[] { "GLOBAL", "NORTH", "SOUTH" }, MenuModels(menu));
+            Assert.Contains(@"href="".\..\NORTH\DownReport000001.htm""", menu);
+
+            // SOUTH made the global model: it comes first, though its ID is the highest.
+            string config = "<ReportConfigurations><ReportConfiguration PlantType=\"Global\"><HtmlReports><PimsReporting.GlobalPeriodicFullSolutionReport ReportOn=\"1\">"
+                + "<InterPlantTransfers-Rate ReportSectionOn=\"1\"/></PimsReporting.GlobalPeriodicFullSolutionReport></HtmlReports></ReportConfiguration>"
+                + "<ReportConfiguration PlantType=\"Local\"><HtmlReports><PimsReporting.DownReport ReportOn=\"1\"><MaterialPurchases ReportSectionOn=\"1\"/>"
+                + "</PimsReporting.DownReport></HtmlReports></ReportConfiguration></ReportConfigurations>";
+            string swap = "UPDATE PrModel SET ModelTypeID = CASE ModelID WHEN 10 THEN 0 ELSE 3 END WHERE SolutionID = 2 AND ModelID IN (10, 12);"
+                + " UPDATE PrSolution SET ModelID = ? WHERE SolutionID = 2";
+            string outputFolder = WriteSolutionReports(2, config, true, new List<string>(), swap, new object[] { 12 });
+            Assert.Equal(new[] { "SOUTH", "GLOBAL", "NORTH" }, MenuModels(Read(outputFolder, "SOUTH", "mainmenu000001.htm")));
+            Assert.True(File.Exists(Path.Combine(outputFolder, "SOUTH", "GlobalPeriodicFullSolutionReport000001.htm")));
+            Assert.True(File.Exists(Path.Combine(outputFolder, "GLOBAL", "DownReport000001.htm")));
+        }
+    }
+}
