@@ -703,6 +703,33 @@ INSERT INTO PrSetting (SolutionID, CaseID, ModelID, SettingTypeID, TextValue, In
 SELECT c.SolutionID, c.CaseID, m.ModelID, s.SettingTypeID, s.TextValue, s.IntegerValue, s.DoubleValue
 FROM PrCase c JOIN PrModel m ON m.SolutionID = c.SolutionID, SampleSetting s WHERE c.CaseID = 1;
 
+-- Solution 2: global and local purchases
+-- GLOBAL (node 10) buys the ANS crude of both plants: 140 in January and 150 in February, the sum
+-- of the NORTH and SOUTH purchases, at their volume-weighted cost (the Total block of Feedstock
+-- Purchases -- Expanded). It falls under the global purchase group GCR (21); the local crude
+-- purchases of NORTH and SOUTH form the groups NCR (22) and SCR (23). GroupNumber is the GroupID,
+-- and the global purchase row's ReportGroup names GCR.
+INSERT INTO PrPurchase (SolutionID, CaseID, NodeID, PeriodID, StreamID, Activity, Cost, MinValue,
+    MaxValue, MarginalValue, Description, ReportGroup, ReportOrder, VWBasisID)
+VALUES (2, 1, 10, 1, 1, 140.0, 62.6286, 0, 200, 0, 'Alaska North Slope crude', 21, 1, 1),
+       (2, 1, 10, 2, 1, 150.0, 63.0867, 0, 200, 0, 'Alaska North Slope crude', 21, 1, 1);
+
+INSERT INTO PrGroup (SolutionID, CaseID, NodeID, GroupID, GroupNumber, Tag, ReportTag, Description)
+VALUES (2, 1, 10, 21, 21, 'GCR', 'GCR', 'Global crude slate'),
+       (2, 1, 11, 22, 22, 'NCR', 'NCR', 'North crude supply'),
+       (2, 1, 12, 23, 23, 'SCR', 'SCR', 'South crude supply');
+
+INSERT INTO PrGroupPurchase (SolutionID, CaseID, NodeID, PeriodID, GroupID, MinValue, MaxValue, MarginalValue)
+VALUES (2, 1, 10, 1, 21, 100, 180, 0), (2, 1, 10, 2, 21, 100, 180, 0),
+       (2, 1, 11, 1, 22, 60, 100, 0), (2, 1, 11, 2, 22, 60, 100, 0),
+       (2, 1, 12, 1, 23, 40, 80, 0), (2, 1, 12, 2, 23, 40, 80, 0);
+
+INSERT INTO PrGroupMember (SolutionID, CaseID, GroupID, GroupNodeID, GroupPeriodID, MarketID, MemberID,
+    MemberNodeID, MemberPeriodID)
+VALUES (2, 1, 21, 10, 1, 0, 1, 10, 1), (2, 1, 21, 10, 2, 0, 1, 10, 2),
+       (2, 1, 22, 11, 1, 0, 1, 11, 1), (2, 1, 22, 11, 2, 0, 1, 11, 2),
+       (2, 1, 23, 12, 1, 0, 1, 12, 1), (2, 1, 23, 12, 2, 0, 1, 12, 2);
+
 -- Solution 3: the rows of solution 2 in its first period (PeriodID 1, or 0 and -999 where a row
 -- spans the periods), in case 1; the case 2 copies below take them on.
 CREATE TEMP TABLE SolutionRows AS SELECT * FROM PrCapacity WHERE SolutionID = 2 AND CaseID = 1;
@@ -717,6 +744,12 @@ CREATE TEMP TABLE SolutionRows AS SELECT * FROM PrEconomicSummary WHERE Solution
 UPDATE SolutionRows SET SolutionID = 3; INSERT INTO PrEconomicSummary SELECT * FROM SolutionRows; DROP TABLE SolutionRows;
 CREATE TEMP TABLE SolutionRows AS SELECT * FROM PrFixedCost WHERE SolutionID = 2 AND CaseID = 1;
 UPDATE SolutionRows SET SolutionID = 3; INSERT INTO PrFixedCost SELECT * FROM SolutionRows; DROP TABLE SolutionRows;
+CREATE TEMP TABLE SolutionRows AS SELECT * FROM PrGroup WHERE SolutionID = 2 AND CaseID = 1;
+UPDATE SolutionRows SET SolutionID = 3; INSERT INTO PrGroup SELECT * FROM SolutionRows; DROP TABLE SolutionRows;
+CREATE TEMP TABLE SolutionRows AS SELECT * FROM PrGroupMember WHERE SolutionID = 2 AND CaseID = 1;
+UPDATE SolutionRows SET SolutionID = 3; INSERT INTO PrGroupMember SELECT * FROM SolutionRows; DROP TABLE SolutionRows;
+CREATE TEMP TABLE SolutionRows AS SELECT * FROM PrGroupPurchase WHERE SolutionID = 2 AND CaseID = 1 AND PeriodID <= 1;
+UPDATE SolutionRows SET SolutionID = 3; INSERT INTO PrGroupPurchase SELECT * FROM SolutionRows; DROP TABLE SolutionRows;
 CREATE TEMP TABLE SolutionRows AS SELECT * FROM PrInventory WHERE SolutionID = 2 AND CaseID = 1 AND PeriodID <= 1;
 UPDATE SolutionRows SET SolutionID = 3; INSERT INTO PrInventory SELECT * FROM SolutionRows; DROP TABLE SolutionRows;
 CREATE TEMP TABLE SolutionRows AS SELECT * FROM PrMarket WHERE SolutionID = 2 AND CaseID = 1;
