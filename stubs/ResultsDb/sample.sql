@@ -703,8 +703,66 @@ INSERT INTO PrSetting (SolutionID, CaseID, ModelID, SettingTypeID, TextValue, In
 SELECT c.SolutionID, c.CaseID, m.ModelID, s.SettingTypeID, s.TextValue, s.IntegerValue, s.DoubleValue
 FROM PrCase c JOIN PrModel m ON m.SolutionID = c.SolutionID, SampleSetting s WHERE c.CaseID = 1;
 
+-- Solution 2: plant inventories and plant-spanning blends
+-- NORTH keeps ANS and DSL in tank, SOUTH DSL; each plant draws 0.1 kbbl/day of diesel from tank in
+-- both months. The plants' DSL blends (BlendID 4) make the diesel sold and shipped less that draw
+-- (NORTH 50 + 12 - 0.1 in January). Two pools of the global model take those blends and the draw:
+-- DSLPL spans the plants in each period (PrGroupPlantSpanning), DSLQP the plants and both periods
+-- (PrGroupPlantPeriodSpanning, GroupPeriodID -999). Weights at 0.1328 TON/BBL, as GULF's diesel.
+INSERT INTO PrInventory (SolutionID, CaseID, NodeID, PeriodID, StreamID, Opening, Closing, Target,
+    MinValue, MaxValue, MarginalValue, ReportOrder, VWBasisID)
+VALUES (2, 1, 11, 1, 1, 40.0, 40.0, 40.0, 20, 60, 0, 1, 1), (2, 1, 11, 2, 1, 40.0, 40.0, 40.0, 20, 60, 0, 1, 1),
+       (2, 1, 11, 1, 4, 24.0, 20.9, 20.0, 5, 30, 0, 4, 1), (2, 1, 11, 2, 4, 20.9, 18.1, 20.0, 5, 30, 0, 4, 1),
+       (2, 1, 12, 1, 4, 14.0, 10.9, 12.0, 5, 25, 0, 4, 1), (2, 1, 12, 2, 4, 10.9, 8.1, 12.0, 5, 25, 0, 4, 1);
+
+-- Units of the plants' streams (VWBasisID 1 volume, 0 weight), as GULF's.
+INSERT INTO PrUOMType (SolutionID, CaseID, ModelID, UOMTypeID, Description, STDCONV)
+VALUES (2, 1, 11, 0, 'BBL', 1.0), (2, 1, 11, 2, 'TON', 1.0), (2, 1, 12, 0, 'BBL', 1.0), (2, 1, 12, 2, 'TON', 1.0);
+
+INSERT INTO PrUnitOfMeasure (SolutionID, CaseID, ModelID, StreamID, VWBasisID, UOMTypeID)
+VALUES (2, 1, 11, 1, 1, 0), (2, 1, 11, 1, 0, 2), (2, 1, 11, 3, 1, 0), (2, 1, 11, 3, 0, 2),
+       (2, 1, 11, 4, 1, 0), (2, 1, 11, 4, 0, 2), (2, 1, 12, 1, 1, 0), (2, 1, 12, 1, 0, 2),
+       (2, 1, 12, 3, 1, 0), (2, 1, 12, 3, 0, 2), (2, 1, 12, 4, 1, 0), (2, 1, 12, 4, 0, 2);
+
+INSERT INTO PrBlendQuantity (SolutionID, CaseID, NodeID, PeriodID, BlendID, VolActivity, WgtActivity)
+VALUES (2, 1, 11, 1, 4, 61.9, 8.2203), (2, 1, 11, 2, 4, 61.9, 8.2203),
+       (2, 1, 12, 1, 4, 37.9, 5.0331), (2, 1, 12, 2, 4, 40.9, 5.4315);
+
+INSERT INTO PrQuality (SolutionID, CaseID, ModelID, QualityID, ReportTag, Description, ReportOrder, VWBasisID)
+VALUES (2, 1, 10, 2, 'SUL', 'Sulfur, wt%', 2, 0), (2, 1, 10, 3, 'CET', 'Cetane index', 3, 1);
+
+INSERT INTO PrGroup (SolutionID, CaseID, NodeID, GroupID, GroupNumber, Tag, ReportTag, Description)
+VALUES (2, 1, 10, 41, 41, 'DSLPL', 'DSLPL', 'Diesel pool of the plants'),
+       (2, 1, 10, 42, 42, 'DSLQP', 'DSLQP', 'Diesel pool of the plants and months');
+
+INSERT INTO PrGroupPlantSpanning (SolutionID, CaseID, NodeID, GroupID) VALUES (2, 1, 10, 41);
+
+INSERT INTO PrGroupPlantPeriodSpanning (SolutionID, CaseID, NodeID, GroupID) VALUES (2, 1, 10, 42);
+
+-- DSLPL holds each plant's DSL blend of its own period; DSLQP (GroupPeriodID -999) holds both
+-- plants' blends of both periods.
+INSERT INTO PrGroupMember (SolutionID, CaseID, GroupNodeID, GroupID, GroupPeriodID, MemberNodeID,
+    MemberID, MemberPeriodID, MarketID)
+VALUES (2, 1, 10, 41, 1, 11, 4, 1, NULL), (2, 1, 10, 41, 1, 12, 4, 1, NULL),
+       (2, 1, 10, 41, 2, 11, 4, 2, NULL), (2, 1, 10, 41, 2, 12, 4, 2, NULL),
+       (2, 1, 10, 42, -999, 11, 4, 1, NULL), (2, 1, 10, 42, -999, 11, 4, 2, NULL),
+       (2, 1, 10, 42, -999, 12, 4, 1, NULL), (2, 1, 10, 42, -999, 12, 4, 2, NULL);
+
+-- The diesel drawn from the plant tanks into each pool, per day.
+INSERT INTO PrGroupInventoryQuantity (SolutionID, CaseID, NodeID, PeriodID, GroupID, VolActivity, WgtActivity)
+VALUES (2, 1, 10, 1, 41, 0.2, 0.02656), (2, 1, 10, 2, 41, 0.2, 0.02656), (2, 1, 10, -999, 42, 0.2, 0.02656);
+
+-- Pool specifications: DSLPL by period (its February sulfur limit binds), DSLQP over both months.
+INSERT INTO PrGroupQuality (SolutionID, CaseID, NodeID, PeriodID, GroupID, QualityID, Value, MinValue,
+    MaxValue, MarginalValue)
+VALUES (2, 1, 10, 1, 41, 2, 0.0486, NULL, 0.05, 0), (2, 1, 10, 1, 41, 3, 51.4, 51.0, NULL, 0),
+       (2, 1, 10, 2, 41, 2, 0.05, NULL, 0.05, 520.0), (2, 1, 10, 2, 41, 3, 51.1, 51.0, NULL, 0),
+       (2, 1, 10, -999, 42, 2, 0.0493, NULL, 0.05, 0), (2, 1, 10, -999, 42, 3, 51.25, 51.0, NULL, 0);
+
 -- Solution 3: the rows of solution 2 in its first period (PeriodID 1, or 0 and -999 where a row
 -- spans the periods), in case 1; the case 2 copies below take them on.
+CREATE TEMP TABLE SolutionRows AS SELECT * FROM PrBlendQuantity WHERE SolutionID = 2 AND CaseID = 1 AND PeriodID <= 1;
+UPDATE SolutionRows SET SolutionID = 3; INSERT INTO PrBlendQuantity SELECT * FROM SolutionRows; DROP TABLE SolutionRows;
 CREATE TEMP TABLE SolutionRows AS SELECT * FROM PrCapacity WHERE SolutionID = 2 AND CaseID = 1;
 UPDATE SolutionRows SET SolutionID = 3; INSERT INTO PrCapacity SELECT * FROM SolutionRows; DROP TABLE SolutionRows;
 CREATE TEMP TABLE SolutionRows AS SELECT * FROM PrCapacityLimit WHERE SolutionID = 2 AND CaseID = 1 AND PeriodID <= 1;
@@ -717,6 +775,18 @@ CREATE TEMP TABLE SolutionRows AS SELECT * FROM PrEconomicSummary WHERE Solution
 UPDATE SolutionRows SET SolutionID = 3; INSERT INTO PrEconomicSummary SELECT * FROM SolutionRows; DROP TABLE SolutionRows;
 CREATE TEMP TABLE SolutionRows AS SELECT * FROM PrFixedCost WHERE SolutionID = 2 AND CaseID = 1;
 UPDATE SolutionRows SET SolutionID = 3; INSERT INTO PrFixedCost SELECT * FROM SolutionRows; DROP TABLE SolutionRows;
+CREATE TEMP TABLE SolutionRows AS SELECT * FROM PrGroup WHERE SolutionID = 2 AND CaseID = 1;
+UPDATE SolutionRows SET SolutionID = 3; INSERT INTO PrGroup SELECT * FROM SolutionRows; DROP TABLE SolutionRows;
+CREATE TEMP TABLE SolutionRows AS SELECT * FROM PrGroupInventoryQuantity WHERE SolutionID = 2 AND CaseID = 1 AND PeriodID <= 1;
+UPDATE SolutionRows SET SolutionID = 3; INSERT INTO PrGroupInventoryQuantity SELECT * FROM SolutionRows; DROP TABLE SolutionRows;
+CREATE TEMP TABLE SolutionRows AS SELECT * FROM PrGroupMember WHERE SolutionID = 2 AND CaseID = 1 AND GroupPeriodID <= 1;
+UPDATE SolutionRows SET SolutionID = 3; INSERT INTO PrGroupMember SELECT * FROM SolutionRows; DROP TABLE SolutionRows;
+CREATE TEMP TABLE SolutionRows AS SELECT * FROM PrGroupPlantPeriodSpanning WHERE SolutionID = 2 AND CaseID = 1;
+UPDATE SolutionRows SET SolutionID = 3; INSERT INTO PrGroupPlantPeriodSpanning SELECT * FROM SolutionRows; DROP TABLE SolutionRows;
+CREATE TEMP TABLE SolutionRows AS SELECT * FROM PrGroupPlantSpanning WHERE SolutionID = 2 AND CaseID = 1;
+UPDATE SolutionRows SET SolutionID = 3; INSERT INTO PrGroupPlantSpanning SELECT * FROM SolutionRows; DROP TABLE SolutionRows;
+CREATE TEMP TABLE SolutionRows AS SELECT * FROM PrGroupQuality WHERE SolutionID = 2 AND CaseID = 1 AND PeriodID <= 1;
+UPDATE SolutionRows SET SolutionID = 3; INSERT INTO PrGroupQuality SELECT * FROM SolutionRows; DROP TABLE SolutionRows;
 CREATE TEMP TABLE SolutionRows AS SELECT * FROM PrInventory WHERE SolutionID = 2 AND CaseID = 1 AND PeriodID <= 1;
 UPDATE SolutionRows SET SolutionID = 3; INSERT INTO PrInventory SELECT * FROM SolutionRows; DROP TABLE SolutionRows;
 CREATE TEMP TABLE SolutionRows AS SELECT * FROM PrMarket WHERE SolutionID = 2 AND CaseID = 1;
@@ -731,6 +801,8 @@ CREATE TEMP TABLE SolutionRows AS SELECT * FROM PrPeriod WHERE SolutionID = 2 AN
 UPDATE SolutionRows SET SolutionID = 3; INSERT INTO PrPeriod SELECT * FROM SolutionRows; DROP TABLE SolutionRows;
 CREATE TEMP TABLE SolutionRows AS SELECT * FROM PrPurchase WHERE SolutionID = 2 AND CaseID = 1 AND PeriodID <= 1;
 UPDATE SolutionRows SET SolutionID = 3; INSERT INTO PrPurchase SELECT * FROM SolutionRows; DROP TABLE SolutionRows;
+CREATE TEMP TABLE SolutionRows AS SELECT * FROM PrQuality WHERE SolutionID = 2 AND CaseID = 1;
+UPDATE SolutionRows SET SolutionID = 3; INSERT INTO PrQuality SELECT * FROM SolutionRows; DROP TABLE SolutionRows;
 CREATE TEMP TABLE SolutionRows AS SELECT * FROM PrSale WHERE SolutionID = 2 AND CaseID = 1 AND PeriodID <= 1;
 UPDATE SolutionRows SET SolutionID = 3; INSERT INTO PrSale SELECT * FROM SolutionRows; DROP TABLE SolutionRows;
 CREATE TEMP TABLE SolutionRows AS SELECT * FROM PrSetting WHERE SolutionID = 2 AND CaseID = 1;
@@ -739,8 +811,12 @@ CREATE TEMP TABLE SolutionRows AS SELECT * FROM PrStream WHERE SolutionID = 2 AN
 UPDATE SolutionRows SET SolutionID = 3; INSERT INTO PrStream SELECT * FROM SolutionRows; DROP TABLE SolutionRows;
 CREATE TEMP TABLE SolutionRows AS SELECT * FROM PrTransfer WHERE SolutionID = 2 AND CaseID = 1 AND PeriodID <= 1;
 UPDATE SolutionRows SET SolutionID = 3; INSERT INTO PrTransfer SELECT * FROM SolutionRows; DROP TABLE SolutionRows;
+CREATE TEMP TABLE SolutionRows AS SELECT * FROM PrUOMType WHERE SolutionID = 2 AND CaseID = 1;
+UPDATE SolutionRows SET SolutionID = 3; INSERT INTO PrUOMType SELECT * FROM SolutionRows; DROP TABLE SolutionRows;
 CREATE TEMP TABLE SolutionRows AS SELECT * FROM PrUnit WHERE SolutionID = 2 AND CaseID = 1;
 UPDATE SolutionRows SET SolutionID = 3; INSERT INTO PrUnit SELECT * FROM SolutionRows; DROP TABLE SolutionRows;
+CREATE TEMP TABLE SolutionRows AS SELECT * FROM PrUnitOfMeasure WHERE SolutionID = 2 AND CaseID = 1;
+UPDATE SolutionRows SET SolutionID = 3; INSERT INTO PrUnitOfMeasure SELECT * FROM SolutionRows; DROP TABLE SolutionRows;
 CREATE TEMP TABLE SolutionRows AS SELECT * FROM PrUnitOperationMaterial WHERE SolutionID = 2 AND CaseID = 1 AND PeriodID <= 1;
 UPDATE SolutionRows SET SolutionID = 3; INSERT INTO PrUnitOperationMaterial SELECT * FROM SolutionRows; DROP TABLE SolutionRows;
 CREATE TEMP TABLE SolutionRows AS SELECT * FROM PrUtility WHERE SolutionID = 2 AND CaseID = 1;
@@ -844,6 +920,10 @@ CREATE TEMP TABLE CaseRows AS SELECT * FROM PrOpenInventoryQuality WHERE CaseID 
 UPDATE CaseRows SET CaseID = 2; INSERT INTO PrOpenInventoryQuality SELECT * FROM CaseRows; DROP TABLE CaseRows;
 CREATE TEMP TABLE CaseRows AS SELECT * FROM PrGroupPeriodSpanning WHERE CaseID = 1;
 UPDATE CaseRows SET CaseID = 2; INSERT INTO PrGroupPeriodSpanning SELECT * FROM CaseRows; DROP TABLE CaseRows;
+CREATE TEMP TABLE CaseRows AS SELECT * FROM PrGroupPlantSpanning WHERE CaseID = 1;
+UPDATE CaseRows SET CaseID = 2; INSERT INTO PrGroupPlantSpanning SELECT * FROM CaseRows; DROP TABLE CaseRows;
+CREATE TEMP TABLE CaseRows AS SELECT * FROM PrGroupPlantPeriodSpanning WHERE CaseID = 1;
+UPDATE CaseRows SET CaseID = 2; INSERT INTO PrGroupPlantPeriodSpanning SELECT * FROM CaseRows; DROP TABLE CaseRows;
 CREATE TEMP TABLE CaseRows AS SELECT * FROM PrGroupInventoryQuantity WHERE CaseID = 1;
 UPDATE CaseRows SET CaseID = 2; INSERT INTO PrGroupInventoryQuantity SELECT * FROM CaseRows; DROP TABLE CaseRows;
 CREATE TEMP TABLE CaseRows AS SELECT * FROM PrVTW WHERE CaseID = 1;
