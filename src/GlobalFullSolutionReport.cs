@@ -72,10 +72,12 @@ namespace PimsReporting
                     dataSource.DoQuery("PrMarket");
                     dataSource.DoQuery("PrGroupDemandMarket");
                     dataSource.DoQuery("MarketGroupMemberDemand");
+                    dataSource.DoQuery("PrGroupSale");
                     break;
                 case "PlantGroups":
                     dataSource.DoQuery("PrGroupDemandPlant");
                     dataSource.DoQuery("PlantGroupMemberDemand");
+                    dataSource.DoQuery("PrGroupSale");
                     break;
                 case "InterPlantTransfers":
                     dataSource.DoQuery("PrTransfer");
