@@ -727,16 +727,16 @@ namespace PimsReporting
                                                         else if (acrossReportType == AcrossReportType.PeriodTotal)
                                                             tableCell.Text = (value * periodDays[periodCounter] * 1000d).ToString("N", numberFormat);
 
-														// ">" marks a value equal to ValMax and "<" a value
-														// equal to ValMin. If both match, "<" overwrites the
+														// ">" marks a value equal to ValMin and "<" a value
+														// equal to ValMax. If both match, "<" overwrites the
 														// flag text, but both notes are added.
-														if(!theRow.IsNull(PrSaleFields.ValMax) && value==(double)theRow[PrSaleFields.ValMax])
+														if(!theRow.IsNull(PrSaleFields.ValMin) && value==(double)theRow[PrSaleFields.ValMin])
 														{
 															tableCell.FlagText	= ">";
 															tableData.AddNote(">", "IDS_AT_LOWER_LIMIT");
 														}
 										
-														if(!theRow.IsNull(PrSaleFields.ValMin) && value==(double)theRow[PrSaleFields.ValMin])
+														if(!theRow.IsNull(PrSaleFields.ValMax) && value==(double)theRow[PrSaleFields.ValMax])
 														{
 															tableCell.FlagText	= "<";
 															tableData.AddNote("<", "IDS_AT_UPPER_LIMIT");
@@ -873,13 +873,13 @@ namespace PimsReporting
                                                     else if (acrossReportType == AcrossReportType.PeriodTotal)
                                                         tableCell.Text = (value * periodDays[periodCounter] * 1000d).ToString("N", numberFormat);
 
-													if(!theRow.IsNull(PrSaleFields.ValMax) && value==(double)theRow[PrSaleFields.ValMax])
+													if(!theRow.IsNull(PrSaleFields.ValMin) && value==(double)theRow[PrSaleFields.ValMin])
 													{
 														tableCell.FlagText	= ">";
 														tableData.AddNote(">", "IDS_AT_LOWER_LIMIT");
 													}
 									
-													if(!theRow.IsNull(PrSaleFields.ValMin) && value==(double)theRow[PrSaleFields.ValMin])
+													if(!theRow.IsNull(PrSaleFields.ValMax) && value==(double)theRow[PrSaleFields.ValMax])
 													{
 														tableCell.FlagText	= "<";
 														tableData.AddNote("<", "IDS_AT_UPPER_LIMIT");
