@@ -75,6 +75,7 @@ namespace PimsReporting
                     dataSource.DoQuery("PrGroupSale");
                     break;
                 case "PlantGroups":
+                    dataSource.DoQuery("PrMarket");
                     dataSource.DoQuery("PrGroupDemandPlant");
                     dataSource.DoQuery("PlantGroupMemberDemand");
                     dataSource.DoQuery("PrGroupSale");
