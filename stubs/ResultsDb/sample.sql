@@ -703,6 +703,44 @@ INSERT INTO PrSetting (SolutionID, CaseID, ModelID, SettingTypeID, TextValue, In
 SELECT c.SolutionID, c.CaseID, m.ModelID, s.SettingTypeID, s.TextValue, s.IntegerValue, s.DoubleValue
 FROM PrCase c JOIN PrModel m ON m.SolutionID = c.SolutionID, SampleSetting s WHERE c.CaseID = 1;
 
+-- Solution 2: product sales, markets and plant groups
+-- The global model's sales (NodeID 10) are the market totals that group the plants' and the
+-- depot's sales of each product: EAST takes NORTH's diesel and naphtha, WEST SOUTH's and the
+-- depot's diesel (what NORTH pipes there less the stock it builds) and SOUTH's naphtha, held at
+-- its contract minimum. WDSL (31) is a market demand group of WEST's diesel, NPRD (32) a plant
+-- demand group of NORTH's sales; PrGroupSale holds their limits.
+INSERT INTO PrStream (SolutionID, CaseID, NodeID, StreamID, Tag, ReportTag, Description, DomainTag,
+    DummyFlag, ReportOrder, GlobalReportOrder, UserDefinedReportOrder, LiquidConversion)
+VALUES (2, 1, 10, 3, 'NAP', 'NAP', 'Naphtha', 'NAP', 0, 3, 3, 3, 6.29);
+
+INSERT INTO PrSale (SolutionID, CaseID, NodeID, PeriodID, StreamID, MarketID, Activity, Price, VPRICE,
+    MinValue, MaxValue, MarginalValue, Description, ReportGroup, ReportOrder, VWBasisID)
+VALUES (2, 1, 20, 1, 4, 2, 11.9, 78.90, 78.90, 0, 20, 0, 'Diesel', 1, 4, 1),
+       (2, 1, 20, 2, 4, 2, 10.1, 79.50, 79.50, 0, 20, 0, 'Diesel', 1, 4, 1),
+       (2, 1, 10, 1, 4, 1, 50.0, 78.40, 78.40, 0, 70, 0, 'Diesel', 1, 4, 1),
+       (2, 1, 10, 2, 4, 1, 52.0, 79.10, 79.10, 0, 70, 0, 'Diesel', 1, 4, 1),
+       (2, 1, 10, 1, 4, 2, 49.9, 78.90, 78.90, 0, 60, 0, 'Diesel', 1, 4, 1),
+       (2, 1, 10, 2, 4, 2, 51.1, 79.50, 79.50, 0, 60, 0, 'Diesel', 1, 4, 1),
+       (2, 1, 10, 1, 3, 1, 25.0, 58.20, 58.20, 0, 40, 0, 'Naphtha', 1, 3, 1),
+       (2, 1, 10, 1, 3, 2, 18.0, 58.40, 58.40, 18, 40, -0.85, 'Naphtha', 1, 3, 1);
+
+INSERT INTO PrGroup (SolutionID, CaseID, NodeID, GroupID, GroupNumber, Tag, ReportTag, Description)
+VALUES (2, 1, 10, 31, 31, 'WDSL', 'WDSL', 'West diesel demand'),
+       (2, 1, 10, 32, 32, 'NPRD', 'NPRD', 'North product sales');
+
+INSERT INTO PrGroupSale (SolutionID, CaseID, NodeID, PeriodID, GroupID, MinValue, MaxValue, MarginalValue)
+VALUES (2, 1, 10, 1, 31, 45, 60, 0), (2, 1, 10, 2, 31, 45, 60, 0),
+       (2, 1, 10, 1, 32, 0, 85, 0), (2, 1, 10, 2, 32, 0, 85, 0);
+
+INSERT INTO PrGroupMember (SolutionID, CaseID, GroupID, GroupNodeID, GroupPeriodID, MarketID, MemberID,
+    MemberNodeID, MemberPeriodID)
+VALUES (2, 1, 31, 10, 1, 2, 4, 12, 1), (2, 1, 31, 10, 1, 2, 4, 20, 1),
+       (2, 1, 31, 10, 2, 2, 4, 12, 2), (2, 1, 31, 10, 2, 2, 4, 20, 2),
+       (2, 1, 32, 10, 1, 1, 4, 11, 1), (2, 1, 32, 10, 1, 1, 3, 11, 1), (2, 1, 32, 10, 2, 1, 4, 11, 2);
+
+INSERT INTO PrGroupDemandMarket (SolutionID, CaseID, GroupID, NodeID) VALUES (2, 1, 31, 10);
+INSERT INTO PrGroupDemandPlant (SolutionID, CaseID, GroupID, NodeID) VALUES (2, 1, 32, 10);
+
 -- Solution 3: the rows of solution 2 in its first period (PeriodID 1, or 0 and -999 where a row
 -- spans the periods), in case 1; the case 2 copies below take them on.
 CREATE TEMP TABLE SolutionRows AS SELECT * FROM PrCapacity WHERE SolutionID = 2 AND CaseID = 1;
@@ -717,6 +755,16 @@ CREATE TEMP TABLE SolutionRows AS SELECT * FROM PrEconomicSummary WHERE Solution
 UPDATE SolutionRows SET SolutionID = 3; INSERT INTO PrEconomicSummary SELECT * FROM SolutionRows; DROP TABLE SolutionRows;
 CREATE TEMP TABLE SolutionRows AS SELECT * FROM PrFixedCost WHERE SolutionID = 2 AND CaseID = 1;
 UPDATE SolutionRows SET SolutionID = 3; INSERT INTO PrFixedCost SELECT * FROM SolutionRows; DROP TABLE SolutionRows;
+CREATE TEMP TABLE SolutionRows AS SELECT * FROM PrGroup WHERE SolutionID = 2 AND CaseID = 1;
+UPDATE SolutionRows SET SolutionID = 3; INSERT INTO PrGroup SELECT * FROM SolutionRows; DROP TABLE SolutionRows;
+CREATE TEMP TABLE SolutionRows AS SELECT * FROM PrGroupDemandMarket WHERE SolutionID = 2 AND CaseID = 1;
+UPDATE SolutionRows SET SolutionID = 3; INSERT INTO PrGroupDemandMarket SELECT * FROM SolutionRows; DROP TABLE SolutionRows;
+CREATE TEMP TABLE SolutionRows AS SELECT * FROM PrGroupDemandPlant WHERE SolutionID = 2 AND CaseID = 1;
+UPDATE SolutionRows SET SolutionID = 3; INSERT INTO PrGroupDemandPlant SELECT * FROM SolutionRows; DROP TABLE SolutionRows;
+CREATE TEMP TABLE SolutionRows AS SELECT * FROM PrGroupMember WHERE SolutionID = 2 AND CaseID = 1 AND GroupPeriodID <= 1;
+UPDATE SolutionRows SET SolutionID = 3; INSERT INTO PrGroupMember SELECT * FROM SolutionRows; DROP TABLE SolutionRows;
+CREATE TEMP TABLE SolutionRows AS SELECT * FROM PrGroupSale WHERE SolutionID = 2 AND CaseID = 1 AND PeriodID <= 1;
+UPDATE SolutionRows SET SolutionID = 3; INSERT INTO PrGroupSale SELECT * FROM SolutionRows; DROP TABLE SolutionRows;
 CREATE TEMP TABLE SolutionRows AS SELECT * FROM PrInventory WHERE SolutionID = 2 AND CaseID = 1 AND PeriodID <= 1;
 UPDATE SolutionRows SET SolutionID = 3; INSERT INTO PrInventory SELECT * FROM SolutionRows; DROP TABLE SolutionRows;
 CREATE TEMP TABLE SolutionRows AS SELECT * FROM PrMarket WHERE SolutionID = 2 AND CaseID = 1;
@@ -882,3 +930,7 @@ CREATE TEMP TABLE CaseRows AS SELECT * FROM PrGroupUtilitySale WHERE CaseID = 1;
 UPDATE CaseRows SET CaseID = 2; INSERT INTO PrGroupUtilitySale SELECT * FROM CaseRows; DROP TABLE CaseRows;
 CREATE TEMP TABLE CaseRows AS SELECT * FROM PrGroupUtilityMember WHERE CaseID = 1;
 UPDATE CaseRows SET CaseID = 2; INSERT INTO PrGroupUtilityMember SELECT * FROM CaseRows; DROP TABLE CaseRows;
+CREATE TEMP TABLE CaseRows AS SELECT * FROM PrGroupDemandMarket WHERE CaseID = 1;
+UPDATE CaseRows SET CaseID = 2; INSERT INTO PrGroupDemandMarket SELECT * FROM CaseRows; DROP TABLE CaseRows;
+CREATE TEMP TABLE CaseRows AS SELECT * FROM PrGroupDemandPlant WHERE CaseID = 1;
+UPDATE CaseRows SET CaseID = 2; INSERT INTO PrGroupDemandPlant SELECT * FROM CaseRows; DROP TABLE CaseRows;
