@@ -1131,8 +1131,8 @@ namespace PimsReporting
                 if(!forHtml)
                 {
                     row = tableData.AddRow();
-                    // The underline row makes the non-HTML header two rows long. This is why the
-                    // emptiness test below uses a threshold of 3.
+                    // The underline row makes the non-HTML header two rows long, so the emptiness
+                    // test below allows for it.
                     TableCell cell = PimsReporting.CaseComparison.Util.StdUnderlineCell(row);
                 }
                 String tableName = "PrCapacityLimit";
@@ -1242,8 +1242,8 @@ namespace PimsReporting
                         }
                     }
                 }
-                // Fewer than 3 rows means the table has only its header rows and no data rows.
-                if(dataList.GetTable(0).Count < 3)	// At least a header and a subtitle
+                // Only the header rows (one in HTML, two otherwise) means no data rows.
+                if(dataList.GetTable(0).Count < (forHtml ? 2 : 3))
                 {
                     dataList.Clear();
                 }
