@@ -157,7 +157,7 @@ VALUES (1, 1, 1, 1, 8, 9154.0), (1, 1, 1, 1, 7, -8894.0), (1, 1, 1, 1, 9, -140.1
 
 -- Fixed costs are in money a day (not thousands): the reports scale them by MSCALE only.
 INSERT INTO PrFixedCost (SolutionID, CaseID, ModelID, SequenceID, Description, Value)
-VALUES (1, 1, 1, 1, 'Labour', 60000.0), (1, 1, 1, 2, 'Maintenance', 40000.0), (2, 1, 11, 1, 'Labour', 90.0);
+VALUES (1, 1, 1, 1, 'Labour', 60000.0), (1, 1, 1, 2, 'Maintenance', 40000.0), (2, 1, 11, 1, 'Labour', 90000.0);
 
 INSERT INTO PrInventory (SolutionID, CaseID, NodeID, PeriodID, StreamID, Opening, Closing, Target,
     MinValue, MaxValue, MarginalValue, ReportOrder, VWBasisID)
@@ -703,8 +703,65 @@ INSERT INTO PrSetting (SolutionID, CaseID, ModelID, SettingTypeID, TextValue, In
 SELECT c.SolutionID, c.CaseID, m.ModelID, s.SettingTypeID, s.TextValue, s.IntegerValue, s.DoubleValue
 FROM PrCase c JOIN PrModel m ON m.SolutionID = c.SolutionID, SampleSetting s WHERE c.CaseID = 1;
 
+-- Solution 2: economics, penalties, bounds and capacities
+-- The global model's economic summary is the network's: 1 and 2 are the plants' sales and crude
+-- purchases (types 8 and 7 of NORTH and SOUTH), 3 the pipeline cost of the transfers (12 and 10
+-- a day at 1.50), 17 every model's penalties (PrPenalty below), and 13 the value of the stock
+-- drawn in January and built in February. GLOBAL's lines sum to 33.5 a day in January and 49.0 in
+-- February: 31 x 33.5 + 28 x 49.0 is the case's objective, 2410.50, which the banner takes from
+-- them (ESObjFnSectionOn). The plants get their February lines and penalties; every type a model
+-- has is there in each period. Fixed costs: GLOBAL's overhead and SOUTH's labour, in money a day
+-- as above. Process limits have no quality (the tag is the label); SOUTH's furnace is full in
+-- February, and NORTH's crude unit runs at its minimum in January.
+INSERT INTO PrEconomicSummaryType (EconomicSummaryTypeID, Description)
+VALUES (1, 'Network Product Sales'), (2, 'Network Crude Purchases'), (3, 'Transportation Costs'),
+       (13, 'Inventory Value Change');
+
+INSERT INTO PrEconomicSummary (SolutionID, CaseID, ModelID, PeriodID, EconomicSummaryTypeID, Activity)
+VALUES (2, 1, 10, 1, 1, 9425.0), (2, 1, 10, 1, 2, -8768.0), (2, 1, 10, 1, 3, -18.0), (2, 1, 10, 1, 17, -4.3),
+       (2, 1, 10, 1, 13, -601.2),
+       (2, 1, 10, 2, 1, 7372.7), (2, 1, 10, 2, 2, -9463.0), (2, 1, 10, 2, 3, -15.0), (2, 1, 10, 2, 17, -2.95),
+       (2, 1, 10, 2, 13, 2157.25),
+       (2, 1, 11, 1, 17, -1.2), (2, 1, 11, 2, 7, -5355.0), (2, 1, 11, 2, 8, 4113.2), (2, 1, 11, 2, 17, -0.8),
+       (2, 1, 12, 1, 17, -0.6), (2, 1, 12, 2, 7, -4108.0), (2, 1, 12, 2, 8, 3259.5), (2, 1, 12, 2, 17, -0.4);
+
+INSERT INTO PrFixedCost (SolutionID, CaseID, ModelID, SequenceID, Description, Value)
+VALUES (2, 1, 10, 1, 'Network overhead', 25000.0), (2, 1, 12, 1, 'Labour', 70000.0);
+
+INSERT INTO PrPenalty (SolutionID, CaseID, ModelID, PeriodID, PenaltyTypeID, Activity, Tag1, Tag2)
+VALUES (2, 1, 10, 1, 1, 2.50, 'DSL', 'Diesel'), (2, 1, 10, 2, 1, 1.75, 'DSL', 'Diesel'),
+       (2, 1, 11, 1, 1, 1.20, 'NAP', 'Naphtha'), (2, 1, 11, 2, 1, 0.80, 'NAP', 'Naphtha'),
+       (2, 1, 12, 1, 1, 0.60, 'NAP', 'Naphtha'), (2, 1, 12, 2, 1, 0.40, 'NAP', 'Naphtha');
+
+INSERT INTO PrBound (SolutionID, CaseID, ModelID, PeriodID, SequenceID, LPColumnName, Description,
+    Activity, MinValue, MaxValue, MarginalValue)
+VALUES (2, 1, 10, 1, 1, 'TPNDDSL1', 'Pipeline NORTH-DEPOT', 12.0, 0, 30, 0),
+       (2, 1, 10, 2, 1, 'TPNDDSL2', 'Pipeline NORTH-DEPOT', 10.0, 0, 30, 0),
+       (2, 1, 11, 1, 1, 'SCDUANS1', 'CDU on ANS crude', 80.0, 80, 120, -0.85),
+       (2, 1, 11, 2, 1, 'SCDUANS2', 'CDU on ANS crude', 85.0, 80, 120, 0),
+       (2, 1, 12, 1, 1, 'SCDUANS1', 'CDU on ANS crude', 60.0, 30, 90, 0),
+       (2, 1, 12, 2, 1, 'SCDUANS2', 'CDU on ANS crude', 65.0, 30, 90, 0);
+
+INSERT INTO PrCapacityLimit (SolutionID, CaseID, ModelID, PeriodID, CapacityID, Activity, MinValue,
+    MaxValue, MarginalValue)
+VALUES (2, 1, 11, 2, 1, 85.0, 40, 120, 0), (2, 1, 12, 2, 1, 65.0, 30, 90, 0);
+
+INSERT INTO PrProcessCapacity (SolutionID, CaseID, ModelID, ProcessCapacityID, Tag, Description,
+    ReportFlag, ReportOrder, QualityID)
+VALUES (2, 1, 11, 10, 'FCDU', 'CDU furnace duty', 1, 1, NULL),
+       (2, 1, 11, 11, 'OVHD', 'CDU overhead condenser duty', 1, 2, NULL),
+       (2, 1, 12, 10, 'FCDU', 'CDU furnace duty', 1, 1, NULL);
+
+INSERT INTO PrProcessCapacityLimit (SolutionID, CaseID, ModelID, PeriodID, ProcessCapacityID, Activity,
+    MinValue, MaxValue, MarginalValue)
+VALUES (2, 1, 11, 1, 10, 48.8, 0, 55, 0), (2, 1, 11, 2, 10, 51.9, 0, 55, 0),
+       (2, 1, 11, 1, 11, 22.4, 5, 30, 0), (2, 1, 11, 2, 11, 23.8, 5, 30, 0),
+       (2, 1, 12, 1, 10, 33.6, 0, 39.7, 0), (2, 1, 12, 2, 10, 39.7, 0, 39.7, 0.85);
+
 -- Solution 3: the rows of solution 2 in its first period (PeriodID 1, or 0 and -999 where a row
 -- spans the periods), in case 1; the case 2 copies below take them on.
+CREATE TEMP TABLE SolutionRows AS SELECT * FROM PrBound WHERE SolutionID = 2 AND CaseID = 1 AND PeriodID <= 1;
+UPDATE SolutionRows SET SolutionID = 3; INSERT INTO PrBound SELECT * FROM SolutionRows; DROP TABLE SolutionRows;
 CREATE TEMP TABLE SolutionRows AS SELECT * FROM PrCapacity WHERE SolutionID = 2 AND CaseID = 1;
 UPDATE SolutionRows SET SolutionID = 3; INSERT INTO PrCapacity SELECT * FROM SolutionRows; DROP TABLE SolutionRows;
 CREATE TEMP TABLE SolutionRows AS SELECT * FROM PrCapacityLimit WHERE SolutionID = 2 AND CaseID = 1 AND PeriodID <= 1;
@@ -727,8 +784,14 @@ CREATE TEMP TABLE SolutionRows AS SELECT * FROM PrMode WHERE SolutionID = 2 AND 
 UPDATE SolutionRows SET SolutionID = 3; INSERT INTO PrMode SELECT * FROM SolutionRows; DROP TABLE SolutionRows;
 CREATE TEMP TABLE SolutionRows AS SELECT * FROM PrNode WHERE SolutionID = 2;
 UPDATE SolutionRows SET SolutionID = 3; INSERT INTO PrNode SELECT * FROM SolutionRows; DROP TABLE SolutionRows;
+CREATE TEMP TABLE SolutionRows AS SELECT * FROM PrPenalty WHERE SolutionID = 2 AND CaseID = 1 AND PeriodID <= 1;
+UPDATE SolutionRows SET SolutionID = 3; INSERT INTO PrPenalty SELECT * FROM SolutionRows; DROP TABLE SolutionRows;
 CREATE TEMP TABLE SolutionRows AS SELECT * FROM PrPeriod WHERE SolutionID = 2 AND CaseID = 1 AND PeriodID <= 1;
 UPDATE SolutionRows SET SolutionID = 3; INSERT INTO PrPeriod SELECT * FROM SolutionRows; DROP TABLE SolutionRows;
+CREATE TEMP TABLE SolutionRows AS SELECT * FROM PrProcessCapacity WHERE SolutionID = 2 AND CaseID = 1;
+UPDATE SolutionRows SET SolutionID = 3; INSERT INTO PrProcessCapacity SELECT * FROM SolutionRows; DROP TABLE SolutionRows;
+CREATE TEMP TABLE SolutionRows AS SELECT * FROM PrProcessCapacityLimit WHERE SolutionID = 2 AND CaseID = 1 AND PeriodID <= 1;
+UPDATE SolutionRows SET SolutionID = 3; INSERT INTO PrProcessCapacityLimit SELECT * FROM SolutionRows; DROP TABLE SolutionRows;
 CREATE TEMP TABLE SolutionRows AS SELECT * FROM PrPurchase WHERE SolutionID = 2 AND CaseID = 1 AND PeriodID <= 1;
 UPDATE SolutionRows SET SolutionID = 3; INSERT INTO PrPurchase SELECT * FROM SolutionRows; DROP TABLE SolutionRows;
 CREATE TEMP TABLE SolutionRows AS SELECT * FROM PrSale WHERE SolutionID = 2 AND CaseID = 1 AND PeriodID <= 1;
