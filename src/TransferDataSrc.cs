@@ -303,6 +303,8 @@ namespace PimsReporting {
 						rows=dt.Select("PeriodID="+periodID+" AND NodeFrom="+nodeID);
 					else
 						rows=dt.Select("PeriodID="+periodID+" AND NodeTo="+nodeID);
+					// A node with no transfers totals 0, not the last build's totals.
+					totalTransferAct=totalTransferDollar=totalTransferWeight=0;
 
 					double results;
 					int count=1;
@@ -523,8 +525,7 @@ namespace PimsReporting {
 								
 							}
 							// The total row is written only after the last sorted row. When every
-							// row was filtered out, no total is added and the stored totals keep
-							// their previous values.
+							// row was filtered out, no total is added and the stored totals stay 0.
 							if (i==orderTransferRows.Length-1) {
 								TableRow totalRow=table.AddRow();
 								totalRow.Bold=true;
@@ -569,9 +570,8 @@ namespace PimsReporting {
 									} else {
 										badTotalTransferWeight=true;
 									}
-									// This check reads the stored weight field. That field still
-									// holds the previous build's value when the weight in this
-									// build is bad.
+									// This check reads the stored weight field, which is 0 when
+									// the weight in this build is bad.
 									if (zeroPSSectionOn==1 && transferSum==0 && totalTransferWeight==0) {
 										table.RemoveRow(table.Count-1);
 									}
