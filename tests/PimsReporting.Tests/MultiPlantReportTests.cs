@@ -67,6 +67,19 @@ namespace PimsReporting.Tests
             Assert.False(File.Exists(Path.Combine(sample.Periodic, "GLOBAL", "DownReport000001.htm")));
         }
 
+        [Theory]
+        [InlineData(2, "GLOBAL/GlobalPeriodicFullSolutionReport000001.txt", 33)]
+        [InlineData(2, "GLOBAL/GlobalPeriodicFullSolutionReport000002.txt", 33)]
+        [InlineData(3, "GLOBAL/GlobalFullSolutionReport000001.txt", 16)]
+        [InlineData(3, "GLOBAL/GlobalFullSolutionReport000002.txt", 16)]
+        public void EverySectionOfTheGlobalReportsHasRowsFromTheSample(int solutionID, string report, int sectionCount)
+        {
+            // A section with no rows is left out of the table of contents.
+            string text = File.ReadAllText(Path.Combine(solutionID == 2 ? sample.Periodic : sample.OnePeriod, report));
+            text = text.Substring(text.IndexOf("Table of Contents"), text.IndexOf("Page 3\n") - text.IndexOf("Table of Contents"));
+            Assert.Equal(sectionCount, Regex.Matches(text, @"\.\.\.\. *\d+\n").Count);
+        }
+
         [Fact]
         public void PeriodicGlobalReportShowsEachPeriodsInterPlantTransfer()
         {
@@ -75,21 +88,54 @@ namespace PimsReporting.Tests
         }
 
         [Fact]
-        public void GlobalTextReportShowsTheInterPlantTransfer()
+        public void PeriodicGlobalTextReportShowsEachMarketsSales()
         {
-            string report = Read(sample.OnePeriod, "GLOBAL", "GlobalFullSolutionReport000001.txt");
-            Assert.Equal("12,000", TextRow(report.Substring(report.IndexOf("Inter-Plant Transfers\n")), "DSL")[4]);
+            string report = Read(sample.Periodic, "GLOBAL", "GlobalPeriodicFullSolutionReport000001.txt");
+            string west = report.Substring(report.IndexOf("Sales to: West market"));
+            Assert.Equal(new[] { "11,900", "10,100", "11,046" }, TextRow(west, "DSL from").Skip(4));
+            // WEST's naphtha is held at its minimum: flagged as at the lower limit.
+            Assert.Equal("18,000>", TextRow(west, "Total")[1]);
+            Assert.Equal(new[] { "142,900", "103,100", "124,012" }, TextRow(west, "Total Sales").Skip(2));
         }
 
         [Fact]
-        public void EachLocalModelsReportsShowItsOwnPurchases()
+        public void GlobalReportShowsEachMarketsSales()
+        {
+            string[] depot = HtmlRow(Read(sample.OnePeriod, "GLOBAL", "GlobalFullSolutionReport000001.htm"), "DSL from Coastal depot");
+            Assert.Equal(new[] { "11,900", "0", "20,000", "78.900", "939" }, depot.Skip(4).Take(5));
+            // The market demand group's own limits.
+            Assert.Equal(new[] { "45,000", "60,000" }, HtmlRow(Read(sample.OnePeriod, "GLOBAL", "GlobalFullSolutionReport000001.htm"), "West diesel demand").Skip(6).Take(2));
+        }
+
+        [Theory]
+        [InlineData(2)]
+        [InlineData(3)]
+        public void GlobalSummarySheetShowsTheDepotsSalesToAMarket(int solutionID)
+        {
+            string workbook = Path.Combine(solutionID == 2 ? sample.Periodic : sample.OnePeriod, "GLOBAL", "GlobalSummarySolution000001.xls");
+            Assert.Equal(11.9, SheetValue(workbook, "DSL FROM Coastal depot", 3), 6);
+        }
+
+        [Fact]
+        public void GlobalTextReportShowsTheInterPlantTransfer()
+        {
+            string report = Read(sample.OnePeriod, "GLOBAL", "GlobalFullSolutionReport000001.txt");
+            Assert.Equal("12,000", TextRow(report.Substring(report.IndexOf("Inter-Plant Transfers\n")), "DSL")[5]);
+        }
+
+        [Fact]
+        public void EachLocalModelsReportsShowItsOwnResults()
         {
             foreach (string folder in new[] { sample.Periodic, sample.OnePeriod })
             {
                 Assert.Equal("80,000", HtmlRow(Read(folder, "NORTH", "DownReport000001.htm"), "Alaska North Slope crude")[3]);
                 Assert.Equal("60,000", HtmlRow(Read(folder, "SOUTH", "DownReport000001.htm"), "Alaska North Slope crude")[3]);
                 Assert.Contains("80.000", TextRow(Read(folder, "NORTH", "SummarySolutionReport000001.txt"), "ANS"));
+                // SOUTH takes in no transfer: its feedstocks are its purchases.
+                Assert.Equal("60,000", TextRow(Read(folder, "SOUTH", "DownReport000001.txt"), "Total Feedstocks")[2]);
             }
+            // NORTH's one capacity in each period.
+            Assert.Equal(new[] { "80.000", "85.000" }, HtmlRow(Read(sample.Periodic, "NORTH", "SummarySolutionReport000001.htm"), "Crude unit capacity").Skip(2).Take(2));
         }
 
         [Fact]
