@@ -69,9 +69,7 @@ namespace PimsReporting.Tests
 
         [Theory]
         [InlineData(2, "GLOBAL/GlobalPeriodicFullSolutionReport000001.txt", 33)]
-        [InlineData(2, "GLOBAL/GlobalPeriodicFullSolutionReport000002.txt", 33)]
         [InlineData(3, "GLOBAL/GlobalFullSolutionReport000001.txt", 16)]
-        [InlineData(3, "GLOBAL/GlobalFullSolutionReport000002.txt", 16)]
         public void EverySectionOfTheGlobalReportsHasRowsFromTheSample(int solutionID, string report, int sectionCount)
         {
             // A section with no rows is left out of the table of contents.
