@@ -430,6 +430,11 @@ namespace PimsReporting
             PimsSolutionInfo solnInfo = new PimsSolutionInfo(this.WorkingDirectory, this.User);
             solnInfo.SolutionID = solutionID;
             solnInfo.CaseIDs = caseIDs;
+            // The comparison data sources read the cases as [caseID, solutionID] pairs, as the
+            // string overload gives them.
+            int[][] solnCaseIds = Array.ConvertAll(caseIDs, caseID => new int[] { caseID, solutionID });
+            solnInfo.SetSolnCaseIds(solnCaseIds);
+            solnInfo.SetMaxSolnIDAndAssociatedCaseID(solnCaseIds);
             SolutionInfoListStart();
             solutionInfoList.Add(solnInfo);
             currentSolutionInfoIdx = solutionInfoList.Count - 1;
