@@ -306,7 +306,9 @@ namespace PimsReporting.CaseComparison
                     // dummy section
                     retValue = new TableDataList();
 
-                    TableData tableData = retValue.AddTable();
+                    // The report makes the table, so the text report gets one with a column layout.
+                    TableData tableData = pimsReport.CreateTableData(new FixPositionColumnSpec[] { new FixPositionColumnSpec(2, 33) });
+                    retValue.AddExistedTable(tableData);
                     TableRow tableRow = tableData.AddRow();
                     tableRow.AddCell(GetResourceString("Costs & Prices"), CellAlignment.AlignLeft);
                     tableRow = tableData.AddRow();
