@@ -225,6 +225,7 @@ namespace PimsReporting.CaseComparison
                 case "COSTS__AND__PRICES.LOCAL_PURCHASES": retValue = "PrPurchase"; break;
                 case "COSTS__AND__PRICES.PRODUCT_SALES_G": retValue = "PrSale"; break;
                 case "COSTS__AND__PRICES.MATERIAL_TRANSFERS": retValue = "PrTransfer"; break;
+                case "COSTS__AND__PRICES.GLOBAL_GROUP_PURCHASES": retValue = "PrGroupPurchase"; break;
 
                 case "COSTS__AND__PRICES.FEEDSTOCK_PURCHASES": retValue = "PrPurchase"; break;
                 case "COSTS__AND__PRICES.UTILITY_PURCHASES": retValue = "PrUtilityPurchase"; break;
