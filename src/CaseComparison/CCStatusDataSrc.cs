@@ -173,7 +173,7 @@ namespace PimsReporting.CaseComparison {
 								string tag = string.Empty;
 								string modelName = string.Empty;
 								solutionInfo.GetPeriodInfoByPeriodID(
-									solnCaseIDs[c][1], solnCaseIDs[c][0], i, ref tag, ref modelName, ref dblTemp);
+									solnCaseIDs[c][1], solnCaseIDs[c][0], solutionInfo.PeriodID(solnCaseIDs[c][1], solnCaseIDs[c][0], i), ref tag, ref modelName, ref dblTemp);
 
 								if (!isExcelReport) {
 									tableCell.Text = dblTemp.ToString("N", nfi);
