@@ -9,8 +9,11 @@ namespace PimsReporting
 		/// </summary>
 		public static int[][] ConvertTo2D(string subject, char majorParse, char minorParse)
 		{
-			// The row count is the number of major separators, so the final pair is only counted
-			// when the text ends with a separator; "1,2;3,4" yields one row.
+			// Adds a trailing separator, so the row count is the number of major separators
+			// whether or not the text ends with one.
+			if (!subject.EndsWith(majorParse.ToString()))
+				subject += majorParse.ToString();
+
 			int countMajor = 0;
 			int index = -1;
 			while ((index = subject.IndexOf(majorParse, index + 1)) != -1)
@@ -20,10 +23,6 @@ namespace PimsReporting
 
 			int[][] retVal;
 			retVal = new int[countMajor][];
-
-			// Adds a trailing separator so that Split yields at least the counted pieces.
-			if (!subject.EndsWith(majorParse.ToString()))
-				subject += majorParse.ToString();
 						
 			// Empty pieces are removed, so doubled separators are counted above but yield no
 			// piece, which can push the loop past the end of the array.
