@@ -200,6 +200,9 @@ VALUES (1, 1, 1, 1, 1, 4, 70.0), (1, 1, 1, 2, 1, 4, 75.0), (1, 1, 1, 3, 1, 4, 66
        (1, 1, 1, 1, 1, 5, 10.0), (1, 1, 1, 2, 1, 5, 5.0), (1, 1, 1, 3, 1, 5, 12.0),
        (1, 1, 1, 1, 2, 5, 30.0), (1, 1, 1, 2, 2, 5, 37.0), (1, 1, 1, 3, 2, 5, 23.0);
 
+INSERT INTO PrBlenderCapacityMember (SolutionID, CaseID, ModelID, BlenderCapacityID, BlendID)
+VALUES (1, 1, 1, 1, 4), (1, 1, 1, 1, 5), (1, 1, 1, 2, 5);
+
 INSERT INTO PrPumpCapacityLimit (SolutionID, CaseID, ModelID, PeriodID, StreamID, Activity, MinValue,
     MaxValue, MarginalValue)
 VALUES (1, 1, 1, 1, 51, 62.0, 0, 75, 0), (1, 1, 1, 2, 51, 66.5, 0, 75, 0), (1, 1, 1, 3, 51, 58.0, 0, 75, 0),
@@ -1005,6 +1008,8 @@ CREATE TEMP TABLE CaseRows AS SELECT * FROM PrProcessCapacityLimit WHERE CaseID 
 UPDATE CaseRows SET CaseID = 2, Activity = Activity * 1.1; INSERT INTO PrProcessCapacityLimit SELECT * FROM CaseRows; DROP TABLE CaseRows;
 CREATE TEMP TABLE CaseRows AS SELECT * FROM PrBlenderCapacity WHERE CaseID = 1;
 UPDATE CaseRows SET CaseID = 2; INSERT INTO PrBlenderCapacity SELECT * FROM CaseRows; DROP TABLE CaseRows;
+CREATE TEMP TABLE CaseRows AS SELECT * FROM PrBlenderCapacityMember WHERE CaseID = 1;
+UPDATE CaseRows SET CaseID = 2; INSERT INTO PrBlenderCapacityMember SELECT * FROM CaseRows; DROP TABLE CaseRows;
 CREATE TEMP TABLE CaseRows AS SELECT * FROM PrBlenderCapacityLimit WHERE CaseID = 1;
 UPDATE CaseRows SET CaseID = 2, Activity = Activity * 1.1; INSERT INTO PrBlenderCapacityLimit SELECT * FROM CaseRows; DROP TABLE CaseRows;
 CREATE TEMP TABLE CaseRows AS SELECT * FROM PrBlenderBlendQuantity WHERE CaseID = 1;
