@@ -10,8 +10,11 @@ namespace ReportHost
     /// <summary>
     /// Does the host application's part around the report library: makes the results database
     /// from the scripts beside this program (stubs/ResultsDb), writes the registry values that
-    /// ReportGenerator.CreateReports reads, and asks for the reports of one solution.
-    /// Usage: ReportHost outputFolder [solutionID] [configFile]
+    /// ReportGenerator.CreateReports reads, and asks for the reports of one solution. With a list
+    /// of cases it asks for the case comparison reports instead: "1,2" compares cases of the
+    /// solution; "case:solution;...|case:solution;..." compares the cases of the first list in
+    /// this results database with those of the second list in a second one (Second/Results.db).
+    /// Usage: ReportHost outputFolder [solutionID] [configFile] [cases]
     /// </summary>
     public static class Program
     {
@@ -19,7 +22,7 @@ namespace ReportHost
         {
             if (args.Length < 1)
             {
-                Console.Error.WriteLine("Usage: ReportHost outputFolder [solutionID] [configFile]");
+                Console.Error.WriteLine("Usage: ReportHost outputFolder [solutionID] [configFile] [cases]");
                 return 2;
             }
             int solutionID = args.Length > 1 ? int.Parse(args[1]) : 1;
@@ -41,7 +44,16 @@ namespace ReportHost
             {
                 generator.SetReportConfigXml(Path.GetFullPath(args[2]));
             }
-            generator.CreateReports(solutionID);
+            if (args.Length < 4)
+                generator.CreateReports(solutionID);
+            else if (!args[3].Contains("|"))
+                generator.CreateCCReports(solutionID, Array.ConvertAll(args[3].Split(','), int.Parse));
+            else
+            {
+                string[] lists = args[3].Split('|');
+                string second = CreateResultsDatabase(Path.Combine(args[0], "Second"), "second.sql");
+                generator.CreateCCReports(generator.ConnectionString + "^" + lists[0] + "|" + ConnectionString(second) + "^" + lists[1]);
+            }
             return 0;
         }
 
@@ -55,9 +67,10 @@ namespace ReportHost
 
         /// <summary>
         /// Makes outputFolder/Results.db from the schema and sample scripts, with each model's
-        /// home directory in outputFolder and a folder for each model's reports.
+        /// home directory in outputFolder and a folder for each model's reports. Further scripts
+        /// run after the sample.
         /// </summary>
-        public static string CreateResultsDatabase(string outputFolder)
+        public static string CreateResultsDatabase(string outputFolder, params string[] scriptFiles)
         {
             outputFolder = Path.GetFullPath(outputFolder);
             Directory.CreateDirectory(outputFolder);
@@ -70,6 +83,8 @@ namespace ReportHost
                 connection.Open();
                 Execute(connection, File.ReadAllText(Path.Combine(scripts, "schema.sql")));
                 Execute(connection, File.ReadAllText(Path.Combine(scripts, "sample.sql")));
+                foreach (string scriptFile in scriptFiles)
+                    Execute(connection, File.ReadAllText(Path.Combine(scripts, scriptFile)));
                 Execute(connection, "UPDATE PrModel SET HomeDirectory = ?", outputFolder);
 
                 List<string> modelNames = new List<string>();
