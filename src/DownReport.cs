@@ -218,6 +218,15 @@ namespace PimsReporting
             return sectionList[index];
         }
 
+        /// <summary>
+        /// The section at the index of the list above, as CreateValidationHtmlReport asks for
+        /// the sections it writes.
+        /// </summary>
+        public override string GetSectionName(int reportIndex)
+        {
+            return GetReportSectionName(reportIndex);
+        }
+
         protected static string[] sectionList = new string[]{
             "MaterialPurchases", "GroupPurchases", "MaterialSales", "GroupSales",
             "UtilityPurchases", "GroupUtilityPurchases", "UtilitySales", "GroupUtilitySales",
