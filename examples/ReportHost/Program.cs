@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Xml.Linq;
 using Microsoft.Win32;
 using Mono.Data.Sqlite;
 using PimsReporting;
@@ -14,7 +16,10 @@ namespace ReportHost
     /// of cases it asks for the case comparison reports instead: "1,2" compares cases of the
     /// solution; "case:solution;...|case:solution;..." compares the cases of the first list in
     /// this results database with those of the second list in a second one (Second/Results.db).
-    /// Usage: ReportHost outputFolder [solutionID] [configFile] [cases]
+    /// In place of a configuration file, "sample" writes the sample configuration of a local and
+    /// of a global model into outputFolder/ReportConfig.xml, keeping the choices of the file that
+    /// is there, and reports with it.
+    /// Usage: ReportHost outputFolder [solutionID] [configFile|sample] [cases]
     /// </summary>
     public static class Program
     {
@@ -22,7 +27,7 @@ namespace ReportHost
         {
             if (args.Length < 1)
             {
-                Console.Error.WriteLine("Usage: ReportHost outputFolder [solutionID] [configFile] [cases]");
+                Console.Error.WriteLine("Usage: ReportHost outputFolder [solutionID] [configFile|sample] [cases]");
                 return 2;
             }
             int solutionID = args.Length > 1 ? int.Parse(args[1]) : 1;
@@ -30,7 +35,8 @@ namespace ReportHost
             ReportGenerator generator = new ReportGenerator();
             generator.NotifyProgressEvent += (status, message) => Console.WriteLine("[{0}] {1}", status, message);
             generator.AddCaseNumber = true;
-            generator.ConnectionString = ConnectionString(CreateResultsDatabase(args[0]));
+            string databaseFile = CreateResultsDatabase(args[0]);
+            generator.ConnectionString = ConnectionString(databaseFile);
             WriteRegistryValues();
 
             generator.CreateDatabaseReader();
@@ -42,7 +48,7 @@ namespace ReportHost
             }
             if (args.Length > 2)
             {
-                generator.SetReportConfigXml(Path.GetFullPath(args[2]));
+                generator.SetReportConfigXml(args[2] == "sample" ? WriteSampleConfiguration(generator, databaseFile, solutionID) : Path.GetFullPath(args[2]));
             }
             if (args.Length < 4)
                 generator.CreateReports(solutionID);
@@ -98,6 +104,37 @@ namespace ReportHost
                     Directory.CreateDirectory(Path.Combine(outputFolder, modelName));
             }
             return databaseFile;
+        }
+
+        /// <summary>
+        /// Writes ReportConfig.xml beside the results database: the sample configuration of a local
+        /// and of a global model of the solution's kind (periodic or not), each keeping the choices
+        /// of the same plant type in the file that is there. Gives the file's path.
+        /// </summary>
+        public static string WriteSampleConfiguration(ReportGenerator generator, string databaseFile, int solutionID)
+        {
+            string configFile = Path.Combine(Path.GetDirectoryName(databaseFile), "ReportConfig.xml");
+            XElement earlier = File.Exists(configFile) ? XElement.Load(configFile) : new XElement("ReportConfigurations");
+            bool isPeriodic;
+            using (SqliteConnection connection = new SqliteConnection("Data Source=" + databaseFile))
+            using (SqliteCommand command = new SqliteCommand("SELECT COUNT(*) FROM PrModel WHERE SolutionID = ? AND ModelTypeID IN (1, 3)", connection))
+            {
+                connection.Open();
+                command.Parameters.Add(new SqliteParameter { Value = solutionID });
+                isPeriodic = Convert.ToInt32(command.ExecuteScalar()) > 0;
+            }
+
+            XElement configurations = new XElement("ReportConfigurations");
+            foreach (string plantType in new[] { generator.LocalPlantType, generator.GlobalPlantType })
+            {
+                XElement choices = earlier.Elements("ReportConfiguration").FirstOrDefault(e => (string)e.Attribute("PlantType") == plantType);
+                string sampleFile = generator.GetReportConfigSampleXml(solutionID, plantType == generator.GlobalPlantType, isPeriodic, choices == null ? null : choices.ToString());
+                XElement configuration = XElement.Load(sampleFile);
+                configuration.SetAttributeValue("PlantType", plantType);
+                configurations.Add(configuration);
+            }
+            configurations.Save(configFile);
+            return configFile;
         }
 
         private static void Execute(SqliteConnection connection, string sql, params object[] values)

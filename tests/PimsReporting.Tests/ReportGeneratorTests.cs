@@ -1,5 +1,9 @@
 using System;
+using System.Collections;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Xml.Linq;
 using PimsReporting;
 using ReportHost;
 using Xunit;
@@ -12,11 +16,22 @@ namespace PimsReporting.Tests
     public class ReportGeneratorTests
     {
         private readonly string outputFolder = Path.Combine(Path.GetTempPath(), "pims-tests-" + Guid.NewGuid().ToString("N"));
+        private readonly string databaseFile;
         private readonly ReportGenerator generator = new ReportGenerator();
+        private readonly List<string> messages = new List<string>();
 
         public ReportGeneratorTests()
         {
-            generator.ConnectionString = Program.ConnectionString(Program.CreateResultsDatabase(outputFolder));
+            databaseFile = Program.CreateResultsDatabase(outputFolder);
+            generator.ConnectionString = Program.ConnectionString(databaseFile);
+            generator.NotifyProgressEvent += (status, message) => messages.Add("[" + status + "] " + message);
+            generator.AddCaseNumber = true;
+            Program.WriteRegistryValues();
+        }
+
+        private string ModelFile(string fileName)
+        {
+            return Path.Combine(outputFolder, "GULF", fileName);
         }
 
         [Fact]
@@ -43,8 +58,6 @@ namespace PimsReporting.Tests
         [Fact]
         public void CreateReportsWritesTheMenuTheFramePageAndTheImages()
         {
-            Program.WriteRegistryValues();
-            generator.AddCaseNumber = true;
             generator.CreateDatabaseReader();
             generator.CreateReports(1);
 
@@ -54,6 +67,115 @@ namespace PimsReporting.Tests
             Assert.Contains("mainmenu000001.htm", File.ReadAllText(Path.Combine(modelFolder, "SolutionIndex000001_frame.html")));
             foreach (string image in new[] { "minus.gif", "plus.gif", "solid.gif" })
                 Assert.True(File.Exists(Path.Combine(modelFolder, image)), image);
+        }
+
+        [Fact]
+        public void SampleConfigurationKeepsTheChoicesMadeInItAndRunsExactlyThem()
+        {
+            string configFile = Program.WriteSampleConfiguration(generator, databaseFile, 1);
+            XElement configurations = XElement.Load(configFile);
+            XElement local = configurations.Elements().Single(e => (string)e.Attribute("PlantType") == "Local");
+            Assert.NotNull(configurations.Elements().Single(e => (string)e.Attribute("PlantType") == "Global").Descendants("PimsReporting.GlobalPeriodicFullSolutionReport").SingleOrDefault());
+            local.Descendants("PimsReporting.AcrossReport").Single().SetAttributeValue("ReportOn", "0");
+            local.Descendants("PimsReporting.DownReport").Single().Element("MaterialSales").SetAttributeValue("ReportSectionOn", "0");
+            XElement downText = local.Descendants("PimsReporting.DownTextReport").Single();
+            downText.SetAttributeValue("ReportOn", "1");
+            downText.Element("GroupSales").SetAttributeValue("ReportSectionOn", "1");
+            configurations.Save(configFile);
+
+            generator.CreateDatabaseReader();
+            generator.SetReportConfigXml(Program.WriteSampleConfiguration(generator, databaseFile, 1));
+            generator.CreateReports(1);
+
+            Assert.False(File.Exists(ModelFile("AcrossReport000001.htm")));
+            string down = File.ReadAllText(ModelFile("DownReport000001.htm"));
+            Assert.Contains("Material Purchases -- Period: January", down);
+            Assert.DoesNotContain("Material Sales -- Period", down);
+            string downTextReport = File.ReadAllText(ModelFile("DownReport000001.txt"));
+            Assert.Contains("Group Sales....", downTextReport);
+            Assert.DoesNotContain("Material Purchases....", downTextReport);
+            Assert.True(File.Exists(ModelFile("SummarySolution000001.xls")));
+        }
+
+        [Fact]
+        public void ValidationReportsWriteTheGivenReportsSectionsFromTheGivenDataSource()
+        {
+            OleDataReader reader = new OleDataReader();
+            reader.Connect(generator.ConnectionString);
+            PimsSolutionInfo solutionInfo = new PimsSolutionInfo(null, Apps.PIMS) { SolutionID = 1, CaseIDs = new int[0], PimsDataReader = reader };
+            foreach (string table in new[] { "PrSolution", "PrModel", "PrDepot", "PrMode", "PrCase", "PrPeriod", "OutBalanceMaterial",
+                "OutBalanceUtility", "SolutionPenalty", "PrSetting", "PrSettingType", "PrNode", "PrEconomicSummary" })
+                Assert.True(solutionInfo.DoQuery(table), table);
+            List<PimsSolutionInfo> solutionInfos = new List<PimsSolutionInfo> { solutionInfo };
+            MaterialPurchaseSaleDataSrc dataSource = new MaterialPurchaseSaleDataSrc(solutionInfos, 1, 1) { PimsDataReader = reader };
+            dataSource.PopulateDataSourceList(new Hashtable(), new ReportSectionInfo());
+
+            generator.CreateValidationHtmlReport(outputFolder, "Validation", new DownReport(1, 1, 1, solutionInfos) { TOCCount = 4 }, dataSource);
+            generator.CreateValidationTextReport(outputFolder, "Validation", new DownTextReport(1, 1, 1, solutionInfos) { TOCCount = 1 }, dataSource,
+                new List<string> { "GroupSales" });
+            reader.Disconnect();
+
+            string html = File.ReadAllText(Path.Combine(outputFolder, "Validation.htm"));
+            Assert.Equal("40,000", SolutionReportTests.HtmlRow(html, "Brent crude")[3]);
+            Assert.Contains("Group Sales -- Period: January", html);
+            string text = File.ReadAllText(ModelFile("DownReport000001.txt"));
+            Assert.Contains("Group Sales....", text);
+            Assert.DoesNotContain("BRT", text);
+        }
+
+        [Fact]
+        public void InterruptReportLetsTheRunningReportFinishAndStartsNoOther()
+        {
+            generator.NotifyProgressEvent += (status, message) => generator.InterruptReport();
+            generator.CreateDatabaseReader();
+            generator.SetReportConfigXml(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SolutionReports.xml"));
+            generator.CreateReports(1);
+            // The interrupted run leaves the reader open.
+            generator.CloseDatabaseReader();
+
+            Assert.Equal(2, messages.Count);
+            Assert.EndsWith("DownReport000002.htm", messages[0]);
+            Assert.Equal("[2] Report suspended by user", messages[1]);
+            Assert.Contains("Material Purchases -- Period: January", File.ReadAllText(ModelFile("DownReport000002.htm")));
+            Assert.Equal(new[] { "DownReport000002.htm" }, Directory.GetFiles(Path.Combine(outputFolder, "GULF"), "*Report*.*").Select(Path.GetFileName)
+                .Where(name => !name.Contains("_")).ToArray());
+        }
+
+        [Fact]
+        public void BasisAndUnitsSetDuringTheRunAreThoseOfItsLaterReports()
+        {
+            // The last message, Report Finished, comes after the run has let go of its solution.
+            generator.NotifyProgressEvent += (status, message) =>
+            {
+                if (messages.Count > 1)
+                    return;
+                generator.SetBasis(false);
+                generator.SetUomText("bbl");
+                generator.SetUomTextGas("mscf");
+            };
+            generator.CreateDatabaseReader();
+            generator.SetReportConfigXml("<ReportConfigurations><ReportConfiguration PlantType=\"Local\"><ExcelSpreadSheets>"
+                + "<PimsReporting.SummarySolutionExcelSheet ReportOn=\"1\"><MaterialPurchases ReportSectionOn=\"1\"/></PimsReporting.SummarySolutionExcelSheet>"
+                + "</ExcelSpreadSheets></ReportConfiguration></ReportConfigurations>", true);
+            generator.CreateReports(1);
+
+            using (FileStream stream = File.OpenRead(ModelFile("SummarySolution000001.xls")))
+            {
+                NPOI.SS.UserModel.ISheet sheet = NPOI.SS.UserModel.WorkbookFactory.Create(stream).GetSheetAt(0);
+                Assert.Contains(Enumerable.Range(0, sheet.LastRowNum + 1).Select(sheet.GetRow).Where(row => row != null).SelectMany(row => row.Cells),
+                    cell => cell.CellType == NPOI.SS.UserModel.CellType.String && cell.StringCellValue == "FEEDSTOCK PURCHASES BBL/DAY");
+            }
+        }
+
+        [Fact]
+        public void CreateReportsStopsOnASolutionTheDatabaseLacksAndBeforeTheReader()
+        {
+            Assert.Throws<Exception>(() => generator.CreateReports(1));
+            generator.CreateDatabaseReader();
+            Exception error = Assert.Throws<Exception>(() => generator.CreateReports(99));
+            generator.CloseDatabaseReader();
+            Assert.Equal(Strings.InconsistencyInResultsDatabase, error.Message);
+            Assert.Empty(messages);
         }
     }
 }
