@@ -171,7 +171,7 @@ namespace PimsReporting
 
                 if (isPeriodic)
                 {
-                    XElement xElementFull = GetXElementByName(xReports, typeof(GlobalFullSolutionReport).FullName);
+                    XElement xElementFull = GetXElementByName(xReports, typeof(GlobalPeriodicFullSolutionReport).FullName);
                     writer.WriteStartElement(typeof(GlobalPeriodicFullSolutionReport).FullName);
                     turnOn = WriteReportOn(writer, xElementFull, "ReportOn");
                     for (int i = 0; i < GlobalPeriodicFullSolutionReport.SectionCount; i++)
@@ -187,7 +187,7 @@ namespace PimsReporting
                 }
                 else//Full solution global report
                 {
-                    XElement xElementFull = GetXElementByName(xReports, typeof(GlobalPeriodicFullSolutionReport).FullName);
+                    XElement xElementFull = GetXElementByName(xReports, typeof(GlobalFullSolutionReport).FullName);
 
                     writer.WriteStartElement(typeof(GlobalFullSolutionReport).FullName);
                     turnOn = WriteReportOn(writer, xElementFull, "ReportOn");
@@ -322,7 +322,7 @@ namespace PimsReporting
 
                 if (isPeriodic)
                 {
-                    XElement xElementFull = GetXElementByName(xTextReports, typeof(GlobalFullSolutionTextReport).FullName);
+                    XElement xElementFull = GetXElementByName(xTextReports, typeof(GlobalPeriodicFullSolutionTextReport).FullName);
                     writer.WriteStartElement(typeof(GlobalPeriodicFullSolutionTextReport).FullName);
                     turnOn = WriteReportOff(writer, xElementFull, "ReportOn");
                     for (int i = 0; i < GlobalPeriodicFullSolutionTextReport.SectionCount; i++)
@@ -338,7 +338,7 @@ namespace PimsReporting
                 }
                 else//Full solution global report
                 {
-                    XElement xElementFull = GetXElementByName(xTextReports, typeof(GlobalPeriodicFullSolutionTextReport).FullName);
+                    XElement xElementFull = GetXElementByName(xTextReports, typeof(GlobalFullSolutionTextReport).FullName);
 
                     writer.WriteStartElement(typeof(GlobalFullSolutionTextReport).FullName);
                     turnOn = WriteReportOff(writer, xElementFull, "ReportOn");
