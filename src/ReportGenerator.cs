@@ -100,8 +100,7 @@ namespace PimsReporting
         /// </summary>
         public void InterruptReport()
         {
-            // The flag is never reset. After one interrupt every later report run on this instance
-            // stops after its first report.
+            // The flag stops the run it is called in; each run clears it when it starts.
             interruptFlag = true;
         }
 
@@ -639,6 +638,7 @@ namespace PimsReporting
             // queries, not from the CreateDatabaseReaderFirst message.
             initializeSolutionInfo(solutionID);
 
+            interruptFlag = false;
             Thread.CurrentThread.CurrentUICulture = Thread.CurrentThread.CurrentCulture;
 
             if (!readerReady)
@@ -1383,6 +1383,7 @@ namespace PimsReporting
         {
             try
             {
+                interruptFlag = false;
                 // A list that is already populated is reused as-is. This happens when the string
                 // overload has loaded several databases, and solutionID and caseIDs then only
                 // select within that data.
