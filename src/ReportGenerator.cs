@@ -377,9 +377,8 @@ namespace PimsReporting
         {
             if (solutionInfoList != null)
             {
-                // This needs currentSolutionInfoIdx >= 0, so a list that exists with index -1
-                // would throw. Only the slot is nulled and the list keeps its length.
-                solutionInfoList[currentSolutionInfoIdx] = null;
+                // The run's list is let go, so the next run builds its own.
+                solutionInfoList = null;
                 if (dataReader != null)
                 {
                     dataReader.Disconnect();
@@ -1839,8 +1838,7 @@ namespace PimsReporting
                 CreateCCReports(solutionInfoList[currentSolutionInfoIdx].SolutionID > 0 ? solutionInfoList[currentSolutionInfoIdx].SolutionID : arrSolnCaseIds[0][1], arrCaseIDs);
             }
 
-            // CreateCCReports already closes the reader. This call also nulls the current list
-            // slot, which is 0 at this point.
+            // CreateCCReports already closes the reader and lets the list go.
             CloseDatabaseReader();
         }
     }
