@@ -632,11 +632,6 @@ namespace PimsReporting
         /// <param name="solutionID">The solution identifier.</param>
         public void CreateReports(int solutionID)
         {
-            // initializeSolutionInfo runs its queries through dataReader before the readerReady
-            // check below. Without a prior CreateDatabaseReader the failure comes from those
-            // queries, not from the CreateDatabaseReaderFirst message.
-            initializeSolutionInfo(solutionID);
-
             interruptFlag = false;
             Thread.CurrentThread.CurrentUICulture = Thread.CurrentThread.CurrentCulture;
 
@@ -644,6 +639,8 @@ namespace PimsReporting
             {
                 throw new Exception(Strings.CreateDatabaseReaderFirst);
             }
+
+            initializeSolutionInfo(solutionID);
 
             StringLookupManager lk = new StringLookupManager();
 
@@ -1383,18 +1380,6 @@ namespace PimsReporting
             try
             {
                 interruptFlag = false;
-                // A list that is already populated is reused as-is. This happens when the string
-                // overload has loaded several databases, and solutionID and caseIDs then only
-                // select within that data.
-                if (solutionInfoList == null)
-                {
-                    //Validate only needs the DB connection string from the caller.
-                    //The solution ID s not known b4 actual parsing of DB ocurs 
-                    //like w/ PIMSQCSv4 b/c it permits opening of multiple DB's to 
-                    //do Base vs Incremental Case Cmp's from different runs.
-                    initializeSolutionInfo(solutionID, caseIDs);
-                }
-
                 Thread.CurrentThread.CurrentUICulture = Thread.CurrentThread.CurrentCulture;
 
                 // This overload reports a missing reader with a message box and returns.
@@ -1406,6 +1391,17 @@ namespace PimsReporting
                             MessageBoxButtons.OK, MessageBoxIcon.Error);
                     PimsReporting.CaseComparison.CCLog.Close();
                     return;
+                }
+                // A list that is already populated is reused as-is. This happens when the string
+                // overload has loaded several databases, and solutionID and caseIDs then only
+                // select within that data.
+                if (solutionInfoList == null)
+                {
+                    //Validate only needs the DB connection string from the caller.
+                    //The solution ID s not known b4 actual parsing of DB ocurs 
+                    //like w/ PIMSQCSv4 b/c it permits opening of multiple DB's to 
+                    //do Base vs Incremental Case Cmp's from different runs.
+                    initializeSolutionInfo(solutionID, caseIDs);
                 }
                 StringLookupManager lk = new StringLookupManager();
                 // variables for reading registry
