@@ -75,7 +75,8 @@ namespace PimsReporting.Tests
             string configFile = Program.WriteSampleConfiguration(generator, databaseFile, 1);
             XElement configurations = XElement.Load(configFile);
             XElement local = configurations.Elements().Single(e => (string)e.Attribute("PlantType") == "Local");
-            Assert.NotNull(configurations.Elements().Single(e => (string)e.Attribute("PlantType") == "Global").Descendants("PimsReporting.GlobalPeriodicFullSolutionReport").SingleOrDefault());
+            configurations.Elements().Single(e => (string)e.Attribute("PlantType") == "Global").Descendants("PimsReporting.GlobalPeriodicFullSolutionReport").Single()
+                .SetAttributeValue("ReportOn", "0");
             local.Descendants("PimsReporting.AcrossReport").Single().SetAttributeValue("ReportOn", "0");
             local.Descendants("PimsReporting.DownReport").Single().Element("MaterialSales").SetAttributeValue("ReportSectionOn", "0");
             XElement downText = local.Descendants("PimsReporting.DownTextReport").Single();
@@ -87,6 +88,7 @@ namespace PimsReporting.Tests
             generator.SetReportConfigXml(Program.WriteSampleConfiguration(generator, databaseFile, 1));
             generator.CreateReports(1);
 
+            Assert.Equal("0", (string)XElement.Load(configFile).Descendants("PimsReporting.GlobalPeriodicFullSolutionReport").Single().Attribute("ReportOn"));
             Assert.False(File.Exists(ModelFile("AcrossReport000001.htm")));
             string down = File.ReadAllText(ModelFile("DownReport000001.htm"));
             Assert.Contains("Material Purchases -- Period: January", down);
@@ -124,14 +126,20 @@ namespace PimsReporting.Tests
         }
 
         [Fact]
-        public void InterruptReportLetsTheRunningReportFinishAndStartsNoOther()
+        public void OneGeneratorServesAnInterruptedRunAFullRunAndTwoComparisons()
         {
-            generator.NotifyProgressEvent += (status, message) => generator.InterruptReport();
+            bool interrupt = true;
+            generator.NotifyProgressEvent += (status, message) =>
+            {
+                if (interrupt)
+                    generator.InterruptReport();
+                generator.SetBasis(true);
+                generator.SetUomText("bbl");
+                generator.SetUomTextGas("mscf");
+            };
             generator.CreateDatabaseReader();
             generator.SetReportConfigXml(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SolutionReports.xml"));
             generator.CreateReports(1);
-            // The interrupted run leaves the reader open.
-            generator.CloseDatabaseReader();
 
             Assert.Equal(2, messages.Count);
             Assert.EndsWith("DownReport000002.htm", messages[0]);
@@ -139,16 +147,30 @@ namespace PimsReporting.Tests
             Assert.Contains("Material Purchases -- Period: January", File.ReadAllText(ModelFile("DownReport000002.htm")));
             Assert.Equal(new[] { "DownReport000002.htm" }, Directory.GetFiles(Path.Combine(outputFolder, "GULF"), "*Report*.*").Select(Path.GetFileName)
                 .Where(name => !name.Contains("_")).ToArray());
+
+            interrupt = false;
+            messages.Clear();
+            generator.CreateDatabaseReader();
+            generator.CreateReports(1);
+            Assert.Equal("[1] Report Finished", messages.Last());
+            Assert.True(File.Exists(ModelFile("AcrossReport000001.htm")));
+
+            generator.SetReportConfigXml(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "CaseComparisonReports.xml"));
+            for (int run = 0; run < 2; run++)
+            {
+                messages.Clear();
+                generator.CreateDatabaseReader();
+                generator.CreateCCReports(1, new[] { 1, 2 });
+                Assert.Equal("[1] Report Finished", messages.Last());
+            }
+            Assert.True(File.Exists(ModelFile("CaseComparison.htm")));
         }
 
         [Fact]
         public void BasisAndUnitsSetDuringTheRunAreThoseOfItsLaterReports()
         {
-            // The last message, Report Finished, comes after the run has let go of its solution.
             generator.NotifyProgressEvent += (status, message) =>
             {
-                if (messages.Count > 1)
-                    return;
                 generator.SetBasis(false);
                 generator.SetUomText("bbl");
                 generator.SetUomTextGas("mscf");
@@ -170,7 +192,7 @@ namespace PimsReporting.Tests
         [Fact]
         public void CreateReportsStopsOnASolutionTheDatabaseLacksAndBeforeTheReader()
         {
-            Assert.Throws<Exception>(() => generator.CreateReports(1));
+            Assert.Equal(Strings.CreateDatabaseReaderFirst, Assert.Throws<Exception>(() => generator.CreateReports(1)).Message);
             generator.CreateDatabaseReader();
             Exception error = Assert.Throws<Exception>(() => generator.CreateReports(99));
             generator.CloseDatabaseReader();
