@@ -448,15 +448,14 @@ namespace PimsReporting {
 									results=0;
 									if (!totalTransferNotIncluded) {
 										results=defaultTransferCost;
-										// Transfers out add only rows that are included. Transfers
-										// in add every row until one bad sum appears; after that
-										// the in total is never added to again.
+										// Both directions add only rows that are included. Transfers
+										// in add no row after a bad sum appears; that total is blank.
 										if (forTransferOut) {
 											if (includedInTotal) {
 												transferSum=transferSum+results;
 											}
 										} else {
-											if (!badTransferSum) {
+											if (!badTransferSum && includedInTotal) {
 												transferSum=transferSum+results;
 											}
 										}
