@@ -859,13 +859,7 @@ namespace PimsReporting
 													cell_main.Value = -val_reserve;
 												}
 												psc[iPeriod] = psc[iPeriod] + val;
-												// Type 11 subtracts the display value, not
-												// periodTotal. In rate mode the running sum is then
-												// multiplied by this period's days, so the result
-												// depends on the number of periods.
-												secondRowCost = secondRowCost - val;
-												if(acrossReportType == AcrossReportType.DollarRate)
-													secondRowCost = secondRowCost * period_days[iPeriod];
+												secondRowCost = secondRowCost - periodTotal;
 												break;
 											case 12:
 												if(!bExcelExport)
