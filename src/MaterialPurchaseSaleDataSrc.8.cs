@@ -456,18 +456,19 @@ namespace PimsReporting
 
                                 moneyValue = 0;
                                 vol = 0;
-                                // Unit prices of all records for the period are added together,
-                                // not averaged. A sum of zero is shown as blank.
+                                // The unit price of all records for the period is their money
+                                // over their volume.
                                 foreach (DataRow aRecord in values2.Values)
                                 {
-                                    if (!aRecord.IsNull(7))
+                                    if (!aRecord.IsNull(5) && !aRecord.IsNull(7))
                                     {
-                                        vol += (double)aRecord[7];
+                                        moneyValue += (double)aRecord[5] * (double)aRecord[7];
+                                        vol += (double)aRecord[5];
                                     }
                                 }
                                 // A price of exactly zero is shown as blank, so a zero price and a
                                 // missing price look the same.
-                                aCell.Text = (vol) == 0 ? "" : ((double)vol).ToString("F", nfi3);
+                                aCell.Text = (moneyValue) == 0 ? "" : (moneyValue / vol).ToString("F", nfi3);
                             }
                         }
 
@@ -532,14 +533,15 @@ namespace PimsReporting
                                 vol = 0;
                                 foreach (DataRow aRecord in values2.Values)
                                 {
-                                    if (!aRecord.IsNull(10))
+                                    if (!aRecord.IsNull(5) && !aRecord.IsNull(10))
                                     {
-                                        vol += (double)aRecord[10];
+                                        moneyValue += (double)aRecord[5] * (double)aRecord[10];
+                                        vol += (double)aRecord[5];
                                     }
                                 }
                                 // A marginal value of zero is shown as blank, in the same way as
                                 // the unit price.
-                                aCell.Text = (vol) == 0 ? "" : ((double)vol).ToString("F", nfi3);
+                                aCell.Text = (moneyValue) == 0 ? "" : (moneyValue / vol).ToString("F", nfi3);
                             }
                         }
 
