@@ -676,9 +676,8 @@ namespace PimsReporting
 					periodID = periodIDs[i];
 					DataRow[] result = DoNodeFiltering("PrGroupPurchase", nodeID, "PeriodID=" + periodID);
 
-					// The accumulators and the all* flags are set once per period. Only margVal,
-					// cost and gross are cleared after each group. Once a flag is set, it also
-					// suppresses the matching total of every later group in this period.
+					// The sums, the all* flags and the reference unit are cleared after each
+					// group, so a flag suppresses the matching total of its own group only.
 					double rate = 0;
 					int rateUom = 1;
 					double vtw1 = 1; //CONV
@@ -779,8 +778,8 @@ namespace PimsReporting
 									stdUom = uomInfo.GetUOM(nodeID, marketID, 0);
 									stdConv = uomInfo.GetSTDCONV(modelID, marketID, 0);
 
-									// The first member UOM seen in the period becomes the
-									// reference unit. It is not reset between groups.
+									// The first member UOM seen in the group becomes the
+									// reference unit.
 									if (rateUomText == "")
 									{
 										rateUomText = tableTitle;
@@ -1026,6 +1025,10 @@ namespace PimsReporting
 							margVal = 0;
 							cost = 0;
 							gross = 0;
+							allReqsZero = false;
+							allReqsQVMiss = false;
+							allStDRatesZero = false;
+							rateUomText = "";
 						}
 					}
 

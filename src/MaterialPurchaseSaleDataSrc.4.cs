@@ -457,11 +457,14 @@ namespace PimsReporting
                                 memberTableData.RemoveRow(memberTableData.Count - 1);
                             }
 
-                        // Sums restart for each group. The null flags and the chosen unit are not
-                        // reset.
+                        // Sums, null flags and the chosen unit restart for each group.
                         totalVal = 0.0;
                         totalQty = 0.0;
                         totalMV = 0.0;
+                        valueIsNull = false;
+                        totalMVIsNull = false;
+                        totalQtyIsNull = false;
+                        selectedUOM = "";
                     }
 
                     // The MSCALE note and its "!" flag are added only when the table has data rows

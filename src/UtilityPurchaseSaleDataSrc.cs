@@ -2120,10 +2120,11 @@ namespace PimsReporting
 								if (!badActivity) 
 									keepCell.Text = (totalGroupCost * 1000).ToString("N", zeroDec);
 
-								// The sums are reset per group, but the two flags are not, so one
-								// bad member blanks the totals of every later group in the period.
+								// The sums and the two flags are reset per group.
 								totalActivity = 0;
 								totalGroupCost = 0;	
+								badMinActivity = false;
+								badActivity = false;
 							} //end if group number is not null
 						}  //end for each group
 						if ((retTable.Count > 1) && (modelScale != 1)) {
