@@ -348,8 +348,6 @@ namespace PimsReporting
 						double totalVolume = 0;
 						bool isHourMissing = false;
 						double rateFactor = 1;
-						// rateFactor is not reset between periods, so a period with no price
-						// reuses the price of the last period that had one.
 						for(int j = 0; j < periodCount; j++)
 						{
 							int periodID = periodIDs[j];
@@ -358,8 +356,8 @@ namespace PimsReporting
 							if(fsAndMarketMap.ContainsKey(periodID))
 							{
 								DataRow dataRow = (DataRow)fsAndMarketMap[periodID];
-								if(!dataRow.IsNull(7))
-									rateFactor = (double)dataRow[7];
+								// A period with no price adds nothing to the money.
+								rateFactor = dataRow.IsNull(7) ? 0 : (double)dataRow[7];
 								// if there is qty
 								if(!dataRow.IsNull(5))
 								{

@@ -961,8 +961,6 @@ namespace PimsReporting
 						cell.Text = current.Description;
 						double totalCost = 0;
 						bool badCost = false;
-						// modelMinValue starts at 1 and carries over from earlier periods, so a
-						// period with a null cost reuses the last cost seen for the utility.
 						double modelMinValue = 1;
 						for (int periodIndex = 0; periodIndex < periodCount; periodIndex++) {
 							int periodID = this.periodIDs[periodIndex];
@@ -970,8 +968,8 @@ namespace PimsReporting
 							cell.Align = CellAlignment.AlignRight;
 							if (utilPeriodIDMap.ContainsKey(periodID)) {
 								DataRow tempPrUtilityPurchase = (DataRow)utilPeriodIDMap[periodID];
-								if (!tempPrUtilityPurchase.IsNull(6))
-									modelMinValue = (double)tempPrUtilityPurchase[6];
+								// A period with a null cost adds nothing to the money.
+								modelMinValue = tempPrUtilityPurchase.IsNull(6) ? 0 : (double)tempPrUtilityPurchase[6];
 								if (!tempPrUtilityPurchase.IsNull(5)) {
 									double tempRecord5;
 									if (acrossReportType == AcrossReportType.Rate || acrossReportType == AcrossReportType.PeriodTotal)
