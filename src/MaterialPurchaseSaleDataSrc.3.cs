@@ -146,20 +146,12 @@ namespace PimsReporting
 					tableRow.AsHead = true;
 					tableRow.AddHeads(columns, aligns, true);
 
-					// periodIDs and periodLiqInpTot come from the containing class. Each period's
-					// totals are created on first use and then added to by later calls.
+					// periodIDs and periodLiqInpTot come from the containing class. Each build
+					// starts the period's totals afresh.
 					int periodID = periodIDs[pN];
 
-					LiquidTotal liqTot;
-					if (!periodLiqInpTot.ContainsKey(periodID))
-					{
-						liqTot = new LiquidTotal();
-						periodLiqInpTot.Add(periodID, liqTot);
-					}
-					else
-					{
-						liqTot = (LiquidTotal) periodLiqInpTot[periodID];
-					}
+					LiquidTotal liqTot = new LiquidTotal();
+					periodLiqInpTot[periodID] = liqTot;
 
 					streams = DoNodeFiltering("PrPurchase", nodeID, "PeriodID=" + periodID);
 
