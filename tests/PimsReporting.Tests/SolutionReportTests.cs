@@ -59,12 +59,18 @@ namespace PimsReporting.Tests
             if (sql != null)
             {
                 using (SqliteConnection connection = new SqliteConnection("Data Source=" + databaseFile))
-                using (SqliteCommand command = new SqliteCommand(sql, connection))
                 {
                     connection.Open();
-                    foreach (object value in values)
-                        command.Parameters.Add(new SqliteParameter { Value = value });
-                    command.ExecuteNonQuery();
+                    // Mono.Data.Sqlite binds the '?' of a third statement wrongly, so each statement runs alone.
+                    int next = 0;
+                    foreach (string statement in sql.Split(';'))
+                        using (SqliteCommand command = new SqliteCommand(statement, connection))
+                        {
+                            foreach (object value in values.Skip(next).Take(statement.Count(c => c == '?')))
+                                command.Parameters.Add(new SqliteParameter { Value = value });
+                            next += command.Parameters.Count;
+                            command.ExecuteNonQuery();
+                        }
                 }
             }
             Program.WriteRegistryValues();
@@ -216,6 +222,55 @@ namespace PimsReporting.Tests
 
             Assert.Equal(new[] { "Feedstock", "Purchases", "Units", "January", "February", "Total" }, TextRow(report, "Feedstock"));
             Assert.Equal(new[] { "31", "DAY", "28", "DAY", "59", "DAY" }, TextRow(report, "31"));
+        }
+
+        [Fact]
+        public void AGroupsMissingValueBlanksItsOwnTotalOnlyAndRecoveryCountsThisBuildsPurchases()
+        {
+            // The HTML Down report builds the purchases table first; the text report's recovery must not count it.
+            string config = TextReportConfig("DownTextReport", "MaterialPurchases", "MaterialSales", "GroupPurchases", "GroupSales", "GroupUtilityPurchases")
+                .Replace("<TextReports>", "<HtmlReports><PimsReporting.DownReport ReportOn=\"1\"><MaterialPurchases ReportSectionOn=\"1\"/></PimsReporting.DownReport></HtmlReports><TextReports>");
+            string missing = "UPDATE PrPurchase SET Cost = NULL WHERE SolutionID = 1 AND CaseID = 1 AND PeriodID = 1 AND StreamID = ?;"
+                + " UPDATE PrSale SET Activity = NULL WHERE SolutionID = 1 AND CaseID = 1 AND PeriodID = 1 AND StreamID = ?;"
+                + " UPDATE PrUtilityPurchase SET Cost = NULL WHERE SolutionID = 1 AND CaseID = 1 AND PeriodID = 1 AND UtilityID = ?";
+            string report = File.ReadAllText(Path.Combine(WriteReports(config, true, new List<string>(), missing, 1, 5, 1), "DownReport000001.txt"));
+
+            // ANS has no cost in its own group; FCR's one member BRT has one.
+            Assert.Equal("2,644", TextRow(report, "FCR")[6]);
+            // FO has no activity in PRD; CLN holds NAP and DSL.
+            Assert.Equal(new[] { "100,000", "7,234", "12,806" }, new[] { 3, 6, 7 }.Select(i => TextRow(report, "CLN")[i]));
+            // KWH has no cost in GRD; PKT follows.
+            Assert.Equal("24", TextRow(report, "PKT")[6]);
+            Assert.Equal("100.0", TextRow(report.Substring(report.IndexOf("Material Sales -- Period: February")), "Total Recovery")[3]);
+        }
+
+        [Fact]
+        public void AcrossMoneyIsWeighedByVolumeAndAPeriodWithNoPriceAddsNothing()
+        {
+            string config = TextReportConfig("AcrossTextReport", "MaterialSales-Expanded", "MaterialPurchases-DollarTotal", "UtilityPurchases-DollarTotal");
+            string sql = "INSERT INTO PrSale (SolutionID, CaseID, NodeID, PeriodID, StreamID, MarketID, Activity, Price, VPRICE, MinValue, MaxValue, MarginalValue, Description, ReportGroup, ReportOrder, VWBasisID)"
+                + " VALUES (1, 1, 1, 1, 3, 1, ?, ?, ?, 0, 20, 0, 'Naphtha', 3, 3, 1);"
+                + " UPDATE PrPurchase SET Cost = NULL WHERE SolutionID = 1 AND CaseID = 1 AND PeriodID = 1 AND StreamID = ?;"
+                + " UPDATE PrUtilityPurchase SET Cost = NULL WHERE SolutionID = 1 AND CaseID = 1 AND PeriodID = 1 AND UtilityID = ?";
+            string report = File.ReadAllText(Path.Combine(WriteReports(config, true, new List<string>(), sql, 10.0, 60.0, 60.0, 1, 1), "AcrossReport000001.txt"));
+
+            // Naphtha: 30 at 58.20 and 10 at 60.00.
+            Assert.Equal("58.650", TextRow(report.Substring(report.IndexOf("Expanded Sales\n")), "$/Unit")[1]);
+            string totals = report.Substring(report.IndexOf("Material Purchases -- Totals\n"));
+            Assert.Equal("375,894", TextRow(totals, "ANS").Last());
+            Assert.Equal("81,964", TextRow(totals, "Total Feedstocks")[2]);
+            Assert.Equal("5,764", TextRow(report.Substring(report.IndexOf("Utility Purchases -- Totals\n")), "KWH").Last());
+        }
+
+        [Fact]
+        public void InventoryValueAverageIsWeightedByTheDays()
+        {
+            string sql = "INSERT INTO PrEconomicSummaryType (EconomicSummaryTypeID, Description) VALUES (11, ?);"
+                + " INSERT INTO PrEconomicSummary (SolutionID, CaseID, ModelID, PeriodID, EconomicSummaryTypeID, Activity) VALUES (1, 1, 1, 1, 11, ?), (1, 1, 1, 2, 11, ?), (1, 1, 1, 3, 11, ?)";
+            string report = File.ReadAllText(Path.Combine(WriteReports(TextReportConfig("SummarySolutionTextReport", "EconomicSummary-DollarRate"), true,
+                new List<string>(), sql, "Inventory Value", 10.0, 20.0, 30.0), "SummarySolutionReport000001.txt"));
+
+            Assert.Equal(new[] { "-10", "-20", "-30", "-20" }, TextRow(report, "Inventory Value").Skip(2));
         }
 
         [Fact]
