@@ -321,7 +321,8 @@ namespace PimsReporting
                         aCell.Text = tableTitle;
 
                         // Buy first, then sales
-                        double vol, moneyValue;
+                        double vol, moneyValue, valueSum, unitValue;
+                        int valueCount;
 
                         for (int j = 0; j < pIDNum; j++)
                         {
@@ -456,19 +457,28 @@ namespace PimsReporting
 
                                 moneyValue = 0;
                                 vol = 0;
+                                valueSum = 0;
+                                valueCount = 0;
                                 // The unit price of all records for the period is their money
-                                // over their volume.
+                                // over their volume, or the mean of their prices where they have
+                                // no volume.
                                 foreach (DataRow aRecord in values2.Values)
                                 {
+                                    if (!aRecord.IsNull(7))
+                                    {
+                                        valueSum += (double)aRecord[7];
+                                        valueCount++;
+                                    }
                                     if (!aRecord.IsNull(5) && !aRecord.IsNull(7))
                                     {
                                         moneyValue += (double)aRecord[5] * (double)aRecord[7];
                                         vol += (double)aRecord[5];
                                     }
                                 }
+                                unitValue = vol != 0 ? moneyValue / vol : valueCount == 0 ? 0 : valueSum / valueCount;
                                 // A price of exactly zero is shown as blank, so a zero price and a
                                 // missing price look the same.
-                                aCell.Text = (moneyValue) == 0 ? "" : (moneyValue / vol).ToString("F", nfi3);
+                                aCell.Text = (unitValue) == 0 ? "" : unitValue.ToString("F", nfi3);
                             }
                         }
 
@@ -531,17 +541,26 @@ namespace PimsReporting
 
                                 moneyValue = 0;
                                 vol = 0;
+                                valueSum = 0;
+                                valueCount = 0;
                                 foreach (DataRow aRecord in values2.Values)
                                 {
+                                    if (!aRecord.IsNull(10))
+                                    {
+                                        valueSum += (double)aRecord[10];
+                                        valueCount++;
+                                    }
                                     if (!aRecord.IsNull(5) && !aRecord.IsNull(10))
                                     {
                                         moneyValue += (double)aRecord[5] * (double)aRecord[10];
                                         vol += (double)aRecord[5];
                                     }
                                 }
+                                // The same for the marginal value.
+                                unitValue = vol != 0 ? moneyValue / vol : valueCount == 0 ? 0 : valueSum / valueCount;
                                 // A marginal value of zero is shown as blank, in the same way as
                                 // the unit price.
-                                aCell.Text = (moneyValue) == 0 ? "" : (moneyValue / vol).ToString("F", nfi3);
+                                aCell.Text = (unitValue) == 0 ? "" : unitValue.ToString("F", nfi3);
                             }
                         }
 
