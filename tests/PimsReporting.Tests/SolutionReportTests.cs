@@ -251,11 +251,21 @@ namespace PimsReporting.Tests
             string sql = "INSERT INTO PrSale (SolutionID, CaseID, NodeID, PeriodID, StreamID, MarketID, Activity, Price, VPRICE, MinValue, MaxValue, MarginalValue, Description, ReportGroup, ReportOrder, VWBasisID)"
                 + " VALUES (1, 1, 1, 1, 3, 1, ?, ?, ?, 0, 20, 0, 'Naphtha', 3, 3, 1);"
                 + " UPDATE PrPurchase SET Cost = NULL WHERE SolutionID = 1 AND CaseID = 1 AND PeriodID = 1 AND StreamID = ?;"
-                + " UPDATE PrUtilityPurchase SET Cost = NULL WHERE SolutionID = 1 AND CaseID = 1 AND PeriodID = 1 AND UtilityID = ?";
-            string report = File.ReadAllText(Path.Combine(WriteReports(config, true, new List<string>(), sql, 10.0, 60.0, 60.0, 1, 1), "AcrossReport000001.txt"));
+                + " UPDATE PrUtilityPurchase SET Cost = NULL WHERE SolutionID = 1 AND CaseID = 1 AND PeriodID = 1 AND UtilityID = ?;"
+                + " UPDATE PrSale SET Activity = 0, MarginalValue = ? WHERE SolutionID = 1 AND CaseID = 1 AND PeriodID = 2 AND StreamID = 5;"
+                + " UPDATE PrSale SET Activity = 0 WHERE SolutionID = 1 AND CaseID = 1 AND PeriodID = 2 AND StreamID = 4;"
+                + " INSERT INTO PrSale (SolutionID, CaseID, NodeID, PeriodID, StreamID, MarketID, Activity, Price, VPRICE, MinValue, MaxValue, MarginalValue, Description, ReportGroup, ReportOrder, VWBasisID)"
+                + " VALUES (1, 1, 1, 2, 4, 1, 0, ?, ?, 0, 20, 0, 'Diesel', 3, 4, 1)";
+            string report = File.ReadAllText(Path.Combine(WriteReports(config, true, new List<string>(), sql, 10.0, 60.0, 60.0, 1, 1, -1.5, 80.0, 80.0), "AcrossReport000001.txt"));
+            string sales = report.Substring(report.IndexOf("Expanded Sales\n"));
 
             // Naphtha: 30 at 58.20 and 10 at 60.00.
-            Assert.Equal("58.650", TextRow(report.Substring(report.IndexOf("Expanded Sales\n")), "$/Unit")[1]);
+            Assert.Equal("58.650", TextRow(sales, "$/Unit")[1]);
+            // February sells no diesel (79.10 and 80.00) or fuel oil (48.30, marginal value -1.50).
+            Assert.Equal("79.550", TextRow(sales.Substring(sales.IndexOf("DSL ")), "$/Unit")[2]);
+            string fuelOil = sales.Substring(sales.IndexOf("FO "));
+            Assert.Equal("48.300", TextRow(fuelOil, "$/Unit")[2]);
+            Assert.Equal(new[] { "-1.500" }, TextRow(fuelOil, "Marg Value").Skip(2));
             string totals = report.Substring(report.IndexOf("Material Purchases -- Totals\n"));
             Assert.Equal("375,894", TextRow(totals, "ANS").Last());
             Assert.Equal("81,964", TextRow(totals, "Total Feedstocks")[2]);
