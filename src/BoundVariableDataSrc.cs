@@ -268,7 +268,7 @@ namespace PimsReporting
 								htKey = new MultipleIntegerKey(2);
 								htKey.SetValue(0, perID);
 								htKey.SetValue(1, tagID);
-								if (boundHT.ContainsKey(htKey))
+								if (boundHT.ContainsKey(htKey) && !((DataRow) boundHT[htKey]).IsNull(5))
 								{
 									dr = (DataRow) boundHT[htKey];
 									row = td.AddRow();
@@ -445,12 +445,12 @@ namespace PimsReporting
 					{
 						// Extended tag names are split on ':'. The last segment is dropped, or the
 						// last two for a global solution. For "A:B:P1", the local label is "A:B"
-						// and the global label is "A". A name with fewer segments than this gives
-						// a negative count to string.Join, which throws.
+						// and the global label is "A". A name with no segment left after this is
+						// kept whole.
 						string[] strs = str.Split(seps);
-						if (isGlobal)
+						if (isGlobal && strs.Length > 2)
 						    str = string.Join(":", strs, 0, strs.Length - 2);
-						else
+						else if (!isGlobal && strs.Length > 1)
 						    str = string.Join(":", strs, 0, strs.Length - 1);
 						tc.Text = str;
 					}
