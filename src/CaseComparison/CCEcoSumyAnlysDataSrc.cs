@@ -432,7 +432,8 @@ namespace PimsReporting.CaseComparison
             }
 
             // Total Costs shows the magnitude of the accumulated sum of every type except 1, plus
-            // type 17. It has one cell per case per period, in the same order the value rows used.
+            // type 17. It has one cell for each case and period that the value rows wrote a cell
+            // for, in the same order the value rows used.
             tblRow = tblData.AddRow();  // Total Costs
             AddBlankCell(ref tblRow);
             tblCell = tblRow.AddCell();
@@ -442,6 +443,7 @@ namespace PimsReporting.CaseComparison
             if (fNoDecPnts == true && solutionInfo.IsGlobal(solutionID, iGlblModelID)) { tblRow.AddCell(); }
             for (int j = 0; j < netVariableMargin.Length; j++)
             {
+                if (!HasPeriodCell(j, nCaseCount, fPeriodic)) { continue; }
                 tblCell = tblRow.AddCell();
                 tblCell.Align = CellAlignment.AlignRight;
                 tblCell.DecimalPoint = (byte)numberFormat1.NumberDecimalDigits;
@@ -462,6 +464,7 @@ namespace PimsReporting.CaseComparison
             if (fNoDecPnts == true && solutionInfo.IsGlobal(solutionID, iGlblModelID)) { tblRow.AddCell(); }
             for (int j = 0; j < grossMargin.Length; j++)
             {
+                if (!HasPeriodCell(j, nCaseCount, fPeriodic)) { continue; }
                 tblCell = tblRow.AddCell();
                 tblCell.Align = CellAlignment.AlignRight;
                 tblCell.DecimalPoint = (byte)numberFormat1.NumberDecimalDigits;
@@ -560,6 +563,7 @@ namespace PimsReporting.CaseComparison
             if (fNoDecPnts == true && solutionInfo.IsGlobal(solutionID, iGlblModelID)){ tblRow.AddCell(); }
             for (int j = 0; j < grossMargin.Length; j++)
             {
+                if (!HasPeriodCell(j, nCaseCount, fPeriodic)) { continue; }
                 tblCell = tblRow.AddCell();
                 tblCell.Align = CellAlignment.AlignRight;
                 tblCell.DecimalPoint = (byte)numberFormat2.NumberDecimalDigits;
@@ -673,6 +677,7 @@ namespace PimsReporting.CaseComparison
                         tblCell.Text = GetResourceString("Gross Margin");
                         for (int j = 0; j < netVariableMargin.Length; j++)
                         {
+                            if (!HasPeriodCell(j, nCaseCount, fPeriodic)) { continue; }
                             tblCell = tblRow.AddCell();
                             tblCell.Align = CellAlignment.AlignRight;
                             tblCell.DecimalPoint = (byte)numberFormat1.NumberDecimalDigits;
@@ -864,6 +869,7 @@ namespace PimsReporting.CaseComparison
             tblCell.Text = GetResourceString("Net Operating Margin");
             for (int j = 0; j < netVariableMargin.Length; j++)
             {
+                if (!HasPeriodCell(j, nCaseCount, fPeriodic)) { continue; }
                 tblCell = tblRow.AddCell();
                 tblCell.Align = CellAlignment.AlignRight;
                 tblCell.DecimalPoint = (byte)numberFormat1.NumberDecimalDigits;
@@ -968,6 +974,7 @@ namespace PimsReporting.CaseComparison
             tblCell.Text = GetResourceString("Net Variable Margin");
             for (int j = 0; j < grossMargin.Length; j++)
             {
+                if (!HasPeriodCell(j, nCaseCount, fPeriodic)) { continue; }
                 tblCell = tblRow.AddCell();
                 tblCell.Align = CellAlignment.AlignRight;
                 tblCell.DecimalPoint = (byte)numberFormat1.NumberDecimalDigits;
@@ -1058,6 +1065,7 @@ namespace PimsReporting.CaseComparison
             tblCell.Text = GetResourceString("Non Discounted Objective");
             for (int j = 0; j < grossMargin.Length; j++)
             {
+                if (!HasPeriodCell(j, nCaseCount, fPeriodic)) { continue; }
                 tblCell = tblRow.AddCell();
                 tblCell.Align = CellAlignment.AlignRight;
                 tblCell.DecimalPoint = (byte)numberFormat1.NumberDecimalDigits;
@@ -1066,6 +1074,27 @@ namespace PimsReporting.CaseComparison
                 else { tblCell.Text = grossMargin[j].ToString("N", numberFormat1); }
             }
             AddEmptyRow(ref tblData);
+        }
+
+        /// <summary>
+        /// Tells whether the value rows wrote a cell for the accumulator slot
+        /// period * nCaseCount + case. A case with fewer periods has no cell past its last.
+        /// </summary>
+        private bool HasPeriodCell(int slot, int nCaseCount, bool fPeriodic)
+        {
+            if (!fPeriodic) { return true; }
+            int period = slot / nCaseCount;
+            int idx = slot % nCaseCount;
+            foreach (PimsSolutionInfo x in solutionInfoList)
+            {
+                int[][] ids = x.GetSolnCaseIds();
+                if (idx < ids.Length)
+                {
+                    return period < x.PeriodNumber(ids[idx][1], ids[idx][0]) && !String.IsNullOrEmpty(x.PeriodTag(ids[idx][1], ids[idx][0], period));
+                }
+                idx -= ids.Length;
+            }
+            return true;
         }
 
         /// <summary>
