@@ -87,11 +87,11 @@ namespace PimsReporting.CaseComparison
                 columnSum[i] = 0;
 
             DataTable dataTable = dataSet.Tables[GetTableName(sectionName)];
-            // Tag and group filters in Select below compare text case-sensitively because of this
-            // setting.
-            dataTable.CaseSensitive = true;
             if (dataTable != null)
             {
+                // Tag and group filters in Select below compare text case-sensitively because of this
+                // setting.
+                dataTable.CaseSensitive = true;
                 foreach (DataRow row in dataTable.Rows)
                 {
                     string streamTag = row["Tag"].ToString();
@@ -177,6 +177,7 @@ namespace PimsReporting.CaseComparison
                             }
                         }
                         AddEmptyRow(ref tableData);
+                        Array.Clear(columnSum, 0, columnSum.Length);
 
                     }//end add totals
 
