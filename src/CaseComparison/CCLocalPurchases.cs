@@ -168,7 +168,7 @@ namespace PimsReporting.CaseComparison
 			DataTable dataTable = dataSet.Tables[GetTableName(sectionName)];
 			// DataTable.Select compares strings without regard to case by default; turning case
 			// sensitivity on keeps names that differ only in case from matching each other's rows.
-			dataTable.CaseSensitive = true;
+			if (dataTable != null) dataTable.CaseSensitive = true;
 
 			// Get set of queried model names
 			List<string> QueriedModelNames = new List<string>();
@@ -532,7 +532,7 @@ namespace PimsReporting.CaseComparison
 			#region Sales and Purchases: Material Transfers
 
 			DataTable dataTable = dataSet.Tables[GetTableName(sectionName)];
-			dataTable.CaseSensitive = true;
+			if (dataTable != null) dataTable.CaseSensitive = true;
 
 			// Get set of queried model names
 			List<string> QueriedModelNames = new List<string>();
@@ -594,7 +594,7 @@ namespace PimsReporting.CaseComparison
 										StringBuilder SelClause = new StringBuilder("(FromStreamTag = '");
 										SelClause.Append(EscapedFromStreamTag);
 										SelClause.Append("') AND ((Activity > 1e-6) OR (Activity < -1e-6))");
-										SelClause.Append(" AND (NodeToName = '");
+										SelClause.Append(" AND (IIF(ISNULL(NodeToName, '') = '', NodeToTag, NodeToName) = '");
 										SelClause.Append(EscapedNodeToName);
 										SelClause.Append("')");
 										SelClause.Append(" AND (ModeDescription = '");
@@ -717,7 +717,7 @@ namespace PimsReporting.CaseComparison
 											clause.Append(string.Format(" AND SolutionID = {0}", s0Cs[currentSolCaseIdx][1]));
 											clause.Append(string.Format(" AND (CaseID = {0})", s0Cs[currentSolCaseIdx][0]));
 											clause.Append(string.Format(" AND (PeriodID = {0})", solutionInfo.PeriodID(s0Cs[currentSolCaseIdx][1], s0Cs[currentSolCaseIdx][0], count)));
-											clause.Append(" AND (NodeToName = '" + EscapedNodeToName + "')");
+											clause.Append(" AND (IIF(ISNULL(NodeToName, '') = '', NodeToTag, NodeToName) = '" + EscapedNodeToName + "')");
 											clause.Append(" AND (ModeDescription = '" + EscapedModeDescrip + "')");
 
 											dataRows = tempDT.Select(clause.ToString());
