@@ -96,7 +96,7 @@ namespace PimsReporting.CaseComparison
 
             DataTable dataTable = dataSet.Tables[GetTableName(sectionName)];
             // Makes the Select filters below match market, tag and node names with exact case.
-            dataTable.CaseSensitive = true;
+            if (dataTable != null) { dataTable.CaseSensitive = true; }
 
             int CurrentCaseIdx = 0;
 
@@ -182,7 +182,7 @@ namespace PimsReporting.CaseComparison
 
                                     // A change of tag closes the previous product with its TOTAL
                                     // row and resets the running totals to NaN.
-                                    if (!first && (!repTag.Equals(prevTag)))
+                                    if (!first && (!repTag.Equals(prevTag) || !fromMarket.Equals(tmpMarket)))
                                     {
                                         AddActivityRow(ref tableData, totalsAcrossAlternatives, "TOTAL ", excelReport, numberFormatActivity);
 
@@ -198,6 +198,7 @@ namespace PimsReporting.CaseComparison
                                     if (!fromMarket.Equals(tmpMarket))
                                     {
                                         tmpMarket = fromMarket;
+                                        prevTag = String.Empty;
                                         if (!first)
                                         {
                                             AddEmptyRowTo(ref tableData);
