@@ -172,6 +172,7 @@ namespace PimsReporting.CaseComparison
                 textWriter.WriteSingleLine("");
                 for (int i = 0; i < tableData.GetSubTitleCount(); i++)
                 {
+                    line.Remove(0, line.Length);
                     line.Append(' ', 24);
                     line.Append(tableData.GetSubTitle(i));
                     textWriter.WriteSingleLine(line.ToString());
