@@ -364,7 +364,7 @@ namespace PimsReporting
                                                     dataRow = (DataRow)modeRows[tmpID];
                                                     if (!dataRow.IsNull(reportableMode))
                                                     {
-                                                        total += (double)dataRow[5]; 
+                                                        if (!dataRow.IsNull(5)) total += (double)dataRow[5]; 
                                                         targetCell.Value = (double)dataRow[reportableMode];
                                                         targetCell.DecimalPoint = 4;
                                                     }
@@ -436,7 +436,7 @@ namespace PimsReporting
                                                 dataRow = (DataRow)modeRows[tmpID];
                                                 if (!dataRow.IsNull(reportableMode))
                                                 {
-                                                    total += (double)dataRow[5]; 
+                                                    if (!dataRow.IsNull(5)) total += (double)dataRow[5]; 
                                                     targetCell.Value = (double)dataRow[reportableMode];
                                                     targetCell.DecimalPoint = 4;
                                                 }
