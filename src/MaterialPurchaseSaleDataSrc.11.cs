@@ -456,7 +456,10 @@ namespace PimsReporting
                                                 // carry the group name and description.
                                                 salesTable.RemoveRow(salesTable.Count - 1);
                                                 if (index == 1)
+                                                {
                                                     index = 0;
+                                                    addedTitle = false;
+                                                }
                                             }
                                         }
                                     }
@@ -565,10 +568,9 @@ namespace PimsReporting
                                         cell.Align = CellAlignment.AlignRight;
                                         if (!nRow.IsNull(7))
                                         {
-                                            // The weight here is whatever the last stream row of
-                                            // this group left behind, because it is reset only at
-                                            // the start of each stream row. A group with no stream
-                                            // rows uses the weight from an earlier group.
+                                            // The weight here is the volume-to-weight factor of
+                                            // the group's global stream on the local model.
+                                            weight = unitsRef.GetVTW(modelID, period, group.GlobalStreamID);
                                             if (!nRow.IsNull(17) && weight != 0)
                                                 lhs = ((double) nRow[17]) / weight;
                                             else
@@ -607,7 +609,7 @@ namespace PimsReporting
                                             vtw = unitsRef.GetVTW(modelID, period, group.GlobalStreamID);
                                             if (group.VWBasisID == (int) ModelFunctionBasisType.Volume)
                                                 lhs = octRate * vtw;
-                                            else if (uomDown != strDownSymbol)
+                                            else if (unitsRef.GetUOM(modelID, 0) != unitsRef.GetUOM(modelID, group.GlobalStreamID, 0))
                                             {
                                                 std = unitsRef.GetSTDCONV(modelID, group.GlobalStreamID, 0);
                                                 lhs = octRate * std;
