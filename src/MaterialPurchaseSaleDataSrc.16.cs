@@ -570,12 +570,12 @@ namespace PimsReporting
 											// A limit marker is set only on exact equality with
 											// the value. When both limits equal the value, the
 											// upper marker "<" overwrites the lower one.
-											if (!dr2.IsNull(8) && (double)dr2[8] == (double)dr2[5])
+											if (!dr2.IsNull(8) && !dr2.IsNull(5) && (double)dr2[8] == (double)dr2[5])
 											{
 												tableCell.FlagText = ">";
 												tableData.AddNote(">", "IDS_AT_LOWER_LIMIT");
 											}
-											if (!dr2.IsNull(9) && (double)dr2[9] == (double)dr2[5])
+											if (!dr2.IsNull(9) && !dr2.IsNull(5) && (double)dr2[9] == (double)dr2[5])
 											{
 												tableCell.FlagText = "<";
 												tableData.AddNote("<", "IDS_AT_UPPER_LIMIT");
