@@ -371,9 +371,11 @@ namespace PimsReporting
 						lastCell.Align = CellAlignment.AlignLeft;
 						lastCell.Text = groupIdRec.Description;
 
-						// Only unit reports add a third leading cell on the subtotal row.
+						// Every report type adds a third leading cell on the subtotal row.
 						if ( acrossReportType == AcrossReportType.Rate || 
-							acrossReportType == AcrossReportType.PeriodTotal )
+							acrossReportType == AcrossReportType.PeriodTotal ||
+							acrossReportType == AcrossReportType.DollarRate ||
+							acrossReportType == AcrossReportType.DollarTotal )
 						{
 							lastCell = row.AddCell( );
 						}
@@ -382,10 +384,13 @@ namespace PimsReporting
 						for (int j=0; j < periodNum; j++)
 						{
 							int periodID = periodIDs[j];
-							// A period with no group row adds no cell, and its sum is not cleared
-							// here.
+							// A period with no group row adds an empty cell, and its sum is not
+							// cleared here.
 							if ( !groupDataMap.ContainsKey(periodID ))
+							{
+								lastCell = row.AddCell();
 								continue;
+							}
 
 							DataRow subTotalRow = (DataRow) groupDataMap[periodID];
 							lastCell = row.AddCell();
@@ -432,9 +437,9 @@ namespace PimsReporting
 
 				resManager.LookupOption = previousLookupOption;
 
-				// A first table with a single row has no data, so an empty list is returned
-				// instead.
-				if ( tabList.GetTable(0).Count == 1 )
+				// A first table with only its header and underline rows has no data, so an empty
+				// list is returned instead.
+				if ( tabList.GetTable(0).Count == 2 )
 					tabList.Clear();
 
 				return tabList;
