@@ -186,6 +186,15 @@ namespace PimsReporting
 					{
 						iStream = streams[i];
 						displayedMScale = 1;
+						if (iStream.IsNull(11) || iStream.IsNull(12))
+						{
+							factor1 = iStream.IsNull(6) ? 1 : (short) iStream[6];
+							vtw = iStream.IsNull(5) ? 1 : umDataSrc.GetVTW(nodeID, periodID, (int) iStream[4]);
+							double spgValue = 0, pSpgValue = 0;
+							bool spgNull = false, pSpgNull = false;
+							if (vtw == 0 && sQDataSrc.GetQualityValue(nodeID, (int) iStream[4], sQDataSrc.GetSPGID(), periodID, ref spgValue, ref spgNull, ref pSpgValue, ref pSpgNull) && !spgNull)
+								vtw = VTW * spgValue;
+						}
 						if (!iStream.IsNull(11) && !iStream.IsNull(12))
 						{
 							tableRow = tableData.AddRow();
