@@ -351,7 +351,7 @@ namespace PimsReporting
                                     tableData.AddNote("*", "IDS_NOT_INCLUDED_TOTAL");
                                     inTotal = false;
                                 }
-                                else if ((double)drDataRow[15] == 0)
+                                else if (drDataRow.IsNull(15) || (double)drDataRow[15] == 0)
                                 {
                                     tabCell.FlagText = "+";
                                     tableData.AddNote("+", "IDS_NOT_INCLUDED_RECOVERY");
@@ -532,12 +532,12 @@ namespace PimsReporting
                             bool tooManyRows = false;
 
                             // Stream sums gather every row of one stream for the "to All Markets"
-                            // line. They mirror the volume, value (without the money scale) and
+                            // line. They mirror the volume, value (with the money scale) and
                             // weight of each row.
                             streamVolSum += volBasis;
                             if (!drDataRow.IsNull(5) && !drDataRow.IsNull(7))
                             {
-                                streamDollarSum += (double)drDataRow[5] * (double)drDataRow[7];
+                                streamDollarSum += (double)drDataRow[5] * (double)drDataRow[7] * mScale;
                             }
                             if (!drDataRow.IsNull(5) && !drDataRow.IsNull(6))
                             {
