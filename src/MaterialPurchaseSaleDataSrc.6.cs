@@ -678,6 +678,7 @@ namespace PimsReporting
 								totalUOMTotal = totalCurrentGroupQty[j]+materialTransferDataSrc.GetLastPeriodicTotalTransfer(j);
 							else
 							{
+								totalUOMTotal = totalCurrentGroupQty[j];
 								aCell.FlagText = "+";
 								aTableData.AddNote("+", "IDS_TOTAL_DOESNOT_INCLUDE_TRANSFERS");
 							}
