@@ -302,9 +302,10 @@ namespace PimsReporting
                         dataReader = sInfo.dataReader;
                         dataReader.Connect(sInfo.PimsDataReader.ConnectString);
                         this.solutionInfo = sInfo;
-                        // Only the last solution's result decides success; an earlier failure
-                        // followed by a success still counts as queried.
-                        retval = QueryAndFill(queryName);
+                        // Success requires every solution's fill to succeed; any failure leaves
+                        // the query unrecorded so it runs again.
+                        bool filled = QueryAndFill(queryName);
+                        retval = filled && (CurrentSolutionIdx == 0 || retval);
                         CurrentSolutionIdx++;
                     }
                 }
