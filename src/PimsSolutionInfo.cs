@@ -409,6 +409,7 @@ namespace PimsReporting
 						if (queryName == "PrSolution")
 						{
 							solutions.Clear();
+							solutionsDuplicate.Clear();
 							DataTable solutionInfoTable = dataSet.Tables[queryName];
 							foreach (DataRow dataRow in solutionInfoTable.Rows)
 							{
@@ -416,7 +417,7 @@ namespace PimsReporting
 								{
 								    // The first row for a solution ID is the one used by the
 								    // getters. Later rows set the duplicate flag and go to a side
-								    // table, which throws if the same ID appears a third time.
+								    // table, which keeps the last later row for that ID.
 								    if (!solutions.Contains(dataRow[0]))
 								    {
 								        solutions.Add(dataRow[0], dataRow);
@@ -424,7 +425,7 @@ namespace PimsReporting
 							        else
 							        {
 							            ExistDuplicateSolutionId = true;
-							            solutionsDuplicate.Add(dataRow[0], dataRow);
+							            solutionsDuplicate[dataRow[0]] = dataRow;
 							        }
 								}
 							}
