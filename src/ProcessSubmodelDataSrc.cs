@@ -4777,10 +4777,9 @@ namespace PimsReporting
 							int streamID = (int)aRow[4];
 							int unitID = (int) aRow[10];
 							int tempInt = (short) aRow[9];
-							int crudeFlag = (short) aRow[15];
+							int crudeFlag = aRow.IsNull(15) ? 0 : (short) aRow[15];
 
-							// Column 15 of the material query must not be null, because the direct
-							// cast would throw.
+							// A null column 15 of the material query counts as 0.
 							if(crudeFlag == 1)
 								continue;
 
