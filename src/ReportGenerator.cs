@@ -653,11 +653,13 @@ namespace PimsReporting
             {
                 RegistryKey localKey = Registry.CurrentUser;
                 RegistryKey subKey = localKey.OpenSubKey(@"Software\BelneLia\PimsWin\Options");
-                // The registry value is cast directly. A missing key, or a value that is absent or
-                // not a DWORD, throws for PIMS users. Other apps keep framed HTML on and an empty
-                // header.
-                intAddFrameHtml = (int)subKey.GetValue("LauchFrameHtmlReports");
-                strAdditionalRptHeader = (string)subKey.GetValue("AdditionalReportHeader");
+                // A missing key or value keeps the defaults. A value that is not a DWORD throws for
+                // PIMS users. Other apps keep framed HTML on and an empty header.
+                if (subKey != null)
+                {
+                    intAddFrameHtml = (int)subKey.GetValue("LauchFrameHtmlReports", intAddFrameHtml);
+                    strAdditionalRptHeader = (string)subKey.GetValue("AdditionalReportHeader", strAdditionalRptHeader);
+                }
             }
 
             /*
@@ -1412,14 +1414,17 @@ namespace PimsReporting
                 if (User == Apps.PIMS)
                 {
                     RegistryKey localKey = Registry.CurrentUser;
-                    // OpenSubKey returns null when the key is missing, and the GetValue calls then
-                    // throw.
+                    // OpenSubKey returns null when the key is missing, and the values are then
+                    // left at their defaults.
                     RegistryKey subKey = localKey.OpenSubKey(@"Software\BelneLia\PimsWin\Options");
-                    intAddFrameHtml = (int)subKey.GetValue("LauchFrameHtmlReports");
-                    // Framed HTML is always off for case comparison. The registry value is still
-                    // read, so the cast to int fails if "LauchFrameHtmlReports" is absent.
-                    intAddFrameHtml = 0;
-                    strAdditionalRptHeader = (string)subKey.GetValue("AdditionalReportHeader");
+                    if (subKey != null)
+                    {
+                        intAddFrameHtml = (int)subKey.GetValue("LauchFrameHtmlReports", intAddFrameHtml);
+                        // Framed HTML is always off for case comparison. The registry value is still
+                        // read, with the default used if "LauchFrameHtmlReports" is absent.
+                        intAddFrameHtml = 0;
+                        strAdditionalRptHeader = (string)subKey.GetValue("AdditionalReportHeader", strAdditionalRptHeader);
+                    }
                 }
 
                 //datasource list for pims reports.
