@@ -1005,8 +1005,8 @@ namespace PimsReporting
 																	try
 																	{
 																		valueObj = new DoubleValue();
-																		int descriptionID = Convert.ToInt32(atomicNumList[additiveDescription]);
-																		int propertyIndex = Convert.ToInt32(atomicNumIndexTable[descriptionID]);
+																		int descriptionID = (int)atomicNumList[additiveDescription];
+																		int propertyIndex = (int)atomicNumIndexTable[descriptionID];
 																		double conversion = this.solutionInfo.GetDoubleSetting(solutionID, caseID, modelID, "GALS");
 																		// Usage is the quality row's column-6 value times
 																		// the total volume (scaled by 1000) times the GALS
