@@ -941,12 +941,16 @@ namespace PimsReporting
                                                 quantity *= inventoryPropertyVTW;
                                             }
                                         }
-                                        if (acrossReportType == AcrossReportType.RShowBlendSpecRateReport)
+                                        if (productTotQuantity[j] == 0.0)
+                                        {
+                                            cell.Text = ((double)0.0).ToString("F", numeNFI);
+                                        }
+                                        else if (acrossReportType == AcrossReportType.RShowBlendSpecRateReport)
                                         {
                                             // Inventory percent of the blend, using the per-day
                                             // inventory over the per-day blend total. For example,
                                             // 3 over 30 days against a total of 0.5 gives 20.00.
-                                            // No zero check is made on productTotQuantity here.
+                                            // A zero productTotQuantity shows 0.00 instead.
                                             cell.Text = ((quantity / days1[j] / productTotQuantity[j]) * 100.0).ToString("F", numeNFI);
                                             totWgt[j] += (double)(quantity / days1[j] / productTotQuantity[j] * 100.0);
                                         }
