@@ -771,6 +771,12 @@ namespace PimsReporting
 										specGroupQuaRateKey.SetValue(1, blendID);
 										specGroupQuaRateKey.SetValue(2, specGroupQuaID);
 
+										if (! specGroupQuaRateTable.ContainsKey(specGroupQuaRateKey) 
+											&& (blendQtyBasedOnWtVol[l] != 0 || blendQtyBasedOnVal[l] != 0)) 
+										{
+											flagHL2 = true;
+										}
+
 										if (specGroupQuaRateTable.ContainsKey(specGroupQuaRateKey)) 
 										{
 											specGroupQuaRateRow = 
