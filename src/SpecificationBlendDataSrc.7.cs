@@ -504,6 +504,11 @@ namespace PimsReporting
                                     continue;
                                 }
                                 rate = (double) row1[6];
+                                if (missingDataPerTotal[j])
+                                {
+                                    missing = true;
+                                    continue;
+                                }
                                 // Each component's share is its rate divided by the blend's
                                 // quantity for the same period, so the shares in a period add up
                                 // to 1 when the recipe rates sum to the blend quantity. For
@@ -523,6 +528,11 @@ namespace PimsReporting
                                     continue;
                                 }
                                 rate = (double) row1[7] ;
+                                if (missingDataPerTotal[j])
+                                {
+                                    missing = true;
+                                    continue;
+                                }
                                 tableCell.Text = (rate / perTotal[j]).ToString("F", nfi4);
                                 baseValue += rate * periodDays[j] / perTotal[j];
                             }
