@@ -871,12 +871,17 @@ namespace PimsReporting
 							}
 						}
 
-						if (cellA.Text!=null && cellB.Text!=null && 
-							cellA.Text.ToString().Trim().ToUpper()!="NULL" && cellB.Text.ToString().Trim().ToUpper()!="NULL")
+						bool nullA = cellA.Text==null || cellA.Text.ToString().Trim().ToUpper()=="NULL";
+						bool nullB = cellB.Text==null || cellB.Text.ToString().Trim().ToUpper()=="NULL";
+						if (!nullA && !nullB)
 						{
 							return cellA.Text.CompareTo ( cellB.Text );
 						}
-						return 1;
+						if (nullA && nullB)
+						{
+							return 0;
+						}
+						return nullA ? 1 : -1;
 					}
 				}
 				return 0;
