@@ -665,7 +665,12 @@ namespace PimsReporting
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            int hash = tableCells.Count;
+            foreach (TableCell cell in tableCells)
+            {
+                unchecked { hash = hash * 31 + (cell.Text == null ? 0 : cell.Text.Trim().GetHashCode()); }
+            }
+            return hash;
         }
         /// <summary>
         /// This returns the live backing list, so changes made through it affect this row directly
