@@ -658,14 +658,10 @@ namespace PimsReporting
             {
               nextRow = newTable.AddRow();
             }
-            else
-            {
-              newTable.AddExistedRow(nextRow);
-            }
 
-            // Skips the source rows covered by the span. Because loop has moved, the ordinary
-            // increment below is left out for this row.
-            loop += cell.RowSpan;
+            // Moves to the next source row, which is added and split further on its own pass.
+            // Because loop has moved, the ordinary increment below is left out for this row.
+            loop ++;
 
             // Start copying the cells over
             for (int colLoop = 0; colLoop < row.Count; colLoop ++)
