@@ -1661,7 +1661,8 @@ namespace PimsReporting
 								if (!tempCell.IsNull(chosenCol)) {
 									// Activity is totalled even when the shown column is price, so
 									// the zero-row check still works on activity.
-									totalActivity += (double)tempCell[5];
+									if (!tempCell.IsNull(5))
+										totalActivity += (double)tempCell[5];
 									if (!forHtml) {
 										cell.Value = (double)tempCell[chosenCol];
 										cell.DecimalPoint = 4;
