@@ -1495,9 +1495,11 @@ namespace PimsReporting
 				for (int periodInd=0;periodInd<periodIDs.Length;periodInd++)
 				{
 					periodID=periodIDs[periodInd];										
-					// Unlike the text builder, this one builds a table for every period without
-					// testing the list for null.
+					// As in the text builder, a period with no material-balance stream list
+					// produces no table.
 					mtlBalDataSrc.GetMaterialBalanceStreamList(modelID, periodID, ref streamInfoVec);
+					if (streamInfoVec == null)
+						continue;
 					
 						FixPositionColumnSpec[] colSpecs;
 						int sizeOfFour = 4;
