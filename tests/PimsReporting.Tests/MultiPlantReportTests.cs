@@ -140,15 +140,20 @@ namespace PimsReporting.Tests
         public void TransfersInLeaveARowInAnotherUnitOutOfTheTotals()
         {
             string config = "<ReportConfigurations><ReportConfiguration PlantType=\"Local\"><TextReports><PimsReporting.DownTextReport ReportOn=\"1\">"
-                + "<MaterialPurchases ReportSectionOn=\"1\"/></PimsReporting.DownTextReport></TextReports></ReportConfiguration></ReportConfigurations>";
+                + "<MaterialPurchases ReportSectionOn=\"1\"/></PimsReporting.DownTextReport><PimsReporting.AcrossTextReport ReportOn=\"1\">"
+                + "<MaterialPurchases-Rate ReportSectionOn=\"1\"/></PimsReporting.AcrossTextReport></TextReports></ReportConfiguration></ReportConfigurations>";
             // NORTH sends SOUTH naphtha by weight and diesel by volume.
             string transfers = "INSERT INTO PrTransfer (SolutionID, CaseID, ModelID, PeriodID, ModeID, NodeFrom, NodeTo, StreamID, FromStreamID, ToStreamID, Activity, Cost, MinValue, MaxValue, MarginalValue, VWBasisID)"
                 + " VALUES (2, 1, 10, 1, 1, 11, 12, 3, 3, 3, ?, 1.5, 0, 30, 0, ?), (2, 1, 10, 1, 1, 11, 12, 4, 4, 4, ?, 1.5, 0, 30, 0, ?)";
-            string report = Read(WriteSolutionReports(2, config, true, new List<string>(), transfers, new object[] { 5.0, 0, 7.0, 1 }), "SOUTH", "DownReport000001.txt");
+            string outputFolder = WriteSolutionReports(2, config, true, new List<string>(), transfers, new object[] { 5.0, 0, 7.0, 1 });
+            string report = Read(outputFolder, "SOUTH", "DownReport000001.txt");
 
             Assert.Equal("TON*", TextRow(report, "NAP")[2]);
             Assert.Equal("7,000", TextRow(report, "Total Transfers")[2]);
             Assert.Equal("67,000", TextRow(report, "Total Feedstocks")[2]);
+            // NORTH takes in no transfer: the Across total under its transfers is its purchases.
+            string across = Read(outputFolder, "NORTH", "AcrossReport000001.txt");
+            Assert.Equal(new[] { "80,000+", "85,000+" }, TextRow(across.Substring(across.IndexOf("Transfers In")), "Total Feedstocks").Skip(2).Take(2));
         }
 
         [Fact]
