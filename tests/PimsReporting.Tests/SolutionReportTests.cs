@@ -112,6 +112,12 @@ namespace PimsReporting.Tests
             foreach (string report in new[] { "DownReport", "AcrossReport", "SummarySolutionReport" })
                 foreach (string file in new[] { report + "000001.htm", report + "000001.txt", report + "000002.htm", report + "000002.txt" })
                     Assert.True(File.Exists(Path.Combine(sample.ModelFolder, file)), file);
+
+            // A NULL special unit flag or utility activity in the results fails no section.
+            var messages = new List<string>();
+            string sql = "UPDATE PrUnit SET SpecialUnitFlag = NULL WHERE SolutionID = ?; UPDATE PrUtilityPurchase SET Activity = NULL WHERE SolutionID = ? AND CaseID = ?";
+            WriteReports(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SolutionReports.xml"), false, messages, sql, 1, 1, 1);
+            Assert.DoesNotContain(messages, message => message.Contains("Exception"));
         }
 
         [Fact]
