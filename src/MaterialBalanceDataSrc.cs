@@ -338,9 +338,9 @@ namespace PimsReporting
                     }
                     else
                     {
-                        // Only the material balance query builds maps. Any other name returns
-                        // false here even when the base query succeeded.
-                        return false;
+                        // Only the material balance query builds maps. Any other table is
+                        // loaded as it is.
+                        return success;
                     }
                 }
                 return success;
