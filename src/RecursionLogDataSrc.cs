@@ -522,8 +522,8 @@ namespace PimsReporting
                         int claimIndex = 0;
                         foreach (DataRow aRow1 in arlGeneraRecur)
                         {
-                            // claimIndex advances only for rows with both variable names, yet it
-                            // indexes every period's full list, including rows with null names.
+                            // claimIndex is the row's position in the period's full list, so
+                            // it advances for rows with null names too.
                             if (!aRow1.IsNull(5) && !aRow1.IsNull(6))
                             {
                                 tblRow = tblData.AddRow();
@@ -560,8 +560,8 @@ namespace PimsReporting
                                         }
                                     }
                                 }
-                                ++claimIndex;
                             }
+                            ++claimIndex;
                         }
                     }
                     #endregion

@@ -290,6 +290,19 @@ namespace PimsReporting.Tests
         }
 
         [Fact]
+        public void RecursionLogPairsEachPeriodsRowsByTheirPlace()
+        {
+            // Each period starts with a general recursion row that has no independent variable.
+            string sql = "INSERT INTO PrGeneralRecursion (SolutionID, CaseID, ModelID, PeriodID, SequenceID, IndependentVar, DependentVar, CoefficientValue, InitialValue)"
+                + " SELECT SolutionID, CaseID, ModelID, PeriodID, 0, NULL, DependentVar, ?, ? FROM PrGeneralRecursion WHERE SolutionID = 1 AND SequenceID = 1";
+            string report = File.ReadAllText(Path.Combine(WriteReports(TextReportConfig("DownTextReport", "RecursionLogReport"), true,
+                new List<string>(), sql, 0.5, 0.5), "DownReport000001.txt"));
+
+            Assert.Equal(new[] { "0.0170", "0.0185", "0.0170", "0.0188", "0.0170", "0.0181" }, TextRow(report, "HDSH2/HDSFEED").Skip(1));
+            Assert.Equal(new[] { "0.0200", "0.0212", "0.0200", "0.0209", "0.0200", "0.0215" }, TextRow(report, "CDUFUEL/CDUFEED").Skip(1));
+        }
+
+        [Fact]
         public void AcrossPeriodTotalsAreTheRatesTimesThePeriodsDays()
         {
             string report = sample.Read("AcrossReport000001.txt");
