@@ -1458,7 +1458,7 @@ namespace PimsReporting
                 resManager.LookupOption = StringLookupOptionType.UPPERCASE_CONVERTER;
                 Int32[] modelIDs = solutionInfo.GetSolutionModelIDs(solutionID);
                 Int32 currentModelID = pimsReport.ModelID;
-                TableDataList dataList = null;
+                TableDataList dataList = new TableDataList();
                 TableDataList subDataList;
                 TableData firstData = null;
                 TableData tableData;
@@ -1509,8 +1509,7 @@ namespace PimsReporting
                         }
                     }
                 }
-                // dataList is null when the only plant is the current one, so the Count access
-                // throws in that case.
+                // dataList stays empty when the only plant is the current one.
                 if(dataList.Count > 0)
                 {
                     int rowCount = dataList.GetTable(0).Count;
@@ -1548,7 +1547,7 @@ namespace PimsReporting
                 resManager.LookupOption = StringLookupOptionType.UPPERCASE_CONVERTER;
                 Int32[] modelIDs = solutionInfo.GetSolutionModelIDs(solutionID);
                 Int32 currentModelID = pimsReport.ModelID;
-                TableDataList dataList = null;
+                TableDataList dataList = new TableDataList();
                 TableDataList subDataList;
                 TableData firstData = null;
                 TableData tableData;
@@ -1597,7 +1596,7 @@ namespace PimsReporting
                     }
                 }
                 // The same Excel-only cell adjustment as in the across sheets applies here, with
-                // the same null and count conditions.
+                // the same count conditions.
                 if(dataList.Count > 0)
                 {
                     int rowCount = dataList.GetTable(0).Count;
