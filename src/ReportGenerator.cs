@@ -1768,7 +1768,7 @@ namespace PimsReporting
         {
 
             // The argument is a '|'-separated list of groups, each
-            // "connection^solution:case;solution:case". A trailing '|' is removed so Split does
+            // "connection^case:solution;case:solution". A trailing '|' is removed so Split does
             // not produce an empty last group.
             ConnectionSolutionGroups = ConnectionSolutionGroups.Trim();
 
@@ -1785,13 +1785,13 @@ namespace PimsReporting
             //create solution info for each case and exam the characteristics
             foreach (string connectionCaseList in ArrConnectionCaseLists)
             {
-                // Element 0 is the connection string and element 1 is the solution/case list. A
+                // Element 0 is the connection string and element 1 is the case/solution list. A
                 // group without '^' passes the length check below, then connAndCaseIDs[1] throws
                 // IndexOutOfRangeException.
                 string[] connAndCaseIDs = connectionCaseList.Split('^');
                 string ConnectionString = connAndCaseIDs[0];
 
-                // sln_id:cse_id;sln_id:cse_id ...
+                // cse_id:sln_id;cse_id:sln_id ...
                 if (ConnectionString.Length >= 1)
                 {
                     this.ConnectionString = ConnectionString;
