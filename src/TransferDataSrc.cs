@@ -333,7 +333,7 @@ namespace PimsReporting {
 					for (int i=0; i<rows.Length; i++) {
 						row1=rows[i];
 						// Rows without a stream, and dummy streams, are left out of the report.
-						// Rows with a basis still add their unit to uomTable below.
+						// Rows with a stream and a basis still add their unit to uomTable below.
 						if (!row1.IsNull(fromToStreamCol)) {
 							streamID=(int)row1[fromToStreamCol];
 							if (!streamDS.IsDummyStream(streamID)) {
@@ -344,7 +344,7 @@ namespace PimsReporting {
 						}
 						// The unit of each stream is recorded with the basis it was first seen
 						// with. A later row with the same unit string does not replace it.
-						if (!row1.IsNull(11)) {
+						if (!row1.IsNull(11) && !row1.IsNull(fromToStreamCol)) {
 							count=(short)row1[11];
 							streamID=(int)row1[fromToStreamCol];
 							string uom=uomInfo.GetUOM(nodeID, streamID, count);
@@ -713,7 +713,7 @@ namespace PimsReporting {
 								orderedRows.Add(row1);
 							}
 						}
-						if (!row1.IsNull(11)) {
+						if (!row1.IsNull(11) && !row1.IsNull(fromToStreamCol)) {
 							int count=(short)row1[11];
 							streamID=(int)row1[fromToStreamCol];
 							string uom=uomInfo.GetUOM(nodeID, streamID, count);
@@ -892,11 +892,6 @@ namespace PimsReporting {
 													transferOutCell.Text=(cellNumber*periodDays[i]*1000d).ToString("N", numberFormat);
 												}
 											}
-											// The summed activity of a period is cleared only when
-											// it was used. A bad sum stays marked and carries into
-											// the next group.
-											totalColumn[i]=0;
-											badTotalNumbers[i]=false;
 											// A period with zero or negative days makes the row's
 											// average or total blank, which avoids dividing by
 											// zero later.
@@ -907,6 +902,10 @@ namespace PimsReporting {
 										} else
 											badCellNumber=true;
 									}
+									// The summed activity of a period, and its flag, are cleared
+									// for the next group.
+									totalColumn[i]=0;
+									badTotalNumbers[i]=false;
 								}
 								transferOutCell=r.AddCell();
 								transferOutCell.Align=CellAlignment.AlignRight;
@@ -1168,17 +1167,16 @@ namespace PimsReporting {
 								double localCost;
 								rowActivity=0;
 								// A bad sum leaves the activity blank and the row counted as zero.
-								// The sum and its flag are not cleared on that path.
 								if (!badSum) {
 									localCost=sum;
 									if (!forHtml)
 										transferOutCell.Value=localCost;
 									else
 										transferOutCell.Text=localCost.ToString("F", numberFormat);
-									sum=0;
-									badSum=false;
 									rowActivity=localCost;
 								}
+								sum=0;
+								badSum=false;
 
 								transferOutCell=r.AddCell();
 								transferOutCell.Align=CellAlignment.AlignRight;
@@ -1463,8 +1461,6 @@ namespace PimsReporting {
 													transferOutCell.DecimalPoint=3;
 												} else
 													transferOutCell.Text=cellNumber.ToString("F", numberFormat);
-												totalColumn[i]=0;
-												badTotalNumbers[i]=false;
 												if (totalContents==0)
 													totalContents=cellNumber;
 											}
@@ -1484,6 +1480,8 @@ namespace PimsReporting {
 										} else
 											transferOutCell.Text=localCost.ToString("F", numberFormat);
 									}
+									totalColumn[i]=0;
+									badTotalNumbers[i]=false;
 								}
 								// Pricing rows are never removed, even when every value is zero.
 								if (zeroPSSectionOn==1 && totalContents==0 && forPricing==false) {
@@ -1693,7 +1691,7 @@ namespace PimsReporting {
 							ArrayList streamIdentityList=new ArrayList(100);
 							ArrayList streamIdentityDJList=new ArrayList();
 							foreach (DataRow dataRow in orderTransferRows) {
-								if (!dataRow.IsNull(2) && !dataRow.IsNull(streamOutID) && !dataRow.IsNull(nodeFromOutID)
+								if (!dataRow.IsNull(2) && !dataRow.IsNull(streamOutID) && !dataRow.IsNull(nodeFromOutID) && !dataRow.IsNull(streamInID)
 									&& !dataRow.IsNull(9)) {
 									int periodID=(int)dataRow[2];
 									streamID=(int)dataRow[streamOutID];
@@ -1731,7 +1729,7 @@ namespace PimsReporting {
 								}
 							}
 							foreach (DataRow dataRow in orderedDJ_RowTable) {
-                                if (!dataRow.IsNull(2) && !dataRow.IsNull(streamOutID) && !dataRow.IsNull(nodeFromOutID)
+                                if (!dataRow.IsNull(2) && !dataRow.IsNull(streamOutID) && !dataRow.IsNull(nodeFromOutID) && !dataRow.IsNull(streamInID)
                                     && !dataRow.IsNull(9)) {
 									int periodID=(int)dataRow[2];
 									streamID=(int)dataRow[streamOutID];
@@ -2134,7 +2132,7 @@ namespace PimsReporting {
 							ArrayList streamIdentityList=new ArrayList(100);
 							ArrayList streamIdentityDJList=new ArrayList();
 							foreach (DataRow dataRow in orderTransferRows) {
-								if (!dataRow.IsNull(2) && !dataRow.IsNull(streamOutID) && !dataRow.IsNull(nodeFromOutID)
+								if (!dataRow.IsNull(2) && !dataRow.IsNull(streamOutID) && !dataRow.IsNull(nodeFromOutID) && !dataRow.IsNull(streamInID)
 									&& !dataRow.IsNull(9)) {
 									int periodID=(int)dataRow[2];
 									streamID=(int)dataRow[streamOutID];
@@ -2172,7 +2170,7 @@ namespace PimsReporting {
 								}
 							}
 							foreach (DataRow dataRow in orderedDJ_RowTable) {
-                                if (!dataRow.IsNull(2) && !dataRow.IsNull(streamOutID) && !dataRow.IsNull(nodeFromOutID)
+                                if (!dataRow.IsNull(2) && !dataRow.IsNull(streamOutID) && !dataRow.IsNull(nodeFromOutID) && !dataRow.IsNull(streamInID)
                                     && !dataRow.IsNull(9)) {
 									int periodID=(int)dataRow[2];
 									streamID=(int)dataRow[streamOutID];
@@ -2489,7 +2487,7 @@ namespace PimsReporting {
 							// Every row lookup and the conversion factor use the first period.
 							int periodID=periodIDs[0];
 							foreach (DataRow dataRow in orderTransferRows) {
-								if (!dataRow.IsNull(2) && !dataRow.IsNull(streamOutID) && !dataRow.IsNull(nodeFromOutID)
+								if (!dataRow.IsNull(2) && !dataRow.IsNull(streamOutID) && !dataRow.IsNull(nodeFromOutID) && !dataRow.IsNull(streamInID)
 									&& !dataRow.IsNull(9)) {
 									streamID=(int)dataRow[streamOutID];
 									modeID=(int)dataRow[9];
@@ -2522,7 +2520,7 @@ namespace PimsReporting {
 								}
 							}
 							foreach (DataRow dataRow in orderedDJ_RowTable) {
-                                if (!dataRow.IsNull(2) && !dataRow.IsNull(streamOutID) && !dataRow.IsNull(nodeFromOutID)
+                                if (!dataRow.IsNull(2) && !dataRow.IsNull(streamOutID) && !dataRow.IsNull(nodeFromOutID) && !dataRow.IsNull(streamInID)
                                     && !dataRow.IsNull(9)) {
 									streamID=(int)dataRow[streamOutID];
 									modeID=(int)dataRow[9];
@@ -2952,7 +2950,7 @@ namespace PimsReporting {
 							ArrayList streamIdentityDJList=new ArrayList();
 							int periodID=periodIDs[0];
 							foreach (DataRow dataRow in orderTransferRows) {
-								if (!dataRow.IsNull(2) && !dataRow.IsNull(streamOutID) && !dataRow.IsNull(nodeFromOutID)
+								if (!dataRow.IsNull(2) && !dataRow.IsNull(streamOutID) && !dataRow.IsNull(nodeFromOutID) && !dataRow.IsNull(streamInID)
 									&& !dataRow.IsNull(9)) {
 									streamID=(int)dataRow[streamOutID];
 									modeID=(int)dataRow[9];
@@ -2985,7 +2983,7 @@ namespace PimsReporting {
 								}
 							}
 							foreach (DataRow dataRow in orderedDJ_RowTable) {
-                                if (!dataRow.IsNull(2) && !dataRow.IsNull(streamOutID) && !dataRow.IsNull(nodeFromOutID)
+                                if (!dataRow.IsNull(2) && !dataRow.IsNull(streamOutID) && !dataRow.IsNull(nodeFromOutID) && !dataRow.IsNull(streamInID)
                                     && !dataRow.IsNull(9)) {
 									streamID=(int)dataRow[streamOutID];
 									modeID=(int)dataRow[9];

@@ -114,6 +114,19 @@ namespace PimsReporting.Tests
             Assert.Equal(11.9, SheetValue(workbook, "DSL FROM Coastal depot", 3), 6);
         }
 
+        [Theory]
+        [InlineData(2)]
+        [InlineData(3)]
+        public void GlobalSummarySheetOfAGlobalModelWithNoOtherPlantIsWritten(int solutionID)
+        {
+            string config = "<ReportConfigurations><ReportConfiguration PlantType=\"Global\"><ExcelSpreadSheets><PimsReporting.GlobalSummarySolutionExcelSheet ReportOn=\"1\">"
+                + "<CapacityUtilization ReportSectionOn=\"1\"/></PimsReporting.GlobalSummarySolutionExcelSheet></ExcelSpreadSheets></ReportConfiguration></ReportConfigurations>";
+            var messages = new List<string>();
+            string outputFolder = WriteSolutionReports(solutionID, config, true, messages, "DELETE FROM PrModel WHERE SolutionID = ? AND ModelID <> ?", new object[] { solutionID, 10 });
+            Assert.DoesNotContain(messages, message => message.Contains("Exception"));
+            Assert.True(File.Exists(Path.Combine(outputFolder, "GLOBAL", "GlobalSummarySolution000001.xls")));
+        }
+
         [Fact]
         public void GlobalTextReportShowsTheInterPlantTransfer()
         {
@@ -154,6 +167,33 @@ namespace PimsReporting.Tests
             // NORTH takes in no transfer: the Across total under its transfers is its purchases.
             string across = Read(outputFolder, "NORTH", "AcrossReport000001.txt");
             Assert.Equal(new[] { "80,000+", "85,000+" }, TextRow(across.Substring(across.IndexOf("Transfers In")), "Total Feedstocks").Skip(2).Take(2));
+        }
+
+        [Fact]
+        public void ATransferWithNoActivityOrNoStreamLeavesTheOtherTransfersShown()
+        {
+            string sheet = "<ExcelSpreadSheets><PimsReporting.SummarySolutionExcelSheet ReportOn=\"1\"><MaterialPurchases ReportSectionOn=\"1\"/>"
+                + "</PimsReporting.SummarySolutionExcelSheet></ExcelSpreadSheets></ReportConfiguration></ReportConfigurations>";
+            string down = "<ReportConfigurations><ReportConfiguration PlantType=\"Local\"><TextReports><PimsReporting.DownTextReport ReportOn=\"1\">"
+                + "<MaterialPurchases ReportSectionOn=\"1\"/></PimsReporting.DownTextReport>";
+            string across = "<PimsReporting.AcrossTextReport ReportOn=\"1\"><MaterialPurchases-Rate ReportSectionOn=\"1\"/></PimsReporting.AcrossTextReport>";
+            // NORTH sends SOUTH naphtha with no activity, then diesel, and crude that names no stream at SOUTH.
+            string transfers = "INSERT INTO PrTransfer (SolutionID, CaseID, ModelID, PeriodID, ModeID, NodeFrom, NodeTo, StreamID, FromStreamID, ToStreamID, Activity, Cost, MinValue, MaxValue, MarginalValue, VWBasisID)"
+                + " VALUES (?, 1, 10, 1, 1, 11, 12, 3, 3, 3, NULL, 1.5, 0, 30, 0, 1), (?, 1, 10, 1, 1, 11, 12, 4, 4, 4, ?, 1.5, 0, 30, 0, 1), (?, 1, 10, 1, 1, 11, 12, 1, 1, NULL, 2.0, 1.5, 0, 30, 0, 1)";
+            foreach (int solutionID in new[] { 2, 3 })
+            {
+                // The one-period solution has no Across report.
+                string config = down + (solutionID == 2 ? across : "") + "</TextReports>" + sheet;
+                var messages = new List<string>();
+                string outputFolder = WriteSolutionReports(solutionID, config, true, messages, transfers, new object[] { solutionID, solutionID, 7.0, solutionID });
+                Assert.DoesNotContain(messages, message => message.Contains("Exception"));
+                Assert.Equal(7, SheetValue(Path.Combine(outputFolder, "SOUTH", "SummarySolution000001.xls"), "DSL", 2), 6);
+                if (solutionID == 2)
+                {
+                    string report = Read(outputFolder, "SOUTH", "AcrossReport000001.txt");
+                    Assert.Equal("7,000", TextRow(report.Substring(report.IndexOf("Transfers In")), "DSL")[3]);
+                }
+            }
         }
 
         [Fact]
