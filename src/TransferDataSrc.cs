@@ -2050,10 +2050,14 @@ namespace PimsReporting {
 
 				heads[0]=GetResourceString("Material Transfers");
 				heads[1]="";
-				heads[2]="";
+				heads[2]=" ";
 				aligns[0]=CellAlignment.AlignLeft;
 				aligns[1]=CellAlignment.AlignLeft;
 				aligns[2]=CellAlignment.AlignLeft;
+				for (int i=0; i<numberPeriods; i++) {
+					aligns[i+3]=CellAlignment.AlignRight;
+					heads[i+3]=solutionInfo.PeriodDescription(solutionID, caseID, i);
+				}
 
 				TableDataList tables=new TableDataList();
 				TableData table=tables.AddTable();

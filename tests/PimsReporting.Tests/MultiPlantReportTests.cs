@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
+using NPOI.SS.UserModel;
 using Xunit;
 using static PimsReporting.Tests.SolutionReportTests;
 
@@ -112,6 +113,18 @@ namespace PimsReporting.Tests
         {
             string workbook = Path.Combine(solutionID == 2 ? sample.Periodic : sample.OnePeriod, "GLOBAL", "GlobalSummarySolution000001.xls");
             Assert.Equal(11.9, SheetValue(workbook, "DSL FROM Coastal depot", 3), 6);
+        }
+
+        [Fact]
+        public void PeriodicGlobalSummarySheetNamesThePeriodsOfTheTransfers()
+        {
+            using (FileStream stream = File.OpenRead(Path.Combine(sample.Periodic, "GLOBAL", "GlobalSummarySolution000001.xls")))
+            {
+                ISheet sheet = WorkbookFactory.Create(stream).GetSheetAt(0);
+                IRow heading = Enumerable.Range(0, sheet.LastRowNum + 1).Select(sheet.GetRow)
+                    .First(r => r != null && r.GetCell(0) != null && r.GetCell(0).ToString() == "MATERIAL TRANSFERS");
+                Assert.Equal(new[] { "January", "February" }, new[] { 3, 4 }.Select(i => heading.GetCell(i).StringCellValue));
+            }
         }
 
         [Theory]
